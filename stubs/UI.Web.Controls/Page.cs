@@ -1,0 +1,215 @@
+// Stand-in for the Welririx platform (not the real platform): the page base. It joins a request to its
+// applet window, runs the posted rule, applies commands, shows messages and follows modal windows.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using System.Web;
+using System.Web.UI;
+using Welririx.Core;
+using Welririx.UI.Web;
+
+namespace Welririx.UI.Web.Controls
+{
+	public class ScriptManager
+	{
+		public List<string> Includes { get; } = new List<string>();
+	}
+
+	public class Page : System.Web.UI.Page
+	{
+		public const string HostKey = "__wxhost";
+		public AppletWindow Window { get; internal set; }
+		public string HeaderTitle { get; set; }
+		public ScriptManager ScriptMgr { get; } = new ScriptManager();
+		readonly HashSet<string> disabledButtons = new HashSet<string>();
+
+		/// <summary>The host of the user's session.</summary>
+		public static AppletHost HostOf(HttpContext context)
+		{
+			var host = context.Session[HostKey] as AppletHost;
+			if (host == null) context.Session[HostKey] = host = new AppletHost();
+			return host;
+		}
+
+		public Result AddCommand(object cmd)
+		{
+			if (cmd is Command c && Window != null) c.Apply(Window);
+			if (cmd is CmdSetInternalButtonDisabled d) { if (d.Disabled) disabledButtons.Add(d.ButtonId); else disabledButtons.Remove(d.ButtonId); }
+			Window?.Commands.Add(cmd);
+			return Result.Success;
+		}
+
+		internal bool IsButtonDisabled(string id) => disabledButtons.Contains(id);
+
+		public Control FindControlDeep(string id) => FindDeep(this, id);
+		static Control FindDeep(Control parent, string id)
+		{
+			foreach (Control c in parent.Controls)
+			{
+				if (c.ID == id || c.ClientID == id || c.UniqueID == id) return c;
+				var f = FindDeep(c, id);
+				if (f != null) return f;
+			}
+			return null;
+		}
+
+		public static string UrlOf(AppletWindow w)
+		{
+			if (w == null) return VirtualPathUtility.ToAbsolute("~/Default.aspx");
+			string url = w.Url.StartsWith("~") ? VirtualPathUtility.ToAbsolute(w.Url.Split('?')[0]) + (w.Url.Contains("?") ? "?" + w.Url.Split('?')[1] : "") : w.Url;
+			return url + (url.Contains("?") ? "&" : "?") + "wxw=" + w.Id;
+		}
+
+		AppletHost host;
+		bool redirected;
+
+		void Go(AppletWindow target)
+		{
+			redirected = true;
+			Response.Redirect(UrlOf(target), false);
+			Context.ApplicationInstance.CompleteRequest();
+		}
+
+		protected override void OnInit(EventArgs e)
+		{
+			host = HostOf(Context);
+			string moniker = Request.QueryString["wxm"];
+			if (moniker != null)
+			{
+				host.Start(moniker);
+				Go(host.Target);
+				base.OnInit(e);
+				return;
+			}
+			int id;
+			Window = int.TryParse(Request.QueryString["wxw"], out id) ? host.Window(id) : null;
+			if (Window == null) { Go(null); base.OnInit(e); return; }
+			Window.Page = this;
+			foreach (var t in Controls.Cast<Control>().SelectMany(All).OfType<Tree>()) t.Declare(Window.Tree(t.ID));
+			LoadSwaps();
+			base.OnInit(e);
+		}
+
+		static IEnumerable<Control> All(Control c) => new[] { c }.Concat(c.Controls.Cast<Control>().SelectMany(All));
+
+		void LoadSwaps()
+		{
+			foreach (var ucc in All(this).OfType<UserControlContainer>().ToList())
+			{
+				Window.Swaps.TryGetValue(ucc.ID, out var path);
+				if (ucc.Loaded == path) continue;
+				ucc.Controls.Clear();
+				ucc.Loaded = path;
+				if (path != null) { var uc = LoadControl(path); uc.ID = ucc.ID + "_uc"; ucc.Controls.Add(uc); }
+			}
+		}
+
+		/// <summary>Reads the controls' values into the window (posted values win over remembered ones).</summary>
+		void CollectValues(bool posted)
+		{
+			foreach (var c in All(this).Where(c => c is IValueControl && c.ID != null))
+			{
+				string key = c.NamingContainer is System.Web.UI.Page ? c.ID : c.ClientID;
+				Window.DecoratedNames[c.ID] = key;
+				var v = (IValueControl)c;
+				if (!posted && Window.ControlValues.ContainsKey(key)) v.Value = Window.ControlValues[key];
+				else Window.ControlValues[key] = v.Value;
+			}
+		}
+
+		protected override void OnLoad(EventArgs e)
+		{
+			base.OnLoad(e);
+			if (redirected || Window == null) return;
+			CollectValues(IsPostBack);
+			Window.ChangedValues.Clear();
+			host.Target = Window;
+			string rule = Request.Form["__wxrule"];
+			if (IsPostBack && !string.IsNullOrEmpty(rule)) RunPosted(rule);
+			else host.Show(Window);
+			if (!Window.Closed) host.LoadExpandedNodes(Window);
+			if (host.Target != Window) Go(host.Target);
+		}
+
+		void RunPosted(string rule)
+		{
+			string tree = Request.Form["__wxtree"], node = Request.Form["__wxnode"], arg = Request.Form["__wxarg"];
+			Window.SourceID = Request.Form["__wxsrc"] ?? "";
+			if (!Window.Loaded) host.Show(Window);
+			foreach (var t in Window.Trees.Values) Window.ControlValues[t.Id] = t.State(t.Selected);
+			switch (rule)
+			{
+				case "__expand": host.ExpandNode(Window, tree, node); break;
+				case "__collapse": Window.Tree(tree).Node(node).Expanded = false; break;
+				case "__click": host.ClickNode(Window, tree, node); break;
+				case "__menu": host.ClickNode(Window, tree, node, arg); break;
+				case "__answer":
+					int i;
+					var m = int.TryParse(Request.Form["__wxnode"], out i) && i < host.Messages.Count ? host.Messages[i] : null;
+					if (m != null) host.Answer(m, arg);
+					break;
+				case "__dismiss": host.Messages.RemoveAll(x => x.OnAnswer == null); break;
+				default:
+					host.Messages.RemoveAll(x => x.OnAnswer == null);
+					Window.ValidationMessages.Clear();
+					host.Invoke(Window, rule, string.IsNullOrEmpty(arg) ? new object[0] : new object[] { arg });
+					break;
+			}
+		}
+
+		protected override void OnPreRender(EventArgs e)
+		{
+			base.OnPreRender(e);
+			if (redirected || Window == null) return;
+			LoadSwaps();
+			foreach (var c in All(this).Where(c => c is IValueControl && c.ID != null))
+			{
+				string key = c.NamingContainer is System.Web.UI.Page ? c.ID : c.ClientID;
+				Window.DecoratedNames[c.ID] = key;
+				if (Window.ControlValues.ContainsKey(key)) ((IValueControl)c).Value = Window.ControlValues[key];
+			}
+			foreach (string f in new[] { "__wxrule", "__wxsrc", "__wxtree", "__wxnode", "__wxarg" }) ClientScript.RegisterHiddenField(f, "");
+			ClientScript.RegisterClientScriptBlock(typeof(Page), "wx",
+				"function wx(r,s,t,n,a){var f=document.forms[0];f.__wxrule.value=r;f.__wxsrc.value=s||'';f.__wxtree.value=t||'';f.__wxnode.value=n||'';f.__wxarg.value=a||'';f.submit();return false;}", true);
+		}
+
+		static string Js(string s) => HttpUtility.HtmlAttributeEncode(HttpUtility.JavaScriptStringEncode(s ?? ""));
+		public string PostRule(string rule, string source) => string.Format("return wx('{0}','{1}');", Js(rule), Js(source));
+		public string PostTree(string action, string tree, string node, string arg) => string.Format("return wx('{0}','{1}','{1}','{2}','{3}');", Js(action), Js(tree), Js(node), Js(arg));
+
+		protected override void Render(HtmlTextWriter w)
+		{
+			if (redirected) return;
+			var sb = new StringBuilder();
+			if (host != null && Window != null)
+			{
+				for (int i = 0; i < host.Messages.Count; i++)
+				{
+					var m = host.Messages[i];
+					sb.Append("<div class=\"wxmsg\">").Append(HttpUtility.HtmlEncode(m.Text));
+					if (m.OnAnswer != null)
+						foreach (string a in new[] { "Yes", "No" })
+							sb.AppendFormat(" <input type=\"button\" value=\"{0}\" onclick=\"return wx('__answer','','','{1}','{0}');\" />", a, i);
+					else sb.Append(" <input type=\"button\" value=\"OK\" onclick=\"return wx('__dismiss');\" />");
+					sb.Append("</div>");
+				}
+				foreach (var v in Window.ValidationMessages)
+					sb.AppendFormat("<div class=\"wxval\">{0}: {1}</div>", HttpUtility.HtmlEncode(v.Key), HttpUtility.HtmlEncode(v.Value));
+			}
+			string html;
+			using (var sw = new System.IO.StringWriter())
+			{
+				base.Render(new HtmlTextWriter(sw));
+				html = sw.ToString();
+			}
+			int form = html.IndexOf("<form", StringComparison.OrdinalIgnoreCase);
+			int at = form < 0 ? 0 : html.IndexOf('>', form) + 1;
+			w.Write(html.Substring(0, at) + sb + html.Substring(at));
+		}
+	}
+
+	/// <summary>A page that shows a content item.</summary>
+	public class InfoViewerPage : Page { }
+}
