@@ -128,7 +128,7 @@ namespace Welririx.Core.Business
 		}
 
 		/// <summary>Forgets what was found, so that assemblies loaded later are searched too.</summary>
-		public static void Refresh() => types = null;
+		public static void Refresh() { types = null; byTable = null; }
 
 		public static Type ClassByMoniker(string moniker)
 		{
@@ -137,7 +137,23 @@ namespace Welririx.Core.Business
 			return t;
 		}
 
-		public static Type ClassByName(string name) => All().FirstOrDefault(x => x.Name == name);
+		static Dictionary<string, Type> byTable;
+
+		/// <summary>The class whose rows live in the table of that name.</summary>
+		public static Type ClassByName(string name)
+		{
+			if (byTable == null)
+			{
+				var map = new Dictionary<string, Type>();
+				foreach (Type t in All().Where(x => x.GetConstructor(Type.EmptyTypes) != null && !typeof(ComponentCollection).IsAssignableFrom(x)))
+				{
+					string table = ((Component)Activator.CreateInstance(t)).TableName;
+					if (!map.ContainsKey(table) || t.Name == table) map[table] = t;
+				}
+				byTable = map;
+			}
+			return byTable.TryGetValue(name, out var c) ? c : null;
+		}
 
 		public static Type ClassFor(Type type)
 		{
@@ -153,11 +169,28 @@ namespace Welririx.Core.Business
 			return t == null ? null : (IComponent)Activator.CreateInstance(t);
 		}
 
+		static readonly Dictionary<string, Type> fieldTypes = new Dictionary<string, Type>();
+
 		public static Type FieldType(Type cls, string field)
+		{
+			string k = cls.FullName + "." + field;
+			lock (fieldTypes)
+			{
+				if (!fieldTypes.TryGetValue(k, out var t)) fieldTypes[k] = t = FindFieldType(cls, field);
+				return t;
+			}
+		}
+
+		static Type FindFieldType(Type cls, string field)
 		{
 			PropertyInfo p = cls.GetProperties().FirstOrDefault(x => x.Name == field);
 			if (p == null) return typeof(string);
-			return typeof(IComponent).IsAssignableFrom(p.PropertyType) ? typeof(int) : p.PropertyType;
+			if (!typeof(IComponent).IsAssignableFrom(p.PropertyType)) return p.PropertyType;
+			// A held component is stored as its key.
+			Type held = ClassFor(p.PropertyType);
+			if (held == null || held.GetConstructor(Type.EmptyTypes) == null || typeof(ComponentCollection).IsAssignableFrom(held)) return typeof(int);
+			string[] keys = ((Component)Activator.CreateInstance(held)).KeyFieldsPublic;
+			return keys.Length == 1 && keys[0] != field ? FieldType(held, keys[0]) : typeof(int);
 		}
 
 		/// <summary>Converts a seed or grid text to the type of the field it goes into.</summary>

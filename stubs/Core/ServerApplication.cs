@@ -13,6 +13,7 @@ namespace Welririx.Core
 		public static IComponent NewComponent(string moniker, object user) => ComponentRegistry.Create(moniker);
 		public static DateTime GetDateToday() => DateTime.Today;
 		public static DateTime GetDateNow() => DateTime.Now;
+		public static Configuration.EnumerationsConfig EnumerationsConfig { get; } = new Configuration.EnumerationsConfig();
 	}
 
 	/// <summary>Maps database values to .NET types.</summary>

@@ -20,6 +20,8 @@ namespace Welririx.UI.Web.Controls
 		public enum TextFormats { AlphaNumeric, DateTime, Integer, Decimal }
 		public bool Required { get; set; }
 		public TextFormats Format { get; set; }
+		/// <summary>In a search view: the common id the box searches (Like), e.g. "FeeType.FeeCode".</summary>
+		public string SearchId { get; set; }
 		public object Value { get => Text; set => Text = value is DateTime d ? (d == default(DateTime) ? "" : d.ToString("MM/dd/yyyy")) : Convert.ToString(value); }
 	}
 

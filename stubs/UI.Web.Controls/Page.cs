@@ -24,6 +24,10 @@ namespace Welririx.UI.Web.Controls
 		public string HeaderTitle { get; set; }
 		public ScriptManager ScriptMgr { get; } = new ScriptManager();
 		readonly HashSet<string> disabledButtons = new HashSet<string>();
+		/// <summary>Validation messages a grid showed beside its cells (not repeated at the top).</summary>
+		internal readonly HashSet<KeyValuePair<string, string>> ShownMessages = new HashSet<KeyValuePair<string, string>>();
+		int firstCommand;
+		bool inRequest;
 
 		/// <summary>The host of the user's session.</summary>
 		public static AppletHost HostOf(HttpContext context)
@@ -87,12 +91,42 @@ namespace Welririx.UI.Web.Controls
 			Window = int.TryParse(Request.QueryString["wxw"], out id) ? host.Window(id) : null;
 			if (Window == null) { Go(null); base.OnInit(e); return; }
 			Window.Page = this;
+			inRequest = true;
+			firstCommand = Window.Commands.Count;
 			foreach (var t in Controls.Cast<Control>().SelectMany(All).OfType<Tree>()) t.Declare(Window.Tree(t.ID));
 			LoadSwaps();
+			JoinControls(IsPostBack ? Request.Form : null);
 			base.OnInit(e);
 		}
 
 		static IEnumerable<Control> All(Control c) => new[] { c }.Concat(c.Controls.Cast<Control>().SelectMany(All));
+		internal IEnumerable<Control> AllControls() => All(this);
+		/// <summary>The key of a control's value: its ID on the page itself, its client id inside a user control.</summary>
+		internal static string KeyOf(Control c) => c.NamingContainer is System.Web.UI.Page ? c.ID : c.ClientID;
+
+		/// <summary>Joins the grids to their states (reading a posted editor row) and lists the view's search fields.</summary>
+		void JoinControls(System.Collections.Specialized.NameValueCollection posted)
+		{
+			foreach (var g in All(this).OfType<Grid>().Where(g => g.ID != null).ToList()) g.Attach(Window, KeyOf(g), posted);
+			Window.SearchFields.Clear();
+			foreach (var b in All(this).OfType<EditBox>().Where(b => b.ID != null && !string.IsNullOrEmpty(b.SearchId)))
+				Window.SearchFields.Add(new KeyValuePair<string, string>(KeyOf(b), b.SearchId));
+		}
+
+		/// <summary>Loads a view swapped in during the current request at once, so that the rule finds its controls.</summary>
+		internal void ApplySwaps()
+		{
+			if (!inRequest || Window == null) return;
+			LoadSwaps();
+			JoinControls(null);
+			foreach (var c in All(this).Where(c => c is IValueControl && c.ID != null)) Window.DecoratedNames[c.ID] = KeyOf(c);
+		}
+
+		protected override void OnUnload(EventArgs e)
+		{
+			inRequest = false;
+			base.OnUnload(e);
+		}
 
 		void LoadSwaps()
 		{
@@ -151,6 +185,11 @@ namespace Welririx.UI.Web.Controls
 					if (m != null) host.Answer(m, arg);
 					break;
 				case "__dismiss": host.Messages.RemoveAll(x => x.OnAnswer == null); break;
+				case "__grid":
+					host.Messages.RemoveAll(x => x.OnAnswer == null);
+					Window.ValidationMessages.Clear();
+					(Window.ControlValues[Window.SourceID] as GridState)?.Perform(host, Window, node, arg);
+					break;
 				default:
 					host.Messages.RemoveAll(x => x.OnAnswer == null);
 					Window.ValidationMessages.Clear();
@@ -164,6 +203,13 @@ namespace Welririx.UI.Web.Controls
 			base.OnPreRender(e);
 			if (redirected || Window == null) return;
 			LoadSwaps();
+			JoinControls(null);
+			foreach (var d in Window.Commands.OfType<CmdRemoveDropDownSelection>())
+				if (FindControlDeep(d.DropDownId) is DropDownBox box)
+					foreach (var item in box.Items.Cast<System.Web.UI.WebControls.ListItem>().Where(i => i.Text == d.DisplayText).ToList()) box.Items.Remove(item);
+			var focus = Window.Commands.Skip(firstCommand).OfType<CmdSetFocus>().LastOrDefault();
+			if (focus != null)
+				ClientScript.RegisterStartupScript(typeof(Page), "wxfocus", "var e=document.getElementById('" + HttpUtility.JavaScriptStringEncode(focus.ClientId) + "');if(e)e.focus();", true);
 			foreach (var c in All(this).Where(c => c is IValueControl && c.ID != null))
 			{
 				string key = c.NamingContainer is System.Web.UI.Page ? c.ID : c.ClientID;
@@ -182,6 +228,12 @@ namespace Welririx.UI.Web.Controls
 		protected override void Render(HtmlTextWriter w)
 		{
 			if (redirected) return;
+			string html;
+			using (var sw = new System.IO.StringWriter())
+			{
+				base.Render(new HtmlTextWriter(sw));
+				html = sw.ToString();
+			}
 			var sb = new StringBuilder();
 			if (host != null && Window != null)
 			{
@@ -195,14 +247,8 @@ namespace Welririx.UI.Web.Controls
 					else sb.Append(" <input type=\"button\" value=\"OK\" onclick=\"return wx('__dismiss');\" />");
 					sb.Append("</div>");
 				}
-				foreach (var v in Window.ValidationMessages)
+				foreach (var v in Window.ValidationMessages.Where(m => !ShownMessages.Contains(m)))
 					sb.AppendFormat("<div class=\"wxval\">{0}: {1}</div>", HttpUtility.HtmlEncode(v.Key), HttpUtility.HtmlEncode(v.Value));
-			}
-			string html;
-			using (var sw = new System.IO.StringWriter())
-			{
-				base.Render(new HtmlTextWriter(sw));
-				html = sw.ToString();
 			}
 			int form = html.IndexOf("<form", StringComparison.OrdinalIgnoreCase);
 			int at = form < 0 ? 0 : html.IndexOf('>', form) + 1;

@@ -133,7 +133,19 @@ namespace Welririx.UI.Web
 		public object GetControlValue(string id)
 		{
 			string k = FindKey(id);
+			if (k == null && GridCell(id, out var grid, out var col)) return Converter.CastToString(grid.Editor.Cells.GetByInternalColumnID(col)?.Value);
 			return k == null ? null : CurrentWindow.ControlValues[k];
+		}
+
+		/// <summary>A grid cell id "&lt;grid key&gt;!&lt;column id&gt;": its grid's state and column.</summary>
+		bool GridCell(string id, out GridState grid, out string column)
+		{
+			grid = null; column = null;
+			int bang = id == null ? -1 : id.LastIndexOf('!');
+			if (bang <= 0 || CurrentWindow == null) return false;
+			grid = GridState.Find(CurrentWindow.ControlValues, id.Substring(0, bang));
+			column = id.Substring(bang + 1);
+			return grid != null;
 		}
 
 		public object GetControlValueContaining(string part)
@@ -147,7 +159,9 @@ namespace Welririx.UI.Web
 		public Result SetControlValue(string id, object value)
 		{
 			if (CurrentWindow == null) return Result.NoDataFound;
-			CurrentWindow.SetValue(FindKey(id) ?? id, value);
+			string k = FindKey(id);
+			if (k == null && GridCell(id, out var grid, out var col)) return grid.SetCellValue(GridState.EditorRecord, grid.Columns[col], value);
+			CurrentWindow.SetValue(k ?? id, value);
 			return Result.Success;
 		}
 
@@ -189,6 +203,7 @@ namespace Welririx.UI.Web
 		public Result SwapView(string containerId, string ascxPath)
 		{
 			CurrentWindow?.Swap(containerId, ascxPath);
+			CurrentWindow?.Page?.ApplySwaps();
 			return Result.Success;
 		}
 		public Result SwapView(string containerId, string ascxPath, out CmdSwapView cmd)

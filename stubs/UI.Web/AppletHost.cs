@@ -214,6 +214,7 @@ namespace Welririx.UI.Web
 			Applet a = w.Applet;
 			AppletWindow before = a.CurrentWindow;
 			a.CurrentWindow = w;
+			foreach (var g in w.ControlValues.Values.OfType<GridState>()) g.Owner = a;
 			try { return body() ?? Result.Success; }
 			finally { if (a.CurrentWindow == w && before != null && !before.Closed) a.CurrentWindow = before; }
 		}

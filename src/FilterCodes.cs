@@ -1,0 +1,66 @@
+using System;
+using Welririx.Core;
+using Welririx.Core.Business;
+
+namespace Welririx.CDR.Building
+{
+	/// <summary>
+	/// A code a filter group can list: its code is the key.
+	/// </summary>
+	public interface IFilterCode : IComponent
+	{
+		string Code { get; set; }
+		string Description { get; set; }
+		DateTime EffectiveDate { get; set; }
+		DateTime ExpireDate { get; set; }
+	}
+
+	public interface IWorkType : IFilterCode { }
+	public interface IOccupancyType : IFilterCode { }
+	public interface IInspectionResult : IFilterCode { }
+	public interface IReviewResult : IFilterCode { }
+
+	public interface IWorkTypeCollection : IComponentCollection { }
+	public interface IOccupancyTypeCollection : IComponentCollection { }
+	public interface IInspectionResultCollection : IComponentCollection { }
+	public interface IReviewResultCollection : IComponentCollection { }
+
+	/// <summary>
+	/// Base of the code lookups: code, description and the dates it is in effect. A code that
+	/// exists is not added again.
+	/// </summary>
+	public abstract class FilterCode : Component, IFilterCode
+	{
+		protected override string[] KeyFields => new[] { "Code" };
+
+		public string Code { get => Get<string>("Code"); set => Set("Code", value); }
+		public string Description { get => Get<string>("Description"); set => Set("Description", value); }
+		public DateTime EffectiveDate { get => Get<DateTime>("EffectiveDate"); set => Set("EffectiveDate", value); }
+		public DateTime ExpireDate { get => Get<DateTime>("ExpireDate"); set => Set("ExpireDate", value); }
+
+		public override Result Add()
+		{
+			Result res = CheckInDatabase();
+			if (res.IsSuccess && !res.IsNoDataFound)
+				return new Result(21, ResultSeverity.Error, "Code " + Code + " already exists.");
+			return base.Add();
+		}
+	}
+
+	/// <summary>A kind of building work (new building, addition, demolition, ...).</summary>
+	public class WorkType : FilterCode, IWorkType { }
+
+	/// <summary>A use a building is put to (occupancy classification).</summary>
+	public class OccupancyType : FilterCode, IOccupancyType { }
+
+	/// <summary>An outcome an inspection can record.</summary>
+	public class InspectionResult : FilterCode, IInspectionResult { }
+
+	/// <summary>An outcome a plan review can record.</summary>
+	public class ReviewResult : FilterCode, IReviewResult { }
+
+	public class WorkTypeCollection : ComponentCollection<WorkType>, IWorkTypeCollection { }
+	public class OccupancyTypeCollection : ComponentCollection<OccupancyType>, IOccupancyTypeCollection { }
+	public class InspectionResultCollection : ComponentCollection<InspectionResult>, IInspectionResultCollection { }
+	public class ReviewResultCollection : ComponentCollection<ReviewResult>, IReviewResultCollection { }
+}

@@ -1,0 +1,149 @@
+// Stand-in for the Welririx platform (not the real platform): the query builder. The query is
+// evaluated over the in-memory store: the table is the component class named by the first common id
+// (family "CDR.Building" + "StatusCodeLink" = Welririx.CDR.Building.StatusCodeLink), the where list
+// and the selected columns follow their common-id paths from its rows.
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using System.Reflection;
+using Welririx.Core.Business;
+using Welririx.Core.Data.Paging;
+
+namespace Welririx.Core.Data
+{
+	/// <summary>The database column a property is stored in, for code that reads query results by that name (e.g. "ACCESSID").</summary>
+	[AttributeUsage(AttributeTargets.Property)]
+	public class DbColumnAttribute : Attribute
+	{
+		public DbColumnAttribute(string name) { Name = name; }
+		public string Name { get; }
+	}
+
+	public class SqlBuilder
+	{
+		readonly List<KeyValuePair<string, string>> tables = new List<KeyValuePair<string, string>>();
+		readonly List<KeyValuePair<string, string>> selects = new List<KeyValuePair<string, string>>();
+		readonly List<string> orders = new List<string>();
+		DBOperativeCollection wheres;
+
+		/// <summary>The provider maps database types; the in-memory store needs none.</summary>
+		public SqlBuilder(DBProvider provider) { }
+		/// <summary>Each row once (the search's UseDistinctSelect).</summary>
+		internal bool SelectDistinct { get; set; }
+
+		public Result InitializeQuery()
+		{
+			tables.Clear(); selects.Clear(); orders.Clear(); wheres = null; SelectDistinct = false;
+			return Result.Success;
+		}
+
+		public Result SetAllWhereOperatives(DBOperativeCollection where) { wheres = where; return Result.Success; }
+		public Result AddTableToQuery(string family, string commonId) { tables.Add(new KeyValuePair<string, string>(family, commonId)); return Result.Success; }
+		public Result AddSelectColumn(string family, string commonId) { selects.Add(new KeyValuePair<string, string>(family, commonId)); return Result.Success; }
+		public Result AddOrderBy(string family, string commonId) { orders.Add(commonId); return Result.Success; }
+
+		/// <summary>
+		/// One table with a column per selected common id (in order), named by the property's DbColumn
+		/// when it has one, else by the common id; the caption is always the common id.
+		/// </summary>
+		public Result ExecuteSql(out DataSetPager result)
+		{
+			result = null;
+			var from = tables.Concat(selects).FirstOrDefault();
+			if (from.Value == null) return new Result(100, ResultSeverity.Error, "The query names no table.");
+			string clsName = from.Value.Split('.')[0];
+			Type cls = ComponentRegistry.ClassByMoniker("Welririx." + from.Key + "." + clsName);
+			if (cls == null) return new Result(100, ResultSeverity.Error, "No component class " + from.Key + "." + clsName + ".");
+			string table = ((Component)Activator.CreateInstance(cls)).TableName;
+			List<Dictionary<string, object>> rows;
+			lock (Store.Lock)
+				rows = Store.Table(table).Where(r => wheres == null || wheres.Matches((f, id) => Read(cls, r, id))).ToList();
+			if (orders.Count > 0)
+			{
+				IOrderedEnumerable<Dictionary<string, object>> sorted = rows.OrderBy(r => Read(cls, r, orders[0]), ValueComparer.Instance);
+				foreach (string o in orders.Skip(1)) sorted = sorted.ThenBy(r => Read(cls, r, o), ValueComparer.Instance);
+				rows = sorted.ToList();
+			}
+			var dt = new DataTable(clsName);
+			var columns = new List<string>();
+			foreach (var s in selects)
+			{
+				string name = DbName(cls, s.Value) ?? s.Value;
+				if (dt.Columns.Contains(name)) continue;
+				dt.Columns.Add(new DataColumn(name, typeof(object)) { Caption = s.Value });
+				columns.Add(s.Value);
+			}
+			var seen = new HashSet<string>();
+			foreach (var r in rows)
+			{
+				object[] values = columns.Select(c => Read(cls, r, c) ?? DBNull.Value).ToArray();
+				if (SelectDistinct && !seen.Add(string.Join("\u0001", values.Select(IDOperativeByCommonID.Norm)))) continue;
+				dt.Rows.Add(values);
+			}
+			result = new DataSetPager(dt);
+			return dt.Rows.Count == 0 ? Result.NoDataFound : Result.Success;
+		}
+
+		/// <summary>
+		/// Reads a common-id path from a stored row. A held component is followed to its own row; its
+		/// class is the one the property actually holds (an interface can have several classes).
+		/// </summary>
+		static object Read(Type cls, Dictionary<string, object> row, string commonId)
+		{
+			string[] parts = commonId.Split('.');
+			object cur = null;
+			for (int i = parts.Length > 1 && parts[0] == cls.Name ? 1 : 0; i < parts.Length; i++)
+			{
+				if (row == null || !row.TryGetValue(parts[i], out cur)) return null;
+				if (i == parts.Length - 1 || cur == null) break;
+				cls = ChildType(cls, parts[i]);
+				if (cls == null) return null;
+				var held = (Component)Activator.CreateInstance(cls);
+				held.SetKeyQuietly(cur);
+				lock (Store.Lock) row = held.FindRow(new[] { held.KeyFieldsPublic[0] });
+			}
+			return cur;
+		}
+
+		static readonly Dictionary<string, Type> childTypes = new Dictionary<string, Type>();
+
+		static Type ChildType(Type cls, string property)
+		{
+			lock (childTypes)
+			{
+				if (childTypes.TryGetValue(cls.FullName + "." + property, out Type t)) return t;
+				PropertyInfo p = cls.GetProperties().FirstOrDefault(x => x.Name == property);
+				if (p != null && typeof(IComponent).IsAssignableFrom(p.PropertyType))
+					t = (p.GetValue(Activator.CreateInstance(cls)) as Component)?.GetType() ?? ComponentRegistry.ClassFor(p.PropertyType);
+				return childTypes[cls.FullName + "." + property] = t;
+			}
+		}
+
+		/// <summary>The DbColumn name of the property a common id ends at, if it declares one.</summary>
+		static string DbName(Type cls, string commonId)
+		{
+			string[] parts = commonId.Split('.');
+			PropertyInfo p = null;
+			for (int i = parts.Length > 1 && parts[0] == cls.Name ? 1 : 0; i < parts.Length && cls != null; i++)
+			{
+				p = cls.GetProperties().FirstOrDefault(x => x.Name == parts[i]);
+				if (p == null) return null;
+				cls = p.PropertyType.IsInterface ? ComponentRegistry.ClassFor(p.PropertyType) : p.PropertyType;
+			}
+			return p?.GetCustomAttribute<DbColumnAttribute>(true)?.Name;
+		}
+
+		/// <summary>Orders stored values: missing first, then by type (numbers as numbers, dates as dates), else by text.</summary>
+		class ValueComparer : IComparer<object>
+		{
+			internal static readonly ValueComparer Instance = new ValueComparer();
+			public int Compare(object a, object b)
+			{
+				if (a == null || b == null) return a == null ? (b == null ? 0 : -1) : 1;
+				if (a is IComparable x && a.GetType() == b.GetType()) return x.CompareTo(b);
+				return string.Compare(IDOperativeByCommonID.Norm(a), IDOperativeByCommonID.Norm(b), StringComparison.OrdinalIgnoreCase);
+			}
+		}
+	}
+}
