@@ -20,7 +20,7 @@ namespace Welririx.CDR.Building
 		CheckCondition = ConditionUnApproved,
 		Inspections = Inspection,
 		Reviews = Review,
-		EnforcementCheck = OpenCase,
+		EnforcementCheck = 9,
 		ProcessFormula = Formula
 	}
 

@@ -315,26 +315,36 @@ namespace Welririx.Core.Business
 		#endregion
 	}
 
-	/// <summary>Reads a common-id path ("StatusCode.Code") from a stored row, following held components.</summary>
+	/// <summary>
+	/// Reads a common-id path ("StatusCode.Code") from a stored row, following held components; a
+	/// path through a collection gives the values of all its items (a term matches when any does).
+	/// </summary>
 	public static class SearchPath
 	{
+		public class Values : List<object> { }
+
 		public static object Read(Type cls, Dictionary<string, object> row, string commonId)
 		{
 			string[] parts = commonId.Split('.');
 			int start = parts.Length > 1 && parts[0] == cls.Name ? 1 : 0;
-			object cur = null;
-			for (int i = start; i < parts.Length; i++)
-			{
-				if (row == null || !row.TryGetValue(parts[i], out cur)) return null;
-				if (i == parts.Length - 1) break;
-				PropertyInfo p = cls.GetProperty(parts[i]);
-				if (p == null || !typeof(IComponent).IsAssignableFrom(p.PropertyType)) return null;
-				cls = ComponentRegistry.ClassFor(p.PropertyType);
-				var inst = (Component)Activator.CreateInstance(cls);
-				inst.SetKeyQuietly(cur);
-				row = inst.FindRow(new[] { inst.KeyFieldsPublic[0] });
-			}
-			return cur;
+			var inst = (Component)Activator.CreateInstance(cls);
+			inst.Fill(row);
+			inst.IsLoaded = true;
+			var found = new Values();
+			Walk(inst, parts, start, found);
+			return found.Count == 0 ? null : found.Count == 1 ? found[0] : found;
+		}
+
+		static void Walk(object cur, string[] parts, int i, Values found)
+		{
+			if (cur == null) return;
+			if (cur is ComponentCollection coll) { foreach (object item in coll) Walk(item, parts, i, found); return; }
+			var comp = cur as Component;
+			if (i == parts.Length) { found.Add(comp != null ? comp.PrimaryKey : cur); return; }
+			PropertyInfo p = cur.GetType().GetProperty(parts[i]);
+			bool held = p != null && typeof(IComponent).IsAssignableFrom(p.PropertyType);
+			if (comp != null && !held && i == parts.Length - 1) { found.Add(comp.FieldValue(parts[i])); return; }
+			if (p != null) Walk(p.GetValue(cur), parts, i + 1, found);
 		}
 	}
 

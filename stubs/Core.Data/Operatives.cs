@@ -3,6 +3,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Welririx.Core.Data
 {
@@ -41,7 +42,9 @@ namespace Welririx.Core.Data
 		public override bool Matches(Func<string, string, object> read)
 		{
 			if (IsSortKey) return true;
-			return Compare(read(Family, CommonID), Operator, Value);
+			object actual = read(Family, CommonID);
+			if (actual is Welririx.Core.Business.SearchPath.Values many) return many.Any(v => Compare(v, Operator, Value));
+			return Compare(actual, Operator, Value);
 		}
 
 		static bool IsNull(object v) => v == null || v is DBNull || (v is string s && s.Equals("null", StringComparison.OrdinalIgnoreCase));

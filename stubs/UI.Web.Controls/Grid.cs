@@ -202,9 +202,9 @@ namespace Welririx.UI.Web.Controls
 			else
 				foreach (IComponent item in Items(source))
 				{
-					var r = NewRow();
-					r.Item = item;
+					var r = new GridRow(this, null) { Item = item };
 					foreach (GridColumn c in Columns) r.Values[c.Key] = ReadPath(item, c.Bind) ?? "";
+					r.RowId = "k" + IDOperativeByCommonID.Norm(r.Key);
 					list.Add(r);
 				}
 			GridColumn sort = string.IsNullOrEmpty(SortColumn) ? null : FindColumn(SortColumn, false);

@@ -187,8 +187,7 @@ namespace Welririx.UI.Web.Controls
 				case "__dismiss": host.Messages.RemoveAll(x => x.OnAnswer == null); break;
 				case "__grid":
 					host.Messages.RemoveAll(x => x.OnAnswer == null);
-					Window.ValidationMessages.Clear();
-					(Window.ControlValues[Window.SourceID] as GridState)?.Perform(host, Window, node, arg);
+					host.GridAction(Window, Window.SourceID, node, arg);
 					break;
 				default:
 					host.Messages.RemoveAll(x => x.OnAnswer == null);

@@ -200,3 +200,20 @@ namespace Welririx.UI.Web
 		#endregion
 	}
 }
+
+namespace Welririx.UI.Web
+{
+	public partial class AppletHost
+	{
+		/// <summary>The user acts on a grid (select, dblclick, edit, cancel, save, delete a row) as the page posts it.</summary>
+		public Result GridAction(AppletWindow w, string gridId, string action, string rowId = null)
+		{
+			GridState grid = GridState.Find(w.ControlValues, gridId);
+			if (grid == null) return Result.NoDataFound;
+			grid.Owner = w.Applet;
+			if (!grid.Read) grid.ReadRows();
+			w.ValidationMessages.Clear();
+			return grid.Perform(this, w, action, rowId);
+		}
+	}
+}
