@@ -18,7 +18,7 @@ using Welririx.UI.Web.Utilities;
 using Welririx.UI.Web.Data;
 using Welririx.CSC.Licensing;
 using Welririx.CSC.ValidationEngine;
-using Welririx.UI.Web.Controls.Tree;
+using Tree = Welririx.UI.Web.Controls.Tree;
 using Welririx.WorkFlowGraph;
 using Welririx.Security;
 using Branislav;

@@ -340,6 +340,7 @@ namespace Welririx.Core.Business
 			if (cur == null) return;
 			if (cur is ComponentCollection coll) { foreach (object item in coll) Walk(item, parts, i, found); return; }
 			var comp = cur as Component;
+			if (comp != null && !comp.IsLoaded && Component.HasValue(comp.PrimaryKey)) comp.LoadByKey();
 			if (i == parts.Length) { found.Add(comp != null ? comp.PrimaryKey : cur); return; }
 			PropertyInfo p = cur.GetType().GetProperty(parts[i]);
 			bool held = p != null && typeof(IComponent).IsAssignableFrom(p.PropertyType);

@@ -152,7 +152,7 @@ namespace Welririx.Search
 		public Result InitView(string componentMoniker, string commonId, bool modal, bool searchOnLoad)
 		{
 			Type t = ComponentRegistry.ClassByMoniker(componentMoniker);
-			if (t == null) return new Result(100, ResultSeverity.Error, "No component " + componentMoniker);
+			if (t == null) return OpenMessageBox("There is no component " + componentMoniker + " to search.") + new Result(100, ResultSeverity.Error, "No component " + componentMoniker);
 			string id = commonId.StartsWith(t.Name + ".") ? commonId : t.Name + "." + commonId;
 			DefaultTitle = "Search " + t.Name;
 			Result r = InitView(modal, searchOnLoad, null);

@@ -13,10 +13,13 @@ namespace Welririx.UI.Web.Controls
 	public interface IValueControl
 	{
 		object Value { get; set; }
+		/// <summary>The component property the value is bound to: a CompList id and a property path.</summary>
+		string Bind { get; }
 	}
 
 	public class EditBox : WC.TextBox, IValueControl
 	{
+		public string Bind { get; set; }
 		public enum TextFormats { AlphaNumeric, DateTime, Integer, Decimal }
 		public bool Required { get; set; }
 		public TextFormats Format { get; set; }
@@ -27,6 +30,7 @@ namespace Welririx.UI.Web.Controls
 
 	public class CheckBox : WC.CheckBox, IValueControl
 	{
+		public string Bind { get; set; }
 		public object Value { get => Checked; set => Checked = value is bool b ? b : string.Equals(Convert.ToString(value), "true", StringComparison.OrdinalIgnoreCase) || Convert.ToString(value) == "Y"; }
 	}
 
@@ -39,6 +43,7 @@ namespace Welririx.UI.Web.Controls
 
 	public class DropDownBox : WC.DropDownList, IValueControl
 	{
+		public string Bind { get; set; }
 		public Welririx.Core.Result AddItem(DropDownItem item) { Items.Add(new WC.ListItem(item.Text, item.Value ?? item.ID)); return Welririx.Core.Result.Success; }
 		public object Value
 		{

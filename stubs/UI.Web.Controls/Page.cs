@@ -107,16 +107,23 @@ namespace Welririx.UI.Web.Controls
 		/// <summary>Joins the grids to their states (reading a posted editor row) and lists the view's search fields.</summary>
 		void JoinControls(System.Collections.Specialized.NameValueCollection posted)
 		{
-			foreach (var g in All(this).OfType<Grid>().Where(g => g.ID != null).ToList()) g.Attach(Window, KeyOf(g), posted);
+			foreach (var g in All(this).OfType<Grid>().Where(g => g.ID != null).ToList())
+			{
+				g.Attach(Window, KeyOf(g), posted);
+				Control c = g.Parent;
+				while (c != null && !(c is UserControlContainer)) c = c.Parent;
+				if (c != null) Window.GridContainers[KeyOf(g)] = c.ID;
+			}
 			Window.SearchFields.Clear();
 			foreach (var b in All(this).OfType<EditBox>().Where(b => b.ID != null && !string.IsNullOrEmpty(b.SearchId)))
 				Window.SearchFields.Add(new KeyValuePair<string, string>(KeyOf(b), b.SearchId));
 		}
 
 		/// <summary>Loads a view swapped in during the current request at once, so that the rule finds its controls.</summary>
-		internal void ApplySwaps()
+		internal void ApplySwaps(string containerId)
 		{
 			if (!inRequest || Window == null) return;
+			foreach (var ucc in All(this).OfType<UserControlContainer>().Where(u => u.ID == containerId)) ucc.Loaded = "\0";
 			LoadSwaps();
 			JoinControls(null);
 			foreach (var c in All(this).Where(c => c is IValueControl && c.ID != null)) Window.DecoratedNames[c.ID] = KeyOf(c);
@@ -158,6 +165,7 @@ namespace Welririx.UI.Web.Controls
 			base.OnLoad(e);
 			if (redirected || Window == null) return;
 			CollectValues(IsPostBack);
+			if (IsPostBack) WriteBound();
 			Window.ChangedValues.Clear();
 			host.Target = Window;
 			string rule = Request.Form["__wxrule"];
@@ -213,11 +221,37 @@ namespace Welririx.UI.Web.Controls
 			{
 				string key = c.NamingContainer is System.Web.UI.Page ? c.ID : c.ClientID;
 				Window.DecoratedNames[c.ID] = key;
-				if (Window.ControlValues.ContainsKey(key)) ((IValueControl)c).Value = Window.ControlValues[key];
+				var v = (IValueControl)c;
+				if (!string.IsNullOrEmpty(v.Bind) && !Window.ChangedValues.ContainsKey(key) && ReadBound(v.Bind, out object bound)) Window.ControlValues[key] = bound;
+				if (Window.ControlValues.ContainsKey(key)) v.Value = Window.ControlValues[key];
 			}
 			foreach (string f in new[] { "__wxrule", "__wxsrc", "__wxtree", "__wxnode", "__wxarg" }) ClientScript.RegisterHiddenField(f, "");
 			ClientScript.RegisterClientScriptBlock(typeof(Page), "wx",
 				"function wx(r,s,t,n,a){var f=document.forms[0];f.__wxrule.value=r;f.__wxsrc.value=s||'';f.__wxtree.value=t||'';f.__wxnode.value=n||'';f.__wxarg.value=a||'';f.submit();return false;}", true);
+		}
+
+		/// <summary>Writes the posted values of bound controls into their components.</summary>
+		void WriteBound()
+		{
+			foreach (var c in All(this).OfType<IValueControl>().Where(v => !string.IsNullOrEmpty(v.Bind) && ((Control)v).Visible))
+			{
+				int dot = c.Bind.IndexOf('.');
+				var comp = Window.Applet.CompList.GetByID(c.Bind.Substring(0, dot));
+				if (comp == null) continue;
+				try { comp.SetProperty(c.Bind.Substring(dot + 1), c.Value); }
+				catch (Exception) { Window.ValidationMessages.Add(new KeyValuePair<string, string>(((Control)c).ID, "Invalid value")); }
+			}
+		}
+
+		/// <summary>Reads a bound property ("ApplType.Description") from the applet's component list.</summary>
+		bool ReadBound(string bind, out object value)
+		{
+			string[] parts = bind.Split('.');
+			object cur = Window.Applet.CompList.GetByID(parts[0]);
+			for (int i = 1; i < parts.Length && cur != null; i++)
+				cur = cur.GetType().GetProperty(parts[i])?.GetValue(cur);
+			value = cur is Welririx.Core.Business.IComponent held ? held.PrimaryKey : cur;
+			return parts.Length > 1 && Window.Applet.CompList.GetByID(parts[0]) != null;
 		}
 
 		static string Js(string s) => HttpUtility.HtmlAttributeEncode(HttpUtility.JavaScriptStringEncode(s ?? ""));

@@ -202,8 +202,9 @@ namespace Welririx.UI.Web
 
 		public Result SwapView(string containerId, string ascxPath)
 		{
+			CurrentWindow?.DropGrids(containerId);
 			CurrentWindow?.Swap(containerId, ascxPath);
-			CurrentWindow?.Page?.ApplySwaps();
+			CurrentWindow?.Page?.ApplySwaps(containerId);
 			return Result.Success;
 		}
 		public Result SwapView(string containerId, string ascxPath, out CmdSwapView cmd)

@@ -22,6 +22,18 @@ namespace Welririx.UI.Web
 	{
 		/// <summary>The search fields of the view shown: (control key, common id), in page order.</summary>
 		public List<KeyValuePair<string, string>> SearchFields { get; } = new List<KeyValuePair<string, string>>();
+		/// <summary>The container each grid of a swapped view sits in (grid key → container id).</summary>
+		internal Dictionary<string, string> GridContainers { get; } = new Dictionary<string, string>();
+
+		/// <summary>A view swapped into a container starts afresh: the states of the grids of its old view go.</summary>
+		internal void DropGrids(string containerId)
+		{
+			foreach (var g in GridContainers.Where(x => x.Value == containerId).ToList())
+			{
+				ControlValues.Remove(g.Key);
+				GridContainers.Remove(g.Key);
+			}
+		}
 	}
 
 	public abstract partial class Applet
@@ -214,6 +226,16 @@ namespace Welririx.UI.Web
 			if (!grid.Read) grid.ReadRows();
 			w.ValidationMessages.Clear();
 			return grid.Perform(this, w, action, rowId);
+		}
+
+		/// <summary>The user types text into a cell of the grid's editor row (converted as a posted cell is).</summary>
+		public Result GridType(AppletWindow w, string gridId, string columnId, string text)
+		{
+			GridState grid = GridState.Find(w.ControlValues, gridId);
+			GridState.GridColumn column = grid?.Columns[columnId];
+			if (column == null) return Result.NoDataFound;
+			grid.Owner = w.Applet;
+			return grid.SetCellValue(GridState.EditorRecord, column, grid.ConvertText(column, text));
 		}
 	}
 }
