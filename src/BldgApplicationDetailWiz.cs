@@ -6,6 +6,7 @@ using Welririx.Core.Logging;
 using Welririx.UI.Web;
 using Welririx.UI.Web.AppletUtil;
 using Welririx.UI.Web.Controls;
+using Welririx.UI.Web.Events;
 using Welririx.User.Management;
 
 namespace Welririx.CDR.Building

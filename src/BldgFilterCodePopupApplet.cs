@@ -900,7 +900,7 @@ namespace Welririx.CDR.Building
                 {
                     result = theGrid.AcceptEdits();
                     if (result.IsSuccess)
-                        theGrid.Refresh(true);
+                        RefreshCodeGrid();
                 }
             }
 
@@ -1033,10 +1033,10 @@ namespace Welririx.CDR.Building
                     {
                         oCode.Code = sCode;
                         oCode.Description = sDesc;
-                        // DateTime.Parse throws on an empty or unparsable cell, so both dates must
-                        // hold valid dates for an add to succeed.
-                        oCode.EffectiveDate = DateTime.Parse(sEffDate);
-                        oCode.ExpireDate = DateTime.Parse(sExpDate);
+                        // An empty date cell means no date (DateTime.MinValue); DateTime.Parse throws
+                        // on an unparsable cell.
+                        oCode.EffectiveDate = sEffDate.Trim() == "" ? DateTime.MinValue : DateTime.Parse(sEffDate);
+                        oCode.ExpireDate = sExpDate.Trim() == "" ? DateTime.MinValue : DateTime.Parse(sExpDate);
                     }
                 }
                 else if (theGrid.UpdatedRows.Count > 0)
@@ -1056,8 +1056,8 @@ namespace Welririx.CDR.Building
 
                         oCode.Code = sCode;
                         oCode.Description = sDesc;
-                        oCode.EffectiveDate = DateTime.Parse(sEffDate);
-                        oCode.ExpireDate = DateTime.Parse(sExpDate);
+                        oCode.EffectiveDate = sEffDate.Trim() == "" ? DateTime.MinValue : DateTime.Parse(sEffDate);
+                        oCode.ExpireDate = sExpDate.Trim() == "" ? DateTime.MinValue : DateTime.Parse(sExpDate);
                     }
                     else
                     {
@@ -1099,8 +1099,8 @@ namespace Welririx.CDR.Building
                     {
                         oCode.Code = sCode;
                         oCode.Description = sDesc;
-                        oCode.EffectiveDate = DateTime.Parse(sEffDate);
-                        oCode.ExpireDate = DateTime.Parse(sExpDate);
+                        oCode.EffectiveDate = sEffDate.Trim() == "" ? DateTime.MinValue : DateTime.Parse(sEffDate);
+                        oCode.ExpireDate = sExpDate.Trim() == "" ? DateTime.MinValue : DateTime.Parse(sExpDate);
                     }
                 }
                 else if (theGrid.UpdatedRows.Count > 0)
@@ -1118,8 +1118,8 @@ namespace Welririx.CDR.Building
 
                         oCode.Code = sCode;
                         oCode.Description = sDesc;
-                        oCode.EffectiveDate = DateTime.Parse(sEffDate);
-                        oCode.ExpireDate = DateTime.Parse(sExpDate);
+                        oCode.EffectiveDate = sEffDate.Trim() == "" ? DateTime.MinValue : DateTime.Parse(sEffDate);
+                        oCode.ExpireDate = sExpDate.Trim() == "" ? DateTime.MinValue : DateTime.Parse(sExpDate);
                     }
                     else
                     {
@@ -1161,8 +1161,8 @@ namespace Welririx.CDR.Building
                     {
                         oCode.Code = sCode;
                         oCode.Description = sDesc;
-                        oCode.EffectiveDate = DateTime.Parse(sEffDate);
-                        oCode.ExpireDate = DateTime.Parse(sExpDate);
+                        oCode.EffectiveDate = sEffDate.Trim() == "" ? DateTime.MinValue : DateTime.Parse(sEffDate);
+                        oCode.ExpireDate = sExpDate.Trim() == "" ? DateTime.MinValue : DateTime.Parse(sExpDate);
                     }
                 }
                 else if (theGrid.UpdatedRows.Count > 0)
@@ -1180,8 +1180,8 @@ namespace Welririx.CDR.Building
 
                         oCode.Code = sCode;
                         oCode.Description = sDesc;
-                        oCode.EffectiveDate = DateTime.Parse(sEffDate);
-                        oCode.ExpireDate = DateTime.Parse(sExpDate);
+                        oCode.EffectiveDate = sEffDate.Trim() == "" ? DateTime.MinValue : DateTime.Parse(sEffDate);
+                        oCode.ExpireDate = sExpDate.Trim() == "" ? DateTime.MinValue : DateTime.Parse(sExpDate);
                     }
                     else
                     {
@@ -1223,8 +1223,8 @@ namespace Welririx.CDR.Building
                     {
                         oCode.Code = sCode;
                         oCode.Description = sDesc;
-                        oCode.EffectiveDate = DateTime.Parse(sEffDate);
-                        oCode.ExpireDate = DateTime.Parse(sExpDate);
+                        oCode.EffectiveDate = sEffDate.Trim() == "" ? DateTime.MinValue : DateTime.Parse(sEffDate);
+                        oCode.ExpireDate = sExpDate.Trim() == "" ? DateTime.MinValue : DateTime.Parse(sExpDate);
                     }
                 }
                 else if (theGrid.UpdatedRows.Count > 0)
@@ -1242,8 +1242,8 @@ namespace Welririx.CDR.Building
 
                         oCode.Code = sCode;
                         oCode.Description = sDesc;
-                        oCode.EffectiveDate = DateTime.Parse(sEffDate);
-                        oCode.ExpireDate = DateTime.Parse(sExpDate);
+                        oCode.EffectiveDate = sEffDate.Trim() == "" ? DateTime.MinValue : DateTime.Parse(sEffDate);
+                        oCode.ExpireDate = sExpDate.Trim() == "" ? DateTime.MinValue : DateTime.Parse(sExpDate);
                     }
                     else
                     {

@@ -13,7 +13,7 @@ using Welririx.CDR.CDRCommon;
 using Welririx.UI.Web.Controls;
 using Welririx.UI.Web.Events;
 using System.Web.UI.WebControls;
-using Welririx.CDR.CDRCommonApplet;
+using CDRCommonApplet;
 
 namespace Welririx.CDR.Building
 {

@@ -226,6 +226,7 @@ namespace Welririx.CDR.Building
                     }
 
                     // set the category key while we have the component
+                    myApplType.Clear();
                     myApplType.ApplicationTypeCategoryKey = Converter.CastToInt(this.GetStateValue("Key"));
 
                     // get the record so that we can audit it.
@@ -513,7 +514,7 @@ namespace Welririx.CDR.Building
 
                     result = myApplTypeCategory.Load();
 
-                    if (result.IsSuccess && result != Result.NoDataFound)
+                    if (result.IsSuccess && result != Result.NoDataFound && myApplTypeCategory.ApplicationTypeCategoryKey != ((IApplicationTypeCategory)this.CompList.GetByID(m_CatTypeCompId)).ApplicationTypeCategoryKey)
                     {
                         this.OpenMessageBox("Category " + strCatName + " already exists.");
                         return result;

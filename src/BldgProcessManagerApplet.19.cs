@@ -238,7 +238,7 @@ namespace Welririx.CDR.Building
                         newNodeID = m_INITIALDEPOSITPREFIX + processStateKey.ToString() + "*" + setupAppliTypeKey.ToString() + m_ProcessStateNodeSuffix;
 
                     }
-                    else if (parentNodeType == DetailsParentNodeType.ApplType)
+                    else if (parentNodeType == DetailsParentNodeType.ApplicationTypeNode)
                     {
                         // For an application-type parent, only that type's key is encoded. The
                         // load method parses it back by stripping the prefix and the
@@ -281,7 +281,7 @@ namespace Welririx.CDR.Building
                         newNodeID = m_ADDITIONALDEPOSITPREFIX + processStateKey.ToString() + "*" + setupAppliTypeKey.ToString() + m_ProcessStateNodeSuffix;
 
                     }
-                    else if (parentNodeType == DetailsParentNodeType.ApplType)
+                    else if (parentNodeType == DetailsParentNodeType.ApplicationTypeNode)
                     {
                         newNodeID = m_ADDITIONALDEPOSITPREFIX + parentNodeKey.ToString() + m_ApplicationTypeNodeSuffix;
                     }
@@ -317,7 +317,7 @@ namespace Welririx.CDR.Building
                         newNodeID = m_ATCOSTPREFIX + processStateKey.ToString() + "*" + setupAppliTypeKey.ToString() + m_ProcessStateNodeSuffix;
 
                     }
-                    else if (parentNodeType == DetailsParentNodeType.ApplType)
+                    else if (parentNodeType == DetailsParentNodeType.ApplicationTypeNode)
                     {
                         newNodeID = m_ATCOSTPREFIX + parentNodeKey.ToString() + m_ApplicationTypeNodeSuffix;
                     }
@@ -353,7 +353,7 @@ namespace Welririx.CDR.Building
                         newNodeID = m_REGULARPREFIX + processStateKey.ToString() + "*" + setupAppliTypeKey.ToString() + m_ProcessStateNodeSuffix;
 
                     }
-                    else if (parentNodeType == DetailsParentNodeType.ApplType)
+                    else if (parentNodeType == DetailsParentNodeType.ApplicationTypeNode)
                     {
                         newNodeID = m_REGULARPREFIX + parentNodeKey.ToString() + m_ApplicationTypeNodeSuffix;
                     }

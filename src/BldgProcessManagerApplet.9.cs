@@ -12,6 +12,7 @@ using Welririx.Core.AccessControl;
 using Welririx.CDR.Building;
 using Welririx.Core.Business;
 using Welririx.CDR.Common.Search;
+using CDRCommonApplet;
 
 namespace Welririx.CDR.Building
 {

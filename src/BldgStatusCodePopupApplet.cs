@@ -120,7 +120,7 @@ namespace Welririx.CDR.Building
 					// 10 March is hidden.
 					DBOperativeCollection wheres1 = new DBOperativeCollection();
 					wheres1.Add(new IDOperativeByCommonID("CDR.Building", "StatusCodeLink.StatusCode.EffectiveDate",
-						ComparisonOperator.IsNot,"null"));
+						ComparisonOperator.Is,"null"));
 					wheres1.Add(new IDOperativeByCommonID("CDR.Building", "StatusCodeLink.StatusCode.EffectiveDate",
 						ComparisonOperator.LesserThanOrEquals,
 						ServerApplication.GetDateToday()));
@@ -130,7 +130,7 @@ namespace Welririx.CDR.Building
 
 					DBOperativeCollection wheres2 = new DBOperativeCollection();
 					wheres2.Add(new IDOperativeByCommonID("CDR.Building", "StatusCodeLink.StatusCode.ExpireDate",
-						ComparisonOperator.IsNot,"null"));
+						ComparisonOperator.Is,"null"));
 					wheres2.Add(new IDOperativeByCommonID("CDR.Building", "StatusCodeLink.StatusCode.ExpireDate",
 						ComparisonOperator.GreaterThan,
 						ServerApplication.GetDateToday()));

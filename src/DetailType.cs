@@ -5,14 +5,29 @@ using Welririx.Core.Business;
 
 namespace Welririx.CDR.Building
 {
-	public interface IApplicationDetailType : IComponent
+	/// <summary>
+	/// What every detail type (an add-on page of an application type, review type or inspection type)
+	/// holds: the page class and path, its order and dates, whether the start application shows it,
+	/// the condition and milestone that add it on, and its access item.
+	/// </summary>
+	public interface IDetailType : IComponent
 	{
-		int ApplicationDetailTypeKey { get; set; }
 		string ClassName { get; set; }
 		string Description { get; set; }
-		IApplicationType ApplicationType { get; }
+		string PagePath { get; set; }
+		int DisplayOrder { get; set; }
+		bool IsShownInStartApplication { get; set; }
+		DateTime EffectiveDate { get; set; }
+		DateTime ExpireDate { get; set; }
+		IEventHandler AddOnConditionFormula { get; }
 		IApplicationProcessState AddOnProcessState { get; }
 		IAccessItem AccessItem { get; }
+	}
+
+	public interface IApplicationDetailType : IDetailType
+	{
+		int ApplicationDetailTypeKey { get; set; }
+		IApplicationType ApplicationType { get; }
 	}
 
 	public interface IApplicationDetailTypeCollection : IComponentCollection
@@ -21,44 +36,48 @@ namespace Welririx.CDR.Building
 		int AddOnProcessState { get; set; }
 	}
 
-	public interface IReviewDetailType : IComponent
+	public interface IReviewDetailType : IDetailType
 	{
 		int ReviewDetailTypeKey { get; set; }
 		IReviewType ReviewType { get; }
-		IAccessItem AccessItem { get; }
 	}
 
 	public interface IReviewDetailTypeCollection : IComponentCollection { }
 
-	public interface IInspectionDetailType : IComponent
+	public interface IInspectionDetailType : IDetailType
 	{
 		int InspectionDetailTypeKey { get; set; }
 		IInspectionType InspectionType { get; }
-		IAccessItem AccessItem { get; }
 	}
 
 	public interface IInspectionDetailTypeCollection : IComponentCollection { }
 
-	/// <summary>
-	/// An add-on page of an application type (or of one of its milestones): the page class, where
-	/// it is shown, its access item, and the dates and condition that make it available.
-	/// </summary>
-	public class ApplicationDetailType : Component, IApplicationDetailType
+	/// <summary>The fields the three detail types share (see IDetailType).</summary>
+	public abstract class DetailTypeBase : BldgComponent, IDetailType
 	{
-		protected override string[] KeyFields => new[] { "ApplicationDetailTypeKey" };
-
-		public int ApplicationDetailTypeKey { get => Get<int>("ApplicationDetailTypeKey"); set => Set("ApplicationDetailTypeKey", value); }
-		public string ClassName { get => Get<string>("ClassName") ?? NullDefault.StringDefault; set => Set("ClassName", value); }
-		public string Description { get => Get<string>("Description") ?? NullDefault.StringDefault; set => Set("Description", value); }
-		public string PagePath { get => Get<string>("PagePath"); set => Set("PagePath", value); }
+		public string ClassName { get => Text("ClassName"); set => Set("ClassName", value); }
+		public string Description { get => Text("Description"); set => Set("Description", value); }
+		public string PagePath { get => Text("PagePath"); set => Set("PagePath", value); }
 		public int DisplayOrder { get => Get<int>("DisplayOrder"); set => Set("DisplayOrder", value); }
 		public bool IsShownInStartApplication { get => Get<bool>("IsShownInStartApplication"); set => Set("IsShownInStartApplication", value); }
 		public DateTime EffectiveDate { get => Get<DateTime>("EffectiveDate"); set => Set("EffectiveDate", value); }
 		public DateTime ExpireDate { get => Get<DateTime>("ExpireDate"); set => Set("ExpireDate", value); }
-		public IApplicationType ApplicationType => Child<ApplicationType>("ApplicationType");
-		public IApplicationProcessState AddOnProcessState => Child<ApplicationProcessState>("AddOnProcessState");
 		public IEventHandler AddOnConditionFormula => Child<WelririxEventHandler>("AddOnConditionFormula");
+		public IApplicationProcessState AddOnProcessState => Child<ApplicationProcessState>("AddOnProcessState");
+		[Welririx.Core.Data.DbColumn("ACCESSID")]
 		public IAccessItem AccessItem => Child<AccessItem>("AccessItem");
+	}
+
+	/// <summary>
+	/// An add-on page of an application type (or of one of its milestones).
+	/// </summary>
+	public class ApplicationDetailType : DetailTypeBase, IApplicationDetailType
+	{
+		protected override string[] KeyFields => new[] { "ApplicationDetailTypeKey" };
+
+		[Welririx.Core.Data.DbColumn("APBLDGAPPLDTLTYPEKEY")]
+		public int ApplicationDetailTypeKey { get => Get<int>("ApplicationDetailTypeKey"); set => Set("ApplicationDetailTypeKey", value); }
+		public IApplicationType ApplicationType => Child<ApplicationType>("ApplicationType");
 	}
 
 	/// <summary>
@@ -73,13 +92,12 @@ namespace Welririx.CDR.Building
 	/// <summary>
 	/// An add-on page of a review type.
 	/// </summary>
-	public class ReviewDetailType : Component, IReviewDetailType
+	public class ReviewDetailType : DetailTypeBase, IReviewDetailType
 	{
 		protected override string[] KeyFields => new[] { "ReviewDetailTypeKey" };
 
 		public int ReviewDetailTypeKey { get => Get<int>("ReviewDetailTypeKey"); set => Set("ReviewDetailTypeKey", value); }
 		public IReviewType ReviewType => Child<ReviewType>("ReviewType");
-		public IAccessItem AccessItem => Child<AccessItem>("AccessItem");
 	}
 
 	public class ReviewDetailTypeCollection : ComponentCollection<ReviewDetailType>, IReviewDetailTypeCollection { }
@@ -87,13 +105,12 @@ namespace Welririx.CDR.Building
 	/// <summary>
 	/// An add-on page of an inspection type.
 	/// </summary>
-	public class InspectionDetailType : Component, IInspectionDetailType
+	public class InspectionDetailType : DetailTypeBase, IInspectionDetailType
 	{
 		protected override string[] KeyFields => new[] { "InspectionDetailTypeKey" };
 
 		public int InspectionDetailTypeKey { get => Get<int>("InspectionDetailTypeKey"); set => Set("InspectionDetailTypeKey", value); }
 		public IInspectionType InspectionType => Child<InspectionType>("InspectionType");
-		public IAccessItem AccessItem => Child<AccessItem>("AccessItem");
 	}
 
 	public class InspectionDetailTypeCollection : ComponentCollection<InspectionDetailType>, IInspectionDetailTypeCollection { }

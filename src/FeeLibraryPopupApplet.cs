@@ -31,13 +31,13 @@ namespace Welririx.CDR.Building
 		{
 			// The value comes from session state and is cast directly; it must have been saved
 			// before the getter is read.
-			get{return (CDRProductFamily) GetStateValue("CDRProductFamily");}
+			get{return GetStateValue<CDRProductFamily>("CDRProductFamily");}
 			set{SaveStateValue("CDRProductFamily", value);}
 		}
 
 		protected ApplicationFeeType FeeClass
 		{
-			get{return (ApplicationFeeType) GetStateValue("FeeClass");}
+			get{return GetStateValue<ApplicationFeeType>("FeeClass");}
 			set{SaveStateValue("FeeClass", value);}		
 		}
 
@@ -162,12 +162,12 @@ namespace Welririx.CDR.Building
 								// must be effective on or before today and must expire after
 								// today.
 								DBOperativeCollection whereEffectiveDate1 = new DBOperativeCollection();
-								whereEffectiveDate1.Add(new IDOperativeByCommonID("CDR", "FeeType.EffectiveDate", ComparisonOperator.IsNot,"null") );
+								whereEffectiveDate1.Add(new IDOperativeByCommonID("CDR", "FeeType.EffectiveDate", ComparisonOperator.Is,"null") );
 								whereEffectiveDate1.Add(new IDOperativeByCommonID("CDR", "FeeType.EffectiveDate", ComparisonOperator.LesserThanOrEquals,  ServerApplication.GetDateToday()));
 								oWhere.Add(new IDOpNestCollection(whereEffectiveDate1, Concatinator.Or, Concatinator.And));
  
 								DBOperativeCollection whereEffectiveDate2 = new DBOperativeCollection();
-								whereEffectiveDate2.Add(new IDOperativeByCommonID("CDR", "FeeType.ExpireDate", ComparisonOperator.IsNot,"null"));
+								whereEffectiveDate2.Add(new IDOperativeByCommonID("CDR", "FeeType.ExpireDate", ComparisonOperator.Is,"null"));
 								whereEffectiveDate2.Add(new IDOperativeByCommonID("CDR", "FeeType.ExpireDate", ComparisonOperator.GreaterThan,  ServerApplication.GetDateToday()));
 								oWhere.Add(new IDOpNestCollection(whereEffectiveDate2, Concatinator.Or, Concatinator.And));
 							}

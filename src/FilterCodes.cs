@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Welririx.Core;
 using Welririx.Core.Business;
 
@@ -35,8 +36,9 @@ namespace Welririx.CDR.Building
 
 		public string Code { get => Get<string>("Code"); set => Set("Code", value); }
 		public string Description { get => Get<string>("Description"); set => Set("Description", value); }
-		public DateTime EffectiveDate { get => Get<DateTime>("EffectiveDate"); set => Set("EffectiveDate", value); }
-		public DateTime ExpireDate { get => Get<DateTime>("ExpireDate"); set => Set("ExpireDate", value); }
+		/// <summary>DateTime.MinValue means no date (stored empty).</summary>
+		public DateTime EffectiveDate { get => Get<DateTime>("EffectiveDate"); set => Set("EffectiveDate", value == DateTime.MinValue ? (object)null : value); }
+		public DateTime ExpireDate { get => Get<DateTime>("ExpireDate"); set => Set("ExpireDate", value == DateTime.MinValue ? (object)null : value); }
 
 		public override Result Add()
 		{
@@ -45,19 +47,44 @@ namespace Welririx.CDR.Building
 				return new Result(21, ResultSeverity.Error, "Code " + Code + " already exists.");
 			return base.Add();
 		}
+
+		/// <summary>The group links that list this code.</summary>
+		protected abstract IComponentCollection GroupLinks { get; }
+
+		/// <summary>A deleted code leaves the groups that listed it.</summary>
+		public override Result Delete()
+		{
+			Result res = base.Delete();
+			if (res.IsSuccess && !res.IsNoDataFound)
+				foreach (Component link in GroupLinks.Cast<Component>())
+					res += link.Delete();
+			return res;
+		}
 	}
 
 	/// <summary>A kind of building work (new building, addition, demolition, ...).</summary>
-	public class WorkType : FilterCode, IWorkType { }
+	public class WorkType : FilterCode, IWorkType
+	{
+		protected override IComponentCollection GroupLinks => Collection<WorkTypeGroupLinkCollection>("GroupLinks", "WorkType");
+	}
 
 	/// <summary>A use a building is put to (occupancy classification).</summary>
-	public class OccupancyType : FilterCode, IOccupancyType { }
+	public class OccupancyType : FilterCode, IOccupancyType
+	{
+		protected override IComponentCollection GroupLinks => Collection<OccupancyTypeGroupLinkCollection>("GroupLinks", "OccupancyType");
+	}
 
 	/// <summary>An outcome an inspection can record.</summary>
-	public class InspectionResult : FilterCode, IInspectionResult { }
+	public class InspectionResult : FilterCode, IInspectionResult
+	{
+		protected override IComponentCollection GroupLinks => Collection<InspectionResultGroupLinkCollection>("GroupLinks", "InspectionResult");
+	}
 
 	/// <summary>An outcome a plan review can record.</summary>
-	public class ReviewResult : FilterCode, IReviewResult { }
+	public class ReviewResult : FilterCode, IReviewResult
+	{
+		protected override IComponentCollection GroupLinks => Collection<ReviewResultGroupLinkCollection>("GroupLinks", "ReviewResult");
+	}
 
 	public class WorkTypeCollection : ComponentCollection<WorkType>, IWorkTypeCollection { }
 	public class OccupancyTypeCollection : ComponentCollection<OccupancyType>, IOccupancyTypeCollection { }
