@@ -11,10 +11,26 @@ namespace Welririx.CDR.Building
 	/// </summary>
 	public class Default : System.Web.UI.Page
 	{
+		/// <summary>Title, moniker, and the arguments a caller passes to InitView.</summary>
 		public static readonly object[][] Entries =
 		{
-			new object[] { "Category look-up (dialog)", "Welririx.CDR.Building.CategoryLookupApplet", new object[] { true } },
+			new object[] { "Process manager", "Welririx.CDR.Building.BldgProcessManagerApplet", Args() },
+			new object[] { "Filter group manager", "Welririx.CDR.Building.BldgFilterCodeTypeManagerApplet", Args() },
+			new object[] { "Category look-up (dialog)", "Welririx.CDR.Building.CategoryLookupApplet", Args(true) },
+			new object[] { "Filter codes: work types of an application type (dialog)", FilterCodes, Args(CDRFilterCodeGroupType.WorkType, "Single Family Dwelling", "") },
+			new object[] { "Filter codes: occupancy types of an application type and work type (dialog)", FilterCodes, Args("Single Family Dwelling", "NEW", "") },
+			new object[] { "Filter codes: occupancy types of a work type (dialog)", FilterCodes, Args(CDRFilterCodeGroupType.OccupancyType, "DEMO", "") },
+			new object[] { "Filter codes: legal occupancy types of an application type (dialog)", FilterCodes, Args(CDRFilterCodeGroupType.LegalOccupancyType, "Commercial Building", "") },
+			new object[] { "Filter codes: inspection results of an inspection type (dialog)", FilterCodes, Args(CDRFilterCodeGroupType.InspectionResult, 2, "") },
+			new object[] { "Filter codes: review results of a review type (dialog)", FilterCodes, Args(CDRFilterCodeGroupType.ReviewResult, 3, "") },
+			new object[] { "Filter codes: review results, any review type, initial code C (dialog)", FilterCodes, Args(CDRFilterCodeGroupType.ReviewResult, null, "C") },
+			new object[] { "Filter codes: work types, no application type (dialog)", FilterCodes, Args(CDRFilterCodeGroupType.WorkType, null, "") },
+			new object[] { "Detail page wizard (dialog)", "Welririx.CDR.Building.BldgApplicationDetailWiz", (Func<object[]>)(() => new object[] { new ApplicationDetailType { ApplicationDetailTypeKey = 2 } }) },
+			new object[] { "Detail page pick-list (dialog)", "Welririx.CDR.Building.BldgApplicationDetailsPopupApplet", Args() },
 		};
+
+		const string FilterCodes = "Welririx.CDR.Building.BldgFilterCodePopupApplet";
+		static Func<object[]> Args(params object[] args) => () => args;
 
 		protected System.Web.UI.WebControls.Literal litEntries;
 		protected System.Web.UI.WebControls.Literal litReturn;
@@ -27,7 +43,7 @@ namespace Welririx.CDR.Building
 			{
 				host.LastReturn = null;
 				host.LastFlag = null;
-				host.Start((string)Entries[open][1], (object[])Entries[open][2]);
+				host.Start((string)Entries[open][1], ((Func<object[]>)Entries[open][2])());
 				Response.Redirect(Welririx.UI.Web.Controls.Page.UrlOf(host.Target), false);
 				Context.ApplicationInstance.CompleteRequest();
 				return;

@@ -164,6 +164,9 @@ namespace Welririx.UI.Web.Controls
 		{
 			base.OnLoad(e);
 			if (redirected || Window == null) return;
+			if (!IsPostBack && Window.Loaded)
+				foreach (var c in All(this).OfType<System.Web.UI.WebControls.WebControl>().Where(c => c.ID != null && Window.ControlStates.ContainsKey(KeyOf(c))))
+				{ c.Enabled = Window.ControlStates[KeyOf(c)][0]; c.Visible = Window.ControlStates[KeyOf(c)][1]; }
 			CollectValues(IsPostBack);
 			if (IsPostBack) WriteBound();
 			Window.ChangedValues.Clear();
@@ -171,6 +174,13 @@ namespace Welririx.UI.Web.Controls
 			string rule = Request.Form["__wxrule"];
 			if (IsPostBack && !string.IsNullOrEmpty(rule)) RunPosted(rule);
 			else host.Show(Window);
+			// A value the applet wrote into a control directly is kept like one it set by id.
+			foreach (var c in All(this).Where(c => c is IValueControl && c.ID != null))
+			{
+				object now = ((IValueControl)c).Value;
+				string key = KeyOf(c);
+				if (Window.ControlValues.ContainsKey(key) && !Window.ChangedValues.ContainsKey(key) && !Equals(now, Window.ControlValues[key])) Window.SetValue(key, now);
+			}
 			if (!Window.Closed) host.LoadExpandedNodes(Window);
 			if (host.Target != Window) Go(host.Target);
 		}
@@ -225,6 +235,8 @@ namespace Welririx.UI.Web.Controls
 				if (!string.IsNullOrEmpty(v.Bind) && !Window.ChangedValues.ContainsKey(key) && ReadBound(v.Bind, out object bound)) Window.ControlValues[key] = bound;
 				if (Window.ControlValues.ContainsKey(key)) v.Value = Window.ControlValues[key];
 			}
+			foreach (var c in All(this).OfType<System.Web.UI.WebControls.WebControl>().Where(c => c.ID != null))
+				Window.ControlStates[KeyOf(c)] = new[] { c.Enabled, c.Visible };
 			foreach (string f in new[] { "__wxrule", "__wxsrc", "__wxtree", "__wxnode", "__wxarg" }) ClientScript.RegisterHiddenField(f, "");
 			ClientScript.RegisterClientScriptBlock(typeof(Page), "wx",
 				"function wx(r,s,t,n,a){var f=document.forms[0];f.__wxrule.value=r;f.__wxsrc.value=s||'';f.__wxtree.value=t||'';f.__wxnode.value=n||'';f.__wxarg.value=a||'';f.submit();return false;}", true);

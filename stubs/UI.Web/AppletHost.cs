@@ -28,6 +28,8 @@ namespace Welririx.UI.Web
 		public Hashtable ControlValues { get; } = new Hashtable();
 		/// <summary>Values the applet set, pushed into the page's controls when it is rendered.</summary>
 		public Hashtable ChangedValues { get; } = new Hashtable();
+		/// <summary>Enabled and Visible of the page's controls as last shown, restored when the page is shown again.</summary>
+		public Dictionary<string, bool[]> ControlStates { get; } = new Dictionary<string, bool[]>();
 		public Dictionary<string, string> DecoratedNames { get; } = new Dictionary<string, string>();
 		public Dictionary<string, string> Swaps { get; } = new Dictionary<string, string>();
 		public Dictionary<string, TreeModel> Trees { get; } = new Dictionary<string, TreeModel>();
@@ -152,7 +154,7 @@ namespace Welririx.UI.Web
 			if (!modal)
 			{
 				w = windows.Values.FirstOrDefault(x => x.Applet == a && !x.Modal && !x.Closed);
-				if (w != null && w.Url != url) { w.ControlValues.Clear(); w.Swaps.Clear(); w.Trees.Clear(); w.Loaded = false; }
+				if (w != null && w.Url != url) { w.ControlValues.Clear(); w.ControlStates.Clear(); w.Swaps.Clear(); w.Trees.Clear(); w.Loaded = false; }
 			}
 			if (w == null)
 			{
