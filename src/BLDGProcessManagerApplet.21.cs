@@ -210,10 +210,12 @@ namespace Welririx.CDR.Building
 					else if(nodeID.EndsWith("@PS") == true)
 					{
 						SwapView("uccTypes", PagePath + "/" + "BldgProcessManagerCheckTypeGridEmpty.ascx");
+						bProcessed = true;
 					}
 					else if (nodeID.CompareTo(m_ProcessState_ID) == 0)
 					{
 						SwapView("uccTypes", PagePath + "/" + "BldgProcessManagerCheckTypeGridEmpty.ascx");
+						bProcessed = true;
 					}
 					else if(nodeID.StartsWith("PSL_"))
 					{

@@ -25,6 +25,9 @@ namespace Welririx.CDR.Building
 			new object[] { "Filter codes: review results of a review type (dialog)", FilterCodes, Args(CDRFilterCodeGroupType.ReviewResult, 3, "") },
 			new object[] { "Filter codes: review results, any review type, initial code C (dialog)", FilterCodes, Args(CDRFilterCodeGroupType.ReviewResult, null, "C") },
 			new object[] { "Filter codes: work types, no application type (dialog)", FilterCodes, Args(CDRFilterCodeGroupType.WorkType, null, "") },
+			new object[] { "Check-type pick-list (dialog)", "Welririx.CDR.Building.BldgProcessManagerCheckTypePopupApplet", Args("", "Inspection", "Inspection Types", 2) },
+			new object[] { "Status-code pick-list (dialog)", "Welririx.CDR.Building.BldgStatusCodePopupApplet", Args(true, 2) },
+			new object[] { "Fee library pick-list (dialog)", "Welririx.CDR.Building.FeeLibraryPopupApplet", Args(CDRProductFamily.Building, ApplicationFeeType.Standard, "", "") },
 			new object[] { "Detail page wizard (dialog)", "Welririx.CDR.Building.BldgApplicationDetailWiz", (Func<object[]>)(() => new object[] { new ApplicationDetailType { ApplicationDetailTypeKey = 2 } }) },
 			new object[] { "Detail page pick-list (dialog)", "Welririx.CDR.Building.BldgApplicationDetailsPopupApplet", Args() },
 		};

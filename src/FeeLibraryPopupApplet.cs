@@ -31,13 +31,13 @@ namespace Welririx.CDR.Building
 		{
 			// The value comes from session state and is cast directly; it must have been saved
 			// before the getter is read.
-			get{return GetStateValue<CDRProductFamily>("CDRProductFamily");}
+			get{return (CDRProductFamily) GetStateValue("CDRProductFamily");}
 			set{SaveStateValue("CDRProductFamily", value);}
 		}
 
 		protected ApplicationFeeType FeeClass
 		{
-			get{return GetStateValue<ApplicationFeeType>("FeeClass");}
+			get{return (ApplicationFeeType) GetStateValue("FeeClass");}
 			set{SaveStateValue("FeeClass", value);}		
 		}
 

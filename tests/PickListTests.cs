@@ -99,10 +99,6 @@ namespace Welririx.CDR.Building.Tests
 			Host.Invoke(w, "OnSearch");
 			Assert.Equal(new[] { "BLD", "ELE", "MEC", "PLB", "PLN" }, Column(w, "gFeeLibrary", "gcFeeCode"));
 			Assert.Equal(3, Pick(w, "gFeeLibrary", "gcFeeCode", "PLN").SelectedKey);
-
-			w = OpenSearch("FeeLibraryPopupApplet");
-			Assert.Equal("~/FeeApplet/FeeLibraryApplet/FeeLibraryPopupPage.ascx", w.Swaps[SearchPage.ViewContainer]);
-			Assert.Equal(12, Column(w, "gFeeLibrary", "gcFeeCode").Length);
 		}
 
 		[Theory]

@@ -84,6 +84,8 @@ namespace Welririx.CDR.Building.Tests
 
 			Host.ClickNode(w, Tree, "ICAT_2@AT");
 			Assert.Equal("~/BldgInspectionTypesGridAddOn.ascx", w.Swaps["uccTypes"]);
+			Host.ClickNode(w, Tree, "IPS_2@PS");
+			Assert.Equal("~/BldgProcessManagerCheckTypeGridEmpty.ascx", w.Swaps["uccTypes"]);
 			Host.ClickNode(w, Tree, "TYPE_2@AT");
 			Assert.Equal("~/BldgApplicationTypesGrid.ascx", w.Swaps["uccTypes"]);
 			Assert.Empty(Host.Messages);

@@ -57,9 +57,15 @@ namespace Welririx.UI.Web.Controls
 	{
 		public string Text { get; set; }
 		public string Rule { get; set; }
+		/// <summary>The control the button acts for (a look-up button posts with its edit box as the source).</summary>
+		public string For { get; set; }
 		public Button() : base(HtmlTextWriterTag.Input) { }
-		protected override void Render(HtmlTextWriter w) =>
-			w.Write("<input type=\"button\" id=\"{0}\" value=\"{1}\" onclick=\"{2}\" />", ClientID, HttpUtility.HtmlAttributeEncode(Text), ((Page)Page).PostRule(Rule, ID));
+		protected override void Render(HtmlTextWriter w)
+		{
+			Control target = For == null ? null : NamingContainer.FindControl(For);
+			w.Write("<input type=\"button\" id=\"{0}\" value=\"{1}\" onclick=\"{2}\" />", ClientID, HttpUtility.HtmlAttributeEncode(Text),
+				((Page)Page).PostRule(Rule, target == null ? ID : Welririx.UI.Web.Controls.Page.KeyOf(target)));
+		}
 	}
 
 	public class NavigationBarItem
@@ -68,9 +74,11 @@ namespace Welririx.UI.Web.Controls
 		public string Rule { get; set; }
 		public int ViewAccessId { get; set; }
 		public bool Disabled { get; set; }
+		/// <summary>The page's controls are validated before the rule runs (where the applet asks for it).</summary>
+		public bool Validates { get; set; }
 	}
 
-	/// <summary>A row of buttons; items are written "Text|Rule;Text|Rule" in the markup.</summary>
+	/// <summary>A row of buttons; items are written "Text|Rule|AccessId|v;..." in the markup (v: validates the page first).</summary>
 	public class NavigationBar : WC.WebControl
 	{
 		public List<NavigationBarItem> Items { get; } = new List<NavigationBarItem>();
@@ -82,7 +90,7 @@ namespace Welririx.UI.Web.Controls
 				foreach (string b in value.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
 				{
 					string[] p = b.Split('|');
-					Items.Add(new NavigationBarItem { Text = p[0], Rule = p.Length > 1 ? p[1] : p[0], ViewAccessId = p.Length > 2 ? int.Parse(p[2]) : 0 });
+					Items.Add(new NavigationBarItem { Text = p[0], Rule = p.Length > 1 ? p[1] : p[0], ViewAccessId = p.Length > 2 && p[2].Length > 0 ? int.Parse(p[2]) : 0, Validates = p.Length > 3 && p[3] == "v" });
 				}
 			}
 		}
@@ -121,7 +129,7 @@ namespace Welririx.UI.Web.Controls
 
 	public class HTMLComments : WC.Literal { }
 
-	/// <summary>A tree shown from its window's TreeModel. Fixed nodes are declared as "id|text|parent|open;...".</summary>
+	/// <summary>A tree shown from its window's TreeModel. Fixed nodes are declared as "id|text|parent|open|Menu>Rule>AccessId,...;...".</summary>
 	public class Tree : WC.WebControl
 	{
 		public string ExpandRule { get; set; }
@@ -136,6 +144,12 @@ namespace Welririx.UI.Web.Controls
 			{
 				string[] p = spec.Split('|');
 				var node = new TreeNodeWeb(p[0].Trim(), p.Length > 1 ? p[1] : p[0]) { IconUrl = "folder", IsInitiallyExpanded = p.Length > 3 && p[3] == "open" };
+				if (p.Length > 4)
+					foreach (string menu in p[4].Split(','))
+					{
+						string[] mp = menu.Split('>');
+						node.ContextMenu.Add(new MenuCommand(mp[0], mp[1]) { ViewAccessId = mp.Length > 2 ? int.Parse(mp[2]) : 0 });
+					}
 				if (p.Length > 2 && p[2].Length > 0) m.Add(p[2], node); else m.AddRoot(node);
 			}
 		}

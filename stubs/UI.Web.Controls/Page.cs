@@ -210,6 +210,9 @@ namespace Welririx.UI.Web.Controls
 				default:
 					host.Messages.RemoveAll(x => x.OnAnswer == null);
 					Window.ValidationMessages.Clear();
+					bool valid = true;
+					if (Validates(rule)) host.Run(Window, () => { valid = Window.Applet.ValidatePageControls(); return Result.Success; });
+					if (!valid) break;
 					host.Invoke(Window, rule, string.IsNullOrEmpty(arg) ? new object[0] : new object[] { arg });
 					break;
 			}
@@ -240,6 +243,14 @@ namespace Welririx.UI.Web.Controls
 			foreach (string f in new[] { "__wxrule", "__wxsrc", "__wxtree", "__wxnode", "__wxarg" }) ClientScript.RegisterHiddenField(f, "");
 			ClientScript.RegisterClientScriptBlock(typeof(Page), "wx",
 				"function wx(r,s,t,n,a){var f=document.forms[0];f.__wxrule.value=r;f.__wxsrc.value=s||'';f.__wxtree.value=t||'';f.__wxnode.value=n||'';f.__wxarg.value=a||'';f.submit();return false;}", true);
+		}
+
+		/// <summary>Whether the posting navigation-bar item validates the page, where the applet's validation mode asks for it.</summary>
+		bool Validates(string rule)
+		{
+			var a = Window.Applet;
+			if (a.PageValidationMode == PageValidationMode.None || a.PageValidationMode == PageValidationMode.CurrentModeIsNotNone && a.GetStateValue("CurrentMode") == null) return false;
+			return FindControlDeep(Window.SourceID) is NavigationBar bar && bar.Items.Any(i => i.Rule == rule && i.Validates);
 		}
 
 		/// <summary>Writes the posted values of bound controls into their components.</summary>
