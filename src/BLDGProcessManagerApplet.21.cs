@@ -842,6 +842,14 @@ namespace Welririx.CDR.Building
 				{
 					result = PopulateCodeViolationGroup(strNodeId);
 				}
+				else if (strNodeId == m_FEESCHEDULES_ID)
+				{
+					result = LoadFeeSchedules(strNodeId);
+				}
+				else if (strNodeId.EndsWith("@FS"))
+				{
+					result = GetFeeScheduleChildNodes(strNodeId);
+				}
 				else if (strNodeId == m_APPLICATIONTYPES_ID || strNodeId.EndsWith("@AT") )
 				{
 					result = GetApplicationTypesChildNodes(strNodeId);

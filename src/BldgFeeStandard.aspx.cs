@@ -11,6 +11,7 @@ namespace Welririx.CDR.Building
 		protected Welririx.UI.Web.Controls.NavigationBar nbFeeSetup;
 		protected Welririx.UI.Web.Controls.EditBox ebFeeCode;
 		protected Welririx.UI.Web.Controls.EditBox ebFeeDescription;
+		protected Welririx.UI.Web.Controls.EditBox ebFeeGroup;
 		protected Welririx.UI.Web.Controls.EditBox ebProcessState;
 		protected Welririx.UI.Web.Controls.EditBox ebConditionFormula;
 		protected Welririx.UI.Web.Controls.EditBox ebPenaltyAssessmentCode;

@@ -435,6 +435,8 @@ namespace Welririx.CDR.Building
 
 					TreeNodeWeb newNode = new TreeNodeWeb(strNodeKey, "Fees");
 					newNode.IconUrl = "none";
+					// OnAddFeeType reads the application type (and milestone) from this node's id.
+					newNode.ContextMenu.Add(new MenuCommand(CreateFeeTypeDisplayText, CreateFeeTypeHandler) { ViewAccessId = CreateFeeTypeAccessID });
 					Page.AddCommand(new CmdAddTreeNode(m_PROCESSMANAGER_TREE_ID, nodeID, newNode, true));
 					Page.AddCommand(new CmdNoMoreTreeNodes(m_PROCESSMANAGER_TREE_ID, strNodeKey));
 

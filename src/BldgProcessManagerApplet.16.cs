@@ -131,6 +131,17 @@ namespace Welririx.CDR.Building {
 		private Result LoadFeeSchedules(string NodeId) {
 			Result result = Result.Success;
 
+			// Every fee group is listed afresh, labelled as UpdateFeeGroup labels it.
+			Page.AddCommand(new CmdResetNode(m_PROCESSMANAGER_TREE_ID, NodeId));
+			FeeGroupCollection cFeeGroups = new FeeGroupCollection();
+			result = cFeeGroups.Load();
+			foreach (IFeeGroup oFeeGroup in cFeeGroups) {
+				AddFeeGroupTreeCommands(oFeeGroup.Description.Length > 0 ? oFeeGroup.Code + " - " + oFeeGroup.Description : oFeeGroup.Code, oFeeGroup.Code);
+			}
+			if (cFeeGroups.Count == 0) {
+				Page.AddCommand(new CmdNoMoreTreeNodes(m_PROCESSMANAGER_TREE_ID, NodeId));
+			}
+
 			return result;
 		}
 
@@ -148,7 +159,10 @@ namespace Welririx.CDR.Building {
 					return bCreateFeeType;
 				}
 
-				result = cFeeTypes.Load();
+				// The group comes as its code or as its node id "<code>@FS".
+				Welririx.Core.Data.DBOperativeCollection where = new Welririx.Core.Data.DBOperativeCollection();
+				where.Add(new Welririx.Core.Data.IDOperativeByCommonID("CDR.Building", "FeeType.FeeGroup.Code", Welririx.Core.Data.ComparisonOperator.Equals, sGroupCode.EndsWith("@FS") ? sGroupCode.Substring(0, sGroupCode.Length - 3) : sGroupCode));
+				result = cFeeTypes.Load(where);
 
 				// NoDataFound counts as success, so it is excluded separately. Only a successful
 				// load with data returns true.
@@ -274,11 +288,9 @@ namespace Welririx.CDR.Building {
 
 				DataSet pdstData = null;
 
-				// The node id needs at least three leading characters and an "@". The group code
-				// is the text from index 3 up to the last "@", so "abcR1@FS" gives "R1". With no
-				// "@" the length goes negative and Substring throws, and the catch below reports
-				// it.
-				string sGroupCode = strNodeId.Substring(3, strNodeId.LastIndexOf("@") - 3);
+				// The node id is "<code>@FS" (AddFeeGroupTreeCommands); the group code is the text
+				// up to the last "@".
+				string sGroupCode = strNodeId.Substring(0, strNodeId.LastIndexOf("@"));
 
 				IFeeGroup oFeeGroup = (IFeeGroup) this.NewComponent( "Welririx.CDR.Building.FeeGroup" );
 				if ( oFeeGroup != null ) {
@@ -301,6 +313,9 @@ namespace Welririx.CDR.Building {
 								strFeeTypeDesc = (string)dr[1];
 							if ( dr[2] != System.DBNull.Value )
 								nFeeTypeKey = (int)dr[2];
+
+							// The fee type goes under the group's node, the node being expanded.
+							AddFeeTypeTreeCommands(strNodeId, strFeeTypeDesc, nFeeTypeKey);
 						}
 					}
 				}

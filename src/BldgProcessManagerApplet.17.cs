@@ -583,7 +583,7 @@ namespace Welririx.CDR.Building
 			strFeeCode = (string)GetControlValContaining( "ebFeeCode" );
 			strFeeDesc = (string)GetControlValContaining( "ebFeeDescription" );
 
-            rc = CallChildApplet("Welririx.CDR.FeeLibraryPopupApplet", new EventDelegate(OnFeeLibraryPopupClosed), 
+            rc = CallChildApplet("Welririx.CDR.Building.FeeLibraryPopupApplet", new EventDelegate(OnFeeLibraryPopupClosed), 
 								CDRProductFamily.Building,
                                 feeTypeClass,
 								strFeeCode,

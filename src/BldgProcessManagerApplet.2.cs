@@ -458,6 +458,7 @@ namespace Welririx.CDR.Building
 						AddConstraintsNode(oPS.ApplicationType.ApplicationTypeKey, oPS.ProcessStateKey, strNodeId);
 						AddDetailsGroupNode(oPS.ProcessStateKey, DetailsParentNodeType.ProcessStateNode, strNodeId);
 						AddStatusChecksNode(oPS.ProcessStateKey, strNodeId);
+						AddApplicationTypesNode(strNodeId);
 					}
 				}
 			}
@@ -570,10 +571,10 @@ namespace Welririx.CDR.Building
 
 				if(sProcessState.StartsWith("PSAPTYPE_"))
 				{
-					// "PSAPTYPE_" is nine characters, so "PSAPTYPE_25" yields 25. The parsed value
-					// is used as a process state key below. A non-numeric remainder throws, and
-					// nothing here catches it.
-					AppTypeKey = int.Parse(sProcessState.Substring(9));
+					// AddApplicationTypesNode puts "PSAPTYPE_" before the milestone node's id, so
+					// "PSAPTYPE_PS@25" yields 25. The parsed value is used as a process state key
+					// below. A non-numeric remainder throws, and nothing here catches it.
+					AppTypeKey = int.Parse(sProcessState.Substring(sProcessState.IndexOf("@") + 1));
 				}
 				
 				// Key 1 is the default root and never swaps in the grid view.

@@ -328,7 +328,8 @@ namespace Welririx.CDR.Building
 							if(dbState != null)
 							{
 								dbState.Code = code;
-								result = dbState.LoadByKey();
+								dbState.ApplicationType = tmpState.ApplicationType;
+								result = dbState.LoadByID();
 								// A successful load by code means a milestone with the trimmed
 								// code already exists. The modal stays open so the user can change
 								// it.

@@ -402,7 +402,7 @@ namespace Welririx.CDR.Building
 					new Welririx.UI.Web.Events.EventDelegate(FeeGroupPopupClosed),
 					true,
 					true,
-					"Welririx.CDR.FeeGroup",
+					"Welririx.CDR.Building.FeeGroup",
 					"FeeGroup.Code");
 		}
 

@@ -886,7 +886,7 @@ namespace Welririx.CDR.Building
 						// as built in AddContractorLicenseNode. The type key is the text between
 						// "PSL_" and the last '@', so "PSL_12@345" gives 12.
 						licGrpColl.ApplicationType = int.Parse(nodeID.Substring(4,(nodeID.LastIndexOf("@") - 4)));
-						if (nodeID.LastIndexOf("@") < nodeID.Length - 3)
+						if (nodeID.LastIndexOf("@") < nodeID.Length - 1)
 							licGrpColl.AddOnProcessState = int.Parse(nodeID.Substring(nodeID.LastIndexOf("@") + 1));
 						else
 							licGrpColl.AddOnProcessState = 1;

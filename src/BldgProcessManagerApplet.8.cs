@@ -438,6 +438,8 @@ namespace Welririx.CDR.Building
                                 if (res.IsSuccess)
                                 {
                                     res = licGroup.CommitTransaction();
+                                    // The groups are reloaded, or the grid still lists the deleted one.
+                                    ReloadLicenseGrid();
                                     // The commit result is returned directly. A failed commit is
                                     // reported but is not rolled back.
                                     return res;

@@ -9,7 +9,7 @@
     <td style="vertical-align:top">
       <wx:GroupBox id="gbProcessManager" runat="server" Text="Process Manager">
         <wx:Tree id="trProcessManagerTree" runat="server" ExpandRule="LoadChildNodes" ClickRule="DisplayNodeGrid"
-          FixedNodes="treeNodeApplicationTypes|Application Types||open|Create Application Type>OnCreateApplicationType>1070,Create Category>OnAddCategory>1073" />
+          FixedNodes="treeNodeApplicationTypes|Application Types||open|Create Application Type>OnCreateApplicationType>1070,Create Category>OnAddCategory>1073;treeNodeFeeSchedules|Fee Schedules|||Create Fee Group>OnAddFeeGroup>1104" />
       </wx:GroupBox>
     </td>
     <td style="vertical-align:top">

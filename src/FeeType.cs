@@ -91,6 +91,12 @@ namespace Welririx.CDR.Building
 		public Welririx.CDR.IFeeType FeeLibraryType { get => Child<Welririx.CDR.FeeType>("FeeLibraryType"); set => SetChild("FeeLibraryType", value); }
 		public Welririx.CDR.IFeeType InitialDepositFeeLibraryType => Child<Welririx.CDR.FeeType>("InitialDepositFeeLibraryType");
 		public IFeeGroup FeeGroup { get => Child<FeeGroup>("FeeGroup"); set => SetChild("FeeGroup", value); }
+		/// <summary>The fee group by its code, as the fee forms' box gives it; a code no group has holds none.</summary>
+		public string FeeGroupCode { get => FeeGroup.Code; set { FeeGroup group = new FeeGroup { Code = value }; group.LoadByID(); FeeGroup = group; } }
+		/// <summary>The fixed quantity, value and minimum balance the fee forms offer beside the formulas.</summary>
+		public decimal Quantity { get => Get<decimal>("Quantity"); set => Set("Quantity", value); }
+		public decimal Value { get => Get<decimal>("Value"); set => Set("Value", value); }
+		public decimal MinimumBalance { get => Get<decimal>("MinimumBalance"); set => Set("MinimumBalance", value); }
 		public IEventHandler AddOnConditionFormula => Child<WelririxEventHandler>("AddOnConditionFormula");
 		public IEventHandler QuantityFormula => Child<WelririxEventHandler>("QuantityFormula");
 		public IEventHandler MinimumBalanceFormula => Child<WelririxEventHandler>("MinimumBalanceFormula");
@@ -149,6 +155,25 @@ namespace Welririx.CDR.Building
 		public int ApplicationType { get => GetFilter("ApplicationType"); set => SetFilter("ApplicationType", value); }
 		public int AddOnProcessState { get => GetFilter("AddOnProcessState"); set => SetFilter("AddOnProcessState", value); }
 
+		/// <summary>
+		/// The loaded fee types of one class, which the class grids show. The open rule tells the grids
+		/// apart by these names ("DepositFee", "AtCost", "AdditionalDeposit"), so the additional
+		/// deposits' name must not contain "DepositFee".
+		/// </summary>
+		public FeeTypeCollection StandardFeeTypes => OfClass(ApplicationFeeType.Standard);
+		public FeeTypeCollection AtCostFeeTypes => OfClass(ApplicationFeeType.AtCost);
+		public FeeTypeCollection InitialDepositFeeTypes => OfClass(ApplicationFeeType.IntialDeposit);
+		public FeeTypeCollection AdditionalDepositTypes => OfClass(ApplicationFeeType.AdditionalDeposit);
+
+		FeeTypeCollection OfClass(ApplicationFeeType feeClass)
+		{
+			FeeTypeCollection found = new FeeTypeCollection();
+			foreach (FeeType fee in this)
+				if (fee.FeeClass == feeClass)
+					found.Add(fee);
+			return found;
+		}
+
 		/// <summary>The fee types filed under a fee group, in application type order.</summary>
 		internal static List<FeeType> OfGroup(int feeGroupKey)
 		{
@@ -203,6 +228,9 @@ namespace Welririx.CDR.Building
 			return base.Delete();
 		}
 	}
+
+	/// <summary>All fee groups (the fee schedules node lists them).</summary>
+	public class FeeGroupCollection : ComponentCollection<FeeGroup> { }
 
 	/// <summary>
 	/// An inspection type an at-cost fee type is charged for.

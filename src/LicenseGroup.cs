@@ -48,9 +48,20 @@ namespace Welririx.CDR.Building
 		public int LicenseGroupKey { get => Get<int>("LicenseGroupKey"); set => Set("LicenseGroupKey", value); }
 		public string Description { get => Get<string>("Description") ?? NullDefault.StringDefault; set => Set("Description", value); }
 		public IApplicationType ApplicationType { get => Child<ApplicationType>("ApplicationType"); set => SetChild("ApplicationType", value); }
+		public DateTime EffectiveDate { get => Get<DateTime>("EffectiveDate"); set => Set("EffectiveDate", value); }
+		public DateTime ExpireDate { get => Get<DateTime>("ExpireDate"); set => Set("ExpireDate", value); }
 		public IApplicationProcessState AddOnProcessState => Child<ApplicationProcessState>("AddOnProcessState");
 		public IEventHandler AddOnConditionFormula => Child<WelririxEventHandler>("AddOnConditionFormula");
 		public ILicenseGroupTypeCollection LicenseGroupTypes => Collection<LicenseGroupTypeCollection>("LicenseGroupTypes", "LicenseGroup");
+
+		/// <summary>
+		/// Adds the group with the licence types entered before it had a key.
+		/// </summary>
+		public override Result Add()
+		{
+			ProcessCollectionsRecursively = true;
+			return base.Add();
+		}
 
 		/// <summary>
 		/// Removes the group with its licence types.

@@ -18,6 +18,7 @@ namespace Welririx.CDR.Building
 		string AddedBy { get; set; }
 		DateTime AddedDateTime { get; set; }
 		IProcessStateStatusCheckCollection ProcessStateStatusChecks { get; }
+		IApplicationProcessStateCollection ApplicationTypeProcessStates { get; }
 		IReviewTypeCollection ReviewTypes { get; }
 		IInspectionTypeCollection InspectionTypes { get; }
 		Result AddConstraints();
@@ -50,6 +51,8 @@ namespace Welririx.CDR.Building
 		public DateTime AddedDateTime { get => Get<DateTime>("AddedDateTime"); set => Set("AddedDateTime", value); }
 
 		public IProcessStateStatusCheckCollection ProcessStateStatusChecks => Collection<ProcessStateStatusCheckCollection>("ProcessStateStatusChecks", "ProcessState");
+		/// <summary>The milestones of this code, one per application type that has it (the milestone's Application Types list); read afresh each time.</summary>
+		public IApplicationProcessStateCollection ApplicationTypeProcessStates => ApplicationProcessStateCollection.OfCode(Code);
 		public IReviewTypeCollection ReviewTypes => Collection<ReviewTypeCollection>("ReviewTypes", "AddOnProcessState");
 		public IInspectionTypeCollection InspectionTypes => Collection<InspectionTypeCollection>("InspectionTypes", "AddOnProcessState");
 		ConstraintCollection Constraints => Collection<ConstraintCollection>("Constraints", "Milestone");
@@ -86,5 +89,14 @@ namespace Welririx.CDR.Building
 	public class ApplicationProcessStateCollection : ComponentCollection<ApplicationProcessState>, IApplicationProcessStateCollection
 	{
 		public int ApplicationType { get => GetFilter("ApplicationType"); set => SetFilter("ApplicationType", value); }
+
+		/// <summary>The milestones with the code, of every application type.</summary>
+		public static ApplicationProcessStateCollection OfCode(string code)
+		{
+			var states = new ApplicationProcessStateCollection();
+			states.SetFilter("Code", code);
+			states.Load();
+			return states;
+		}
 	}
 }

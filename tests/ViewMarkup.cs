@@ -64,16 +64,16 @@ namespace Welririx.CDR.Building.Tests
 		{
 			if (url == null || url.Contains(".axd")) return;
 			string text = Markup(url);
-			foreach (Match t in Regex.Matches(text, "<wx:Tree\\b([^>]*)/>"))
+			foreach (Match t in Regex.Matches(text, "<wx:Tree\\b((?:[^>\"]|\"[^\"]*\")*)/>"))
 				Set(w.Tree(Attr(t, "id")), t.Groups[1].Value);
-			foreach (Match g in Regex.Matches(text, "<wx:Grid\\b([^>]*)>(.*?)</wx:Grid>", RegexOptions.Singleline))
+			foreach (Match g in Regex.Matches(text, "<wx:Grid\\b((?:[^>\"]|\"[^\"]*\")*)>(.*?)</wx:Grid>", RegexOptions.Singleline))
 			{
 				string key = prefix + Attr(g, "id");
 				if (w.ControlValues[key] is GridState) continue;
 				var grid = new GridState();
 				Set(grid, g.Groups[1].Value);
 				grid.ID = key;
-				foreach (Match c in Regex.Matches(g.Groups[2].Value, "<wx:GridColumn\\b([^>]*)/>"))
+				foreach (Match c in Regex.Matches(g.Groups[2].Value, "<wx:GridColumn\\b((?:[^>\"]|\"[^\"]*\")*)/>"))
 				{
 					var col = new GridColumn();
 					Set(col, c.Groups[1].Value);
@@ -81,7 +81,7 @@ namespace Welririx.CDR.Building.Tests
 				}
 				w.ControlValues[key] = grid;
 			}
-			foreach (Match b in Regex.Matches(text, "<wx:(EditBox|CheckBox)\\b([^>]*)/>"))
+			foreach (Match b in Regex.Matches(text, "<wx:(EditBox|CheckBox)\\b((?:[^>\"]|\"[^\"]*\")*)/>"))
 			{
 				string key = prefix + Attr(b, "id"), searchId = Attr(b, "SearchId");
 				if (!w.ControlValues.ContainsKey(key))

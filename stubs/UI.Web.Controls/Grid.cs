@@ -415,7 +415,7 @@ namespace Welririx.UI.Web.Controls
 					if (row == null) return Result.NoDataFound;
 					Select(row);
 					string rule = action == "dblclick" && !string.IsNullOrEmpty(OnDoubleClickRuleId) ? OnDoubleClickRuleId : SelectRule;
-					return string.IsNullOrEmpty(rule) ? Result.Success : host.Invoke(w, rule);
+					return string.IsNullOrEmpty(rule) ? Result.Success : host.Invoke(w, rule, row.Key);
 				case "edit":
 					if (row == null) return Result.NoDataFound;
 					editor = row.Copy(EditorRecord); editingRow = true; editedRowId = row.RowId;

@@ -169,7 +169,7 @@ namespace Welririx.UI.Web.Controls
 				{ c.Enabled = Window.ControlStates[KeyOf(c)][0]; c.Visible = Window.ControlStates[KeyOf(c)][1]; }
 			CollectValues(IsPostBack);
 			if (IsPostBack) WriteBound();
-			Window.ChangedValues.Clear();
+			if (IsPostBack) Window.ChangedValues.Clear();
 			host.Target = Window;
 			string rule = Request.Form["__wxrule"];
 			if (IsPostBack && !string.IsNullOrEmpty(rule)) RunPosted(rule);

@@ -1,0 +1,13 @@
+<%@ Control Language="C#" Inherits="System.Web.UI.UserControl" %>
+<wx:GroupBox id="gbFeeTypes" runat="server" Text="Additional Deposit Fee Types">
+  <wx:Button id="btnCreateFeeType" runat="server" Text="Create Fee Type" Rule="OnAddAdditionalFeeType" />
+  <wx:Grid id="gridFeeTypes" runat="server" Bind="ApplType.FeeTypes.AdditionalDepositTypes" KeyColumn="gcKey" AllowDelete="true" DeleteRule="OnDeleteFeeType"
+    OnDoubleClickRuleId="OnUpdateFeeType" SortColumn="gcFeeCode">
+    <wx:GridColumn id="gcFeeCode" runat="server" Caption="Fee Code" Bind="FeeType.FeeCode" />
+    <wx:GridColumn id="gcDescription" runat="server" Caption="Description" Bind="FeeType.FeeDescription" />
+    <wx:GridColumn id="gcFeeGroup" runat="server" Caption="Fee Group" Bind="FeeType.FeeGroup.Code" />
+    <wx:GridColumn id="gcInitialDeposit" runat="server" Caption="Initial Deposit Fee" Bind="FeeType.InitialDepositFeeLibraryType.FeeCode" />
+    <wx:GridColumn id="gcProcess1" runat="server" Caption="Milestone" Bind="FeeType.AddOnProcessState.Code" />
+    <wx:GridColumn id="gcKey" runat="server" Bind="FeeType.FeeTypeKey" HideAlways="true" />
+  </wx:Grid>
+</wx:GroupBox>

@@ -1,0 +1,31 @@
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="Welririx.CDR.Building.BldgFeeInitialDeposit" %>
+<!DOCTYPE html>
+<html>
+<head><title>Initial Deposit Fee Type</title><link rel="stylesheet" href="Welririx.css" /></head>
+<body>
+<form id="Form1" runat="server">
+  <wx:NavigationBar id="Navigationbar1" runat="server" Buttons="Save|OnSaveFeeType|1107|v;Cancel|CloseModalView" />
+  <wx:GroupBox id="Groupbox2" runat="server" Text="Initial Deposit Fee Type">
+    <table>
+      <tr><td>Fee code</td><td><wx:EditBox id="ebFeeCode" runat="server" Bind="FeeType.FeeLibraryType.FeeCode" Required="true" />
+        <wx:Button id="btnFeeCode" runat="server" Text="..." Rule="OnFeeLibraryPopup" For="ebFeeCode" /></td></tr>
+      <tr><td>Description</td><td><wx:EditBox id="ebFeeDescription" runat="server" Bind="FeeType.FeeLibraryType.FeeDescription" Required="true" Width="300px" /></td></tr>
+      <tr><td>Fee group</td><td><wx:EditBox id="ebFeeGroup" runat="server" Bind="FeeType.FeeGroupCode" />
+        <wx:Button id="btnFeeGroup" runat="server" Text="..." Rule="OnFeeGroupPopup" For="ebFeeGroup" /></td></tr>
+      <tr><td>Milestone</td><td><wx:EditBox id="ebProcessState" runat="server" Bind="FeeType.AddOnProcessState.Code" />
+        <wx:Button id="btnProcessState" runat="server" Text="..." Rule="OnProcessStateInitialFeePopup" For="ebProcessState" /></td></tr>
+      <tr><td>Condition</td><td><wx:EditBox id="ebConditionFormula" runat="server" Bind="FeeType.AddOnConditionFormula.HandlerDisplayName" />
+        <wx:Button id="btnConditionFormula" runat="server" Text="..." Rule="OnFeeConditionFormulaPopup" For="ebConditionFormula" /></td></tr>
+      <tr><td>Additional deposit milestone</td><td><wx:EditBox id="edAdditionalMilestone" runat="server" Bind="FeeType.AdditionalDepositMilestone.Code" />
+        <wx:Button id="btnAdditionalMilestone" runat="server" Text="..." Rule="OnProcessStateInitialFeePopup" For="edAdditionalMilestone" /></td></tr>
+      <tr><td>Pay fee milestone</td><td><wx:EditBox id="ebPayFeeMilestone" runat="server" Bind="FeeType.PayFeeMilestone.Code" />
+        <wx:Button id="btnPayFeeMilestone" runat="server" Text="..." Rule="OnProcessStateInitialFeePopup" For="ebPayFeeMilestone" /></td></tr>
+      <tr><td>Minimum balance</td><td><wx:DropDownBox id="ddMinBalance" runat="server" onchange="return wx('OnFeeMinBalanceSelect','ddMinBalance');">
+        <asp:ListItem Value="" Text="" /><asp:ListItem Value="QtyDecimalValue" Text="Value" /><asp:ListItem Value="QtyCalculationID" Text="Formula" /></wx:DropDownBox>
+        <wx:UserControlContainer id="uccMinBal" runat="server" /></td></tr>
+    </table>
+    <wx:CheckBox id="cbDelinquencyExempt" runat="server" Text="Delinquency exempt" Visible="false" />
+  </wx:GroupBox>
+</form>
+</body>
+</html>

@@ -1,0 +1,14 @@
+<%@ Control Language="C#" Inherits="System.Web.UI.UserControl" %>
+<wx:GroupBox id="gbFeeTypes" runat="server" Text="Initial Deposit Fee Types">
+  <wx:Button id="btnCreateFeeType" runat="server" Text="Create Fee Type" Rule="OnAddInitialFeeType" />
+  <wx:Grid id="gridFeeTypes" runat="server" Bind="ApplType.FeeTypes.InitialDepositFeeTypes" KeyColumn="gcKey" AllowDelete="true" DeleteRule="OnDeleteFeeType"
+    OnDoubleClickRuleId="OnUpdateFeeType" SortColumn="gcFeeCode">
+    <wx:GridColumn id="gcFeeCode" runat="server" Caption="Fee Code" Bind="FeeType.FeeCode" />
+    <wx:GridColumn id="gcDescription" runat="server" Caption="Description" Bind="FeeType.FeeDescription" />
+    <wx:GridColumn id="gcFeeGroup" runat="server" Caption="Fee Group" Bind="FeeType.FeeGroup.Code" />
+    <wx:GridColumn id="gcAdditionalMilestone" runat="server" Caption="Additional Deposit Milestone" Bind="FeeType.AdditionalDepositMilestone.Code" />
+    <wx:GridColumn id="gcPayFeeMilestone" runat="server" Caption="Pay Fee Milestone" Bind="FeeType.PayFeeMilestone.Code" />
+    <wx:GridColumn id="gcProcess1" runat="server" Caption="Milestone" Bind="FeeType.AddOnProcessState.Code" />
+    <wx:GridColumn id="gcKey" runat="server" Bind="FeeType.FeeTypeKey" HideAlways="true" />
+  </wx:Grid>
+</wx:GroupBox>
