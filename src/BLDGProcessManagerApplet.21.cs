@@ -118,7 +118,7 @@ namespace Welririx.CDR.Building
 		{
 			Result result = Result.Success;
 			VContext.Session[SessionPopupSource]=VContext.SourceID;
-			result = SystemPopupSearch("Hasnen.CDR.CodeEnforcement.StatusCode","StatusCode.Code",new EventDelegate(this.CaseStatusCodePopupClosed));
+			result = SystemPopupSearch("Welririx.CDR.CodeEnforcement.StatusCode","StatusCode.Code",new EventDelegate(this.CaseStatusCodePopupClosed));
 			return result;
 		}
 

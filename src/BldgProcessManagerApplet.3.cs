@@ -186,13 +186,14 @@ namespace Welririx.CDR.Building
 		}
 
 		/// <summary>
-		/// Clears every component in the list, not just the milestone, before closing.
+		/// Drops the milestone's unsaved edits and closes the milestone window. The other cached
+		/// components stay: the tree's lists are bound to them.
 		/// </summary>
 		public Result OnProcessStateCancel()
 		{
-			//clear all the controls in the context
-			this.CompList.Clear();
-			return CloseView();
+			//drop the edits of the milestone
+			this.CompList.GetByID(m_BldgProcessState)?.Clear();
+			return CloseModalView();
 		}
 
 		/// <summary>

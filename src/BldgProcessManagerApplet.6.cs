@@ -544,7 +544,7 @@ namespace Welririx.CDR.Building
 					// On update, the first entry with the same application type decides. If it is
 					// this milestone itself, the scan stops with no error. Otherwise, and always
 					// on add, the entry counts as a duplicate.
-					foreach (IApplicationProcessState ps in psAg.ApplicationType.ApplicationProcessStates)
+					foreach (IApplicationProcessState ps in psAg.ApplicationTypeProcessStates)
 					{
 						if (ps.ApplicationType.ApplicationTypeKey == obj.ApplicationType.ApplicationTypeKey)
 						{
@@ -582,11 +582,12 @@ namespace Welririx.CDR.Building
 		{
 			Welririx.Core.Result res = Welririx.Core.Result.Success;
 			// param[0] is true and param[1] is the application type key. param[1] stays null when
-			// either component is missing from CompList.
+			// the milestone is missing from CompList. A type of its own is loaded: the cached one
+			// is what the shown lists are bound to.
 			object[] param = new object[2];
 			param[0] = true;
 
-			IApplicationType ap = (IApplicationType)CompList.GetByID(m_AppTypeCompId);
+			IApplicationType ap = (IApplicationType)NewComponent(ApplicationTypeMoniker);
 			IApplicationProcessState psAp = (IApplicationProcessState) CompList.GetByID(m_BldgProcessState);
 			if ( (psAp != null) && (ap != null) )
 			{

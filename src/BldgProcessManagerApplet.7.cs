@@ -419,7 +419,7 @@ namespace Welririx.CDR.Building
 		/// <returns></returns>
 		public Result OnBldgApTypeProcessStateCancel()
 		{
-			return base.CloseView();
+			return base.CloseModalView();
 		}
 
 		/// <summary>
@@ -545,7 +545,7 @@ namespace Welririx.CDR.Building
 								// milestones. In Add mode any match rejects the save. In Update
 								// mode a match is allowed only when it is the record being edited,
 								// identified by the same ProcessStateKey.
-								foreach (IApplicationProcessState _MyAppTypeLocArea in _tempBldgAppProcState.ApplicationType.ApplicationProcessStates)
+								foreach (IApplicationProcessState _MyAppTypeLocArea in _tempBldgAppProcState.ApplicationTypeProcessStates)
 								{
 									if (_MyAppTypeLocArea.ApplicationType.ApplicationTypeKey == _tempApplicationTypeProcState.ApplicationType.ApplicationTypeKey)
 									{

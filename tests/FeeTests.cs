@@ -98,15 +98,24 @@ namespace Welririx.CDR.Building.Tests
 			return w;
 		}
 
+		/// <summary>Clicks a node; the grid of the view it swaps in starts afresh, as on the page (the views share the grid id).</summary>
 		void Click(AppletWindow w, string node)
 		{
 			Host.ClickNode(w, Tree, node);
+			foreach (string k in w.ControlValues.Keys.Cast<string>().Where(k => k.StartsWith("uccTypes_uc_")).ToList())
+				w.ControlValues.Remove(k);
 			Declare(w);
 		}
 
 		string[] Texts(AppletWindow w, string node) => Children(w, Tree, node).Select(c => w.Tree(Tree).Node(c).Node.Text).ToArray();
 		static Dictionary<string, object> FeeType(int key) => Store.Table("FeeType").Single(r => Converter.CastToInt(r["FeeTypeKey"]) == key);
 		static int Key(object value) => Converter.CastToInt(value);
+		static string RowOf(GridState grid, int key) => grid.Rows.Cast<GridState.GridRow>().First(r => Key(r.Key) == key).RowId;
+		static int GroupId(string type, string fee)
+		{
+			Result found = Result.Success;
+			return WelririxUser.Current.GetGroupId("CDR/Building/Application Types/" + type + "/Fee/" + fee, ref found);
+		}
 		static int AccessId(string type, string fee)
 		{
 			Result found = Result.Success;
@@ -195,7 +204,7 @@ namespace Welririx.CDR.Building.Tests
 				Pick("gInspectionTypes", "gcKey", 7);
 			}
 			Assert.Equal("Inspection Type already exists within this Fee Type.", LastMessage);
-			Assert.Equal(new[] { "FOOTING" }, Column(form, "gridFeeTypeInspection", "gcCode"));
+			Assert.Equal(new[] { "FINAL" }, Column(form, "gridFeeTypeInspection", "gcCode"));
 			form.ControlValues["ddbFeeValue"] = "ValCalculationID";
 			Request(form, "OnAtCostFeeQtyValueSwap", "ddbFeeValue");
 			Request(form, "OnFeeInspectionValueCalcIDPopup", "uccValueSwap_uc_ebInspectionValueCalcID");
@@ -244,6 +253,92 @@ namespace Welririx.CDR.Building.Tests
 			Assert.True(form.Closed);
 			Assert.Equal(7, Key(FeeType(17)["AddOnProcessState"]));
 			Assert.True(AccessId("Residential Addition", "ELE - Electrical Permit Fee") > 0);
+		}
+
+		[Fact]
+		public void AnOpenedFeeTypeSavesItsChangesAndADeletedOneTakesItsAccessGroupButOneInUseStays()
+		{
+			var w = OpenType("4", 2);
+			Click(w, "REGULAR_2@APPLICATIONTYPE");
+			GridState grid = Grid(w, "gridFeeTypes");
+			Host.GridAction(w, grid.ID, "dblclick", RowOf(grid, 2));
+			var form = Dialog();
+			Assert.Equal(new[] { "BLD", "PERMIT" }, new[] { form.ControlValues["ebFeeCode"], form.ControlValues["ebFeeGroup"] });
+			form.ControlValues["ebFeeCode"] = form.ControlValues["ebFeeDescription"] = "";
+			Request(form, "OnFeeLibraryPopup", "ebFeeCode");
+			Pick("gFeeLibrary", "gcFeeCode", "MEC");
+			form.ControlValues["ebFeeGroup"] = "MISC";
+			Request(form, "OnSaveFeeType");
+			Assert.True(form.Closed);
+			Assert.Equal(new[] { "MEC", "PLN", "REINS" }, Column(w, "gridFeeTypes", "gcFeeCode"));
+			Assert.Equal(new[] { 6, 4 }, new[] { "FeeLibraryType", "FeeGroup" }.Select(f => Key(FeeType(2)[f])));
+			Assert.True(GroupId("Single Family Dwelling", "MEC - Mechanical Permit Fee") > 0);
+			Assert.Equal(0, GroupId("Single Family Dwelling", "BLD - Building Permit Fee"));
+
+			grid = Grid(w, "gridFeeTypes");
+			Host.GridAction(w, grid.ID, "delete", RowOf(grid, 8));
+			Assert.Equal("The fee type cannot be deleted: it is used by fees.", LastMessage);
+			Host.GridAction(w, grid.ID, "delete", RowOf(grid, 3));
+			Assert.Equal(new[] { "MEC", "REINS" }, Column(w, "gridFeeTypes", "gcFeeCode"));
+			Assert.DoesNotContain(Store.Table("FeeType"), r => Key(r["FeeTypeKey"]) == 3);
+			Assert.Equal(0, GroupId("Single Family Dwelling", "PLN - Plan Review Fee"));
+		}
+
+		[Fact]
+		public void FeeGroupsAreListedWithTheirFeeTypesMadeRenamedAndDeletedButNotWhileTheyHoldFeeTypes()
+		{
+			var w = OpenView(PM);
+			Host.ExpandNode(w, Tree, "treeNodeFeeSchedules");
+			Assert.Equal(new[] { "PERMIT - Permit fees", "DEPOSIT - Deposits", "MISC - Miscellaneous fees" }, Texts(w, "treeNodeFeeSchedules"));
+			Host.ExpandNode(w, Tree, "DEPOSIT@FS");
+			Assert.Equal(new[] { "Initial Deposit", "Additional Deposit", "Plan Review Deposit" }, Texts(w, "DEPOSIT@FS"));
+			Assert.True(w.Tree(Tree).Node("MISC@FS").Leaf);
+
+			Host.ClickNode(w, Tree, "treeNodeFeeSchedules", "OnAddFeeGroup");
+			var form = Dialog();
+			form.ControlValues["ebFeeGroup"] = "PLAN";
+			form.ControlValues["ebDescription"] = "Plan fees";
+			Request(form, "OnSaveFeeGroup");
+			Assert.True(form.Closed);
+			Assert.Equal("PLAN - Plan fees", Texts(w, "treeNodeFeeSchedules").Last());
+
+			Host.ClickNode(w, Tree, "PLAN@FS", "OnUpdateFeeGroup");
+			form = Dialog();
+			Assert.False(((EditBox)form.Page.FindControlDeep("ebFeeGroup")).Enabled);
+			form.ControlValues["ebDescription"] = "Plan review fees";
+			Request(form, "OnSaveFeeGroup");
+			Assert.Equal("PLAN - Plan review fees", Texts(w, "treeNodeFeeSchedules").Last());
+			Assert.Equal("Plan review fees", Store.Table("FeeGroup").Single(r => (string)r["Code"] == "PLAN")["Description"]);
+
+			Host.ClickNode(w, Tree, "PERMIT@FS", "OnUpdateFeeGroup");
+			Assert.Equal("The selected fee group has fee(s)", LastMessage);
+			Host.ClickNode(w, Tree, "PERMIT@FS", "OnDeleteFeeGroup");
+			Assert.Equal("Remove the child nodes before deleting this fee group.", LastMessage);
+			Host.ClickNode(w, Tree, "PLAN@FS", "OnDeleteFeeGroup");
+			Assert.Equal(new[] { "PERMIT@FS", "DEPOSIT@FS", "MISC@FS" }, Children(w, Tree, "treeNodeFeeSchedules"));
+			Assert.DoesNotContain(Store.Table("FeeGroup"), r => (string)r["Code"] == "PLAN");
+		}
+
+		[Fact]
+		public void AFeeTypeOrFeeGroupThatExistsIsNotMadeAgain()
+		{
+			var w = OpenType("4", 2);
+			Click(w, "REGULAR_2@APPLICATIONTYPE");
+			Request(w, "OnAddRegularFeeType");
+			var form = Dialog();
+			form.ControlValues["ebFeeCode"] = "BLD";
+			Request(form, "OnFeeLibraryPopup", "ebFeeCode");
+			Pick("gFeeLibrary", "gcFeeCode", "BLD");
+			Request(form, "OnSaveFeeType");
+			Assert.Equal("Fee Type Building Permit Fee already exists.", LastMessage);
+			Assert.False(form.Closed);
+
+			Host.ClickNode(w, Tree, "treeNodeFeeSchedules", "OnAddFeeGroup");
+			form = Dialog();
+			form.ControlValues["ebFeeGroup"] = "MISC";
+			Request(form, "OnSaveFeeGroup");
+			Assert.Equal("Fee Group MISC already exists.", LastMessage);
+			Assert.Equal(3, Store.Table("FeeGroup").Count);
 		}
 	}
 }

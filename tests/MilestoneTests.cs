@@ -16,12 +16,10 @@ namespace Welririx.CDR.Building.Tests
 	{
 		const string Tree = "trProcessManagerTree";
 
-		/// <summary>Opens the process manager and expands the nodes, as the user does (the tree's rules as its page declares them).</summary>
+		/// <summary>Opens the process manager and expands the nodes, as the user does.</summary>
 		AppletWindow OpenPM(params string[] expand)
 		{
 			var w = OpenView("Welririx.CDR.Building.BldgProcessManagerApplet");
-			w.Tree(Tree).ExpandRule = "LoadChildNodes";
-			w.Tree(Tree).ClickRule = "DisplayNodeGrid";
 			foreach (string node in new[] { "treeNodeApplicationTypes" }.Concat(expand)) Host.ExpandNode(w, Tree, node);
 			return w;
 		}
@@ -175,6 +173,185 @@ namespace Welririx.CDR.Building.Tests
 			Host.ClickNode(w, Tree, "PS@11", "OnDeleteProcessState");
 			Assert.Null(Row("ApplicationProcessState", "ProcessStateKey", 11));
 			Assert.Equal(new[] { "APPLIED", "PLANREVIEW", "ISSUED", "FINALED" }, Texts(w, "IPS_2@PS"));
+		}
+			/// <summary>Chooses the kind of check in the drop-down (bound) and shows its rows.</summary>
+		void ChooseKind(AppletWindow dialog, BuildingProcessStateCheckType kind)
+		{
+			Check(dialog).CheckType = kind;
+			Host.Invoke(dialog, "OnStatusCheckOptionSelect");
+			Declare(dialog);
+		}
+
+		[Fact]
+		public void AStatusCheckIsAddedWithItsRowsShownChangedAndDeleted()
+		{
+			var w = Click(OpenPM("2@AT", "4@AT", "TYPE_2@AT", "IPS_2@PS", "PS@4"), "PSSTACHK_4");
+			Assert.Equal("~/BldgProcessManagerTabStatusCheck.ascx", w.Swaps["uccTypes"]);
+			Assert.Equal(new[] { "2" }, Column(w, "gBldgStatusChecks", "gcKey"));
+
+			Host.Invoke(w, "OnBldgStatusCheckAdd");
+			Host.Target.Page.Controls.Add(new DropDownBox { ID = "ddbStatusChecks" });
+			Host.Target.ControlValues["ddbStatusChecks"] = "NoneSelected";
+			var dialog = ShowView(Host.Target);
+			Assert.Equal("~/BldgProcessManagerStatusCheck.aspx", dialog.Url);
+			Assert.Equal("~/BldgProcessManagerStatusCheckNoneMessage.ascx", dialog.Swaps["uccCheckTypeGridSwap"]);
+			Assert.Equal("EnforcementCheck", dialog.Commands.OfType<CmdRemoveDropDownSelection>().Single().DisplayText);
+
+			ChooseKind(dialog, BuildingProcessStateCheckType.Inspection);
+			Assert.Equal("~/BldgProcessManagerStatusCheckInspection.ascx", dialog.Swaps["uccCheckTypeGridSwap"]);
+			Pick(LookUp(dialog, "gCheckTypeInspection!gcInspectionType", "OnBuildingProcessStateCheckTypesPopup"), "gInspectionTypes", "InspectionType.Code", "FINAL");
+			SaveRow(dialog, "gCheckTypeInspection", "gcInspectionResult", "PASS");
+			SaveRow(dialog, "gCheckTypeInspection", "gcInspectionType", "FOOTING");
+			Assert.Equal(new[] { "FINAL", "FOOTING" }, Column(dialog, "gCheckTypeInspection", "gcInspectionType"));
+			Host.Invoke(dialog, "OnProcessStateStatusCheckSave");
+			Assert.True(dialog.Closed);
+			Assert.Equal(new[] { "2", "4" }, Column(w, "gBldgStatusChecks", "gcKey"));
+			Assert.Equal(new object[] { 4, 2 }, Store.Table("ProcessStateInspectionStatusCheck").Where(r => Converter.CastToInt(r["ProcessStateStatusCheck"]) == 4).Select(r => Converter.CastToInt(r["InspectionType"])).Cast<object>());
+
+			Host.GridAction(w, Grid(w, "gBldgStatusChecks").ID, "dblclick", RowId(w, "gBldgStatusChecks", "gcKey", 4));
+			dialog = ShowView(Host.Target);
+			Assert.Equal("~/BldgProcessManagerStatusCheckInspection.ascx", dialog.Swaps["uccCheckTypeGridSwap"]);
+			Assert.Equal(new[] { "PASS", "" }, Column(dialog, "gCheckTypeInspection", "gcInspectionResult"));
+			Host.GridAction(dialog, Grid(dialog, "gCheckTypeInspection").ID, "edit", RowId(dialog, "gCheckTypeInspection", "gcInspectionType", "FINAL"));
+			SaveRow(dialog, "gCheckTypeInspection", "gcInspectionResult", "FAIL");
+			Host.GridAction(dialog, Grid(dialog, "gCheckTypeInspection").ID, "delete", RowId(dialog, "gCheckTypeInspection", "gcInspectionType", "FOOTING"));
+			Assert.Equal(new[] { "FAIL" }, Column(dialog, "gCheckTypeInspection", "gcInspectionResult"));
+			Assert.Equal("FAIL", Store.Table("ProcessStateInspectionStatusCheck").Single(r => Converter.CastToInt(r["ProcessStateStatusCheck"]) == 4)["InspectionResult"]);
+			Host.Invoke(dialog, "OnStatusCheckClose");
+
+			Host.GridAction(w, Grid(w, "gBldgStatusChecks").ID, "delete", RowId(w, "gBldgStatusChecks", "gcKey", 4));
+			Assert.Null(Row("ProcessStateStatusCheck", "ProcessStateStatusCheckKey", 4));
+			Assert.DoesNotContain(Store.Table("ProcessStateInspectionStatusCheck"), r => Converter.CastToInt(r["ProcessStateStatusCheck"]) == 4);
+			Assert.Equal(new[] { "2" }, Column(w, "gBldgStatusChecks", "gcKey"));
+			Assert.Empty(Host.Messages);
+		}
+			[Fact]
+		public void EachKindOfCheckIsSavedWithTheRowsFilledThroughItsPickList()
+		{
+			var w = Click(OpenPM("2@AT", "4@AT", "TYPE_2@AT", "IPS_2@PS", "PS@3"), "PSSTACHK_3");
+			object Saved(BuildingProcessStateCheckType kind, System.Action<AppletWindow> fill, string table, string field)
+			{
+				Host.Invoke(w, "OnBldgStatusCheckAdd");
+				var dialog = ShowView(Host.Target);
+				ChooseKind(dialog, kind);
+				fill(dialog);
+				Host.Invoke(dialog, "OnProcessStateStatusCheckSave");
+				Assert.True(dialog.Closed);
+				int key = Store.Table("ProcessStateStatusCheck").Max(r => Converter.CastToInt(r["ProcessStateStatusCheckKey"]));
+				Assert.Equal(kind, Row("ProcessStateStatusCheck", "ProcessStateStatusCheckKey", key)["CheckType"]);
+				var rows = table == null ? new[] { Row("ProcessStateStatusCheck", "ProcessStateStatusCheckKey", key) }
+					: Store.Table(table).Where(r => Converter.CastToInt(r[table == "ProcessStateCaseStatusCheck" ? "ProcessStateStatusCheckKey" : "ProcessStateStatusCheck"]) == key).ToArray();
+				return rows.Single()[field];
+			}
+			void PickType(AppletWindow d, string grid, string column, string list, string code) =>
+				Pick(LookUp(d, grid + "!" + column, "OnBuildingProcessStateCheckTypesPopup"), list, list.Substring(1, list.Length - 2) + ".Code", code);
+
+			Assert.Equal(2, Converter.CastToInt(Saved(BuildingProcessStateCheckType.ConditionApproval, d =>
+			{
+				PickType(d, "gCheckTypeCond", "gcConditionType", "gConditionTypes", "SETBACK");
+				SaveRow(d, "gCheckTypeCond", "gcApproval", "APPROVED");
+			}, "ProcessStateConditionStatusCheck", "ConditionType")));
+			Assert.Equal(3, Converter.CastToInt(Saved(BuildingProcessStateCheckType.ConditionUnApproved, d =>
+			{
+				PickType(d, "gCheckTypeCond", "gcConditionType", "gConditionTypes", "SOILS");
+				SaveRow(d, "gCheckTypeCond");
+			}, "ProcessStateConditionStatusCheck", "ConditionType")));
+			Assert.Equal(3, Converter.CastToInt(Saved(BuildingProcessStateCheckType.Review, d =>
+			{
+				PickType(d, "gCheckTypeReview", "gcReviewType", "gReviewTypes", "ZONING");
+				SaveRow(d, "gCheckTypeReview", "gcReviewResult", "APPR");
+			}, "ProcessStateReviewStatusCheck", "ReviewType")));
+			Assert.Equal(6, Converter.CastToInt(Saved(BuildingProcessStateCheckType.Fee, d =>
+			{
+				Pick(LookUp(d, "gCheckTypeFee!gcFeeType", "OnFeeTypePopup"), "gFees", "gcFeeCode", "DEP");
+				Assert.Equal("Initial Deposit", Grid(d, "gCheckTypeFee").Editor.Cells["gcFeeType"].Value);
+				SaveRow(d, "gCheckTypeFee", "gcFeeStatus", "Paid");
+			}, "ProcessStateFeeStatusCheck", "FeeType")));
+			Assert.Equal("NOV", Saved(BuildingProcessStateCheckType.OpenCase, d =>
+			{
+				Pick(LookUp(d, "gOpenCheckTypeStatus!gcStatus", "OnCaseStatusCodePopup"), SearchPage.ResultsGridId, "gc0", "NOV");
+				SaveRow(d, "gOpenCheckTypeStatus");
+			}, "ProcessStateCaseStatusCheck", "CaseInfoStatus"));
+			Assert.Equal(4, Converter.CastToInt(Saved(BuildingProcessStateCheckType.Formula, d =>
+				Pick(LookUp(d, "ebBldgCheckFormula", "OnNextStateFormulaPopup"), "gFormulas", "FormulaName", "All Fees Paid"), null, "CheckFormula")));
+			Assert.Equal(6, Column(w, "gBldgStatusChecks", "gcKey").Length);
+			Assert.Empty(Host.Messages);
+		}
+			[Fact]
+		public void ApplicationTypesAreLinkedToAMilestoneChangedInItsPageAndRemoved()
+		{
+			var w = OpenPM("2@AT", "4@AT", "TYPE_2@AT", "IPS_2@PS", "PS@3");
+			Assert.Equal("Application Types", Texts(w, "PS@3").Last());
+			Click(w, Children(w, Tree, "PS@3").Last());
+			Assert.Equal("~/BldgProcessManagerAppTypeGrid.ascx", w.Swaps["uccTypes"]);
+			Assert.Equal(new[] { "Single Family Dwelling" }, Column(w, "gApplicationTypes", "gcType"));
+
+			SaveRow(w, "gApplicationTypes", "gcType", "Residential Addition");
+			Assert.Equal(new[] { "Residential Addition", "Single Family Dwelling" }, Column(w, "gApplicationTypes", "gcType"));
+			var link = Store.Table("ApplicationProcessState").Single(r => r.ContainsKey("Code") && (string)r["Code"] == "PLANREVIEW" && Converter.CastToInt(r["ApplicationType"]) == 3);
+			SaveRow(w, "gApplicationTypes", "gcType", "Single Family Dwelling");
+			Assert.Equal("Found existing Application Type", CellMessage(w, "gApplicationTypes", "gcType"));
+			SaveRow(w, "gApplicationTypes", "gcType", "Garage");
+			Assert.Equal("Invalid value for Application Type", CellMessage(w, "gApplicationTypes", "gcType"));
+			SaveRow(w, "gApplicationTypes", "gcType", "Commercial Building", "gcInitial", "true");
+			Assert.Equal("Another milestone is already the initial milestone for this Application Type", CellMessage(w, "gApplicationTypes", "gcType"));
+			Assert.Equal(2, Column(w, "gApplicationTypes", "gcType").Length);
+
+			foreach (string type in new[] { "Residential Addition", "Single Family Dwelling" })
+			{
+				Host.GridAction(w, Grid(w, "gApplicationTypes").ID, "dblclick", RowId(w, "gApplicationTypes", "gcType", type));
+				var page = ShowView(Host.Target);
+				Assert.Equal("~/BldgProcessManagerApTypeDetail.aspx", page.Url);
+				Milestone(page, "ApplicationTypeProcessState").IsCompletedProcessState = type == "Residential Addition";
+				Host.Invoke(page, "OnBldgApTypeProcessStateSave");
+				Assert.True(page.Closed);
+			}
+			Assert.Equal(new[] { "True", "False" }, Column(w, "gApplicationTypes", "gcCompleted"));
+			Assert.Equal(true, link["IsCompletedProcessState"]);
+
+			Host.GridAction(w, Grid(w, "gApplicationTypes").ID, "dblclick", RowId(w, "gApplicationTypes", "gcType", "Residential Addition"));
+			Host.Invoke(ShowView(Host.Target), "OnBldgApTypeProcessStateCancel");
+			Assert.Same(w, Host.Target);
+			Host.GridAction(w, Grid(w, "gApplicationTypes").ID, "delete", RowId(w, "gApplicationTypes", "gcType", "Residential Addition"));
+			Assert.DoesNotContain(link, Store.Table("ApplicationProcessState"));
+			Assert.Equal(new[] { "Single Family Dwelling" }, Column(w, "gApplicationTypes", "gcType"));
+			Assert.Empty(Host.Messages);
+		}
+
+		[Fact]
+		public void TheMilestonePickListAndCancelLeaveTheShownStatusCodesOfAnotherTypeAlone()
+		{
+			var w = Click(OpenPM("2@AT", "5@AT", "4@AT", "TYPE_3@AT", "CAF_3@AT", "TYPE_2@AT", "IPS_2@PS"), "SCAT_3@AT");
+			var dialog = Menu(w, "IPS_2@PS", "OnCreateProcessState");
+			Host.Invoke(LookUp(dialog, "ebDefaultNextState", "OnProcessDefultMileStone"), "OnClose");
+			Host.Invoke(dialog, "OnProcessStateCancel");
+			Assert.Same(w, Host.Target);
+			Assert.Equal(new[] { "APPLIED", "FINALED", "ISSUED" }, Column(w, "gStatusCodes", "gcCode"));
+			SaveRow(w, "gStatusCodes", "gcCode", "EXPIRED");
+			Assert.Contains(Store.Table("StatusCodeLink"), r => Converter.CastToInt(r["BuildingTypeKey"]) == 3 && Converter.CastToInt(r["StatusCode"]) == 6);
+			Assert.Empty(Host.Messages);
+		}
+
+		[Fact]
+		public void AMilestoneUsedByAStatusCheckAndRowsOfUnknownOrRepeatedTypesAreRefusedWithTheCodesMessages()
+		{
+			var w = OpenPM("2@AT", "4@AT", "TYPE_2@AT", "IPS_2@PS", "PS@4");
+			Store.Table("ProcessStateStatusCheck").Add(new Dictionary<string, object> { { "ProcessStateStatusCheckKey", 4 }, { "ProcessState", 2 }, { "CheckType", BuildingProcessStateCheckType.Fee } });
+			Host.ClickNode(w, Tree, "PS@2", "OnDeleteProcessState");
+			Assert.Equal("Unable to delete the milestone becuase the process state is in use by other records.", LastMessage);
+			Assert.NotNull(Row("ApplicationProcessState", "ProcessStateKey", 2));
+
+			Host.GridAction(Click(w, "PSSTACHK_4"), Grid(w, "gBldgStatusChecks").ID, "dblclick", RowId(w, "gBldgStatusChecks", "gcKey", 2));
+			var dialog = ShowView(Host.Target);
+			SaveRow(dialog, "gCheckTypeReview", "gcReviewType", "FIRE");
+			Assert.Equal("Invalid value for Review Type", CellMessage(dialog, "gCheckTypeReview", "gcReviewType"));
+			SaveRow(dialog, "gCheckTypeReview", "gcReviewType", "BLDG");
+			Assert.Equal("", string.Join(";", dialog.ValidationMessages.Select(m => m.Key + "=" + m.Value)) + string.Join(";", Host.Messages.Select(m => m.Text)) + string.Join(",", Column(dialog, "gCheckTypeReview", "gcReviewType")));
+			Assert.Equal("Found existing Review Type and Review Result check", CellMessage(dialog, "gCheckTypeReview", "gcReviewType"));
+			SaveRow(dialog, "gCheckTypeReview", "gcReviewType", "ZONING", "gcReviewResult", "NOPE");
+			Assert.Equal("Invalid value for Review Result", CellMessage(dialog, "gCheckTypeReview", "gcReviewResult"));
+			Assert.Equal(new[] { "BLDG" }, Column(dialog, "gCheckTypeReview", "gcReviewType"));
+			Assert.Single(Store.Table("ProcessStateReviewStatusCheck"));
 		}
 	}
 }

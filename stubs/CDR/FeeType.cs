@@ -29,8 +29,8 @@ namespace Welririx.CDR
 		protected override string[] IDFields => new[] { "CDRProductFamily", "FeeCode", "FeeDescription" };
 
 		public int FeeTypeKey { get => Get<int>("FeeTypeKey"); set => Set("FeeTypeKey", value); }
-		public string FeeCode { get => Get<string>("FeeCode"); set => Set("FeeCode", value); }
-		public string FeeDescription { get => Get<string>("FeeDescription"); set => Set("FeeDescription", value); }
+		public string FeeCode { get => Get<string>("FeeCode") ?? NullDefault.StringDefault; set => Set("FeeCode", value); }
+		public string FeeDescription { get => Get<string>("FeeDescription") ?? NullDefault.StringDefault; set => Set("FeeDescription", value); }
 		public ApplicationFeeType FeeClass => Get<ApplicationFeeType>("FeeClass");
 		public CDRProductFamily CDRProductFamily { get => Get<CDRProductFamily>("CDRProductFamily"); set => Set("CDRProductFamily", value); }
 	}

@@ -26,7 +26,7 @@ namespace Welririx.Core
 		protected override string[] KeyFields => new[] { "HandlerKey" };
 		protected override string[] IDFields => new[] { "HandlerDisplayName" };
 		public int HandlerKey { get => Get<int>("HandlerKey"); set => Set("HandlerKey", value); }
-		public string HandlerDisplayName { get => Get<string>("HandlerDisplayName"); set => Set("HandlerDisplayName", value); }
+		public string HandlerDisplayName { get => Get<string>("HandlerDisplayName") ?? NullDefault.StringDefault; set => Set("HandlerDisplayName", value); }
 		public int EventKey { get => Get<int>("EventKey"); set => Set("EventKey", value); }
 	}
 

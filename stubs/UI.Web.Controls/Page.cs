@@ -148,10 +148,13 @@ namespace Welririx.UI.Web.Controls
 		}
 
 		/// <summary>Reads the controls' values into the window (posted values win over remembered ones).</summary>
+		readonly HashSet<Control> collected = new HashSet<Control>();
+
 		void CollectValues(bool posted)
 		{
 			foreach (var c in All(this).Where(c => c is IValueControl && c.ID != null))
 			{
+				collected.Add(c);
 				string key = c.NamingContainer is System.Web.UI.Page ? c.ID : c.ClientID;
 				Window.DecoratedNames[c.ID] = key;
 				var v = (IValueControl)c;
@@ -175,7 +178,7 @@ namespace Welririx.UI.Web.Controls
 			if (IsPostBack && !string.IsNullOrEmpty(rule)) RunPosted(rule);
 			else host.Show(Window);
 			// A value the applet wrote into a control directly is kept like one it set by id.
-			foreach (var c in All(this).Where(c => c is IValueControl && c.ID != null))
+			foreach (var c in All(this).Where(c => c is IValueControl && c.ID != null && collected.Contains(c)))
 			{
 				object now = ((IValueControl)c).Value;
 				string key = KeyOf(c);
@@ -195,8 +198,8 @@ namespace Welririx.UI.Web.Controls
 			{
 				case "__expand": host.ExpandNode(Window, tree, node); break;
 				case "__collapse": Window.Tree(tree).Node(node).Expanded = false; break;
-				case "__click": host.ClickNode(Window, tree, node); break;
-				case "__menu": host.ClickNode(Window, tree, node, arg); break;
+				case "__click": host.Messages.RemoveAll(x => x.OnAnswer == null); host.ClickNode(Window, tree, node); break;
+				case "__menu": host.Messages.RemoveAll(x => x.OnAnswer == null); host.ClickNode(Window, tree, node, arg); break;
 				case "__answer":
 					int i;
 					var m = int.TryParse(Request.Form["__wxnode"], out i) && i < host.Messages.Count ? host.Messages[i] : null;

@@ -236,11 +236,15 @@ namespace Welririx.UI.Web
 				call[i] = v == null || ps[i].ParameterType.IsInstanceOfType(v) ? v : Welririx.Core.Business.ComponentRegistry.ConvertTo(ps[i].ParameterType, v);
 				if (call[i] == null && ps[i].ParameterType.IsValueType) call[i] = Activator.CreateInstance(ps[i].ParameterType);
 			}
-			return Run(w, () =>
+			int shown = Messages.Count, marked = w.ValidationMessages.Count;
+			Result r = Run(w, () =>
 			{
 				try { return m.Invoke(w.Applet, call) as Result ?? Result.Success; }
 				catch (TargetInvocationException e) { ShowMessage(e.InnerException.Message, null, null); return new Result(100, ResultSeverity.Exception, e.InnerException.Message, e.InnerException); }
 			});
+			// A refusal the rule returns without telling the user itself is shown as an error box.
+			if (r.HasFailed && r.Description.Length > 0 && Messages.Count == shown && w.ValidationMessages.Count == marked) ShowMessage(r.Description, null, null);
+			return r;
 		}
 
 		/// <summary>Runs InitialLoad the first time a window is shown, and loads the trees' expanded nodes.</summary>
