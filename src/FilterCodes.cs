@@ -34,7 +34,8 @@ namespace Welririx.CDR.Building
 	{
 		protected override string[] KeyFields => new[] { "Code" };
 
-		public string Code { get => Get<string>("Code"); set => Set("Code", value); }
+		/// <summary>An unset code reads as "" (a status check's result is optional, and its rules take the code's Length).</summary>
+		public string Code { get => Get<string>("Code") ?? NullDefault.StringDefault; set => Set("Code", value); }
 		public string Description { get => Get<string>("Description"); set => Set("Description", value); }
 		/// <summary>DateTime.MinValue means no date (stored empty).</summary>
 		public DateTime EffectiveDate { get => Get<DateTime>("EffectiveDate"); set => Set("EffectiveDate", value == DateTime.MinValue ? (object)null : value); }

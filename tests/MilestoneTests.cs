@@ -52,10 +52,10 @@ namespace Welririx.CDR.Building.Tests
 		}
 
 		/// <summary>Picks the row of a pick-list whose cell in the column holds the value.</summary>
-		void Pick(AppletWindow list, string grid, string column, object value, string rule = "OnSelect")
+		void Pick(AppletWindow list, string grid, string column, object value)
 		{
 			Host.GridAction(list, Grid(list, grid).ID, "select", RowId(list, grid, column, value));
-			Host.Invoke(list, rule);
+			Host.Invoke(list, "OnSelect");
 			Assert.True(list.Closed);
 		}
 
@@ -196,6 +196,9 @@ namespace Welririx.CDR.Building.Tests
 			Assert.Equal("~/BldgProcessManagerStatusCheck.aspx", dialog.Url);
 			Assert.Equal("~/BldgProcessManagerStatusCheckNoneMessage.ascx", dialog.Swaps["uccCheckTypeGridSwap"]);
 			Assert.Equal("EnforcementCheck", dialog.Commands.OfType<CmdRemoveDropDownSelection>().Single().DisplayText);
+			var kinds = new Welririx.Core.Configuration.EnumerationUtil(typeof(BuildingProcessStateCheckType));
+			Assert.Equal(System.Enum.GetValues(typeof(BuildingProcessStateCheckType)).Cast<object>().Select(kinds.GetDisplayText).Distinct(),
+				Regex.Matches(File.ReadAllText(SrcFile(dialog.Url)), "<asp:ListItem Value=\"(\\w+)\" Text=\"\\1\" />").Cast<Match>().Select(m => m.Groups[1].Value));
 
 			ChooseKind(dialog, BuildingProcessStateCheckType.Inspection);
 			Assert.Equal("~/BldgProcessManagerStatusCheckInspection.ascx", dialog.Swaps["uccCheckTypeGridSwap"]);
@@ -346,7 +349,6 @@ namespace Welririx.CDR.Building.Tests
 			SaveRow(dialog, "gCheckTypeReview", "gcReviewType", "FIRE");
 			Assert.Equal("Invalid value for Review Type", CellMessage(dialog, "gCheckTypeReview", "gcReviewType"));
 			SaveRow(dialog, "gCheckTypeReview", "gcReviewType", "BLDG");
-			Assert.Equal("", string.Join(";", dialog.ValidationMessages.Select(m => m.Key + "=" + m.Value)) + string.Join(";", Host.Messages.Select(m => m.Text)) + string.Join(",", Column(dialog, "gCheckTypeReview", "gcReviewType")));
 			Assert.Equal("Found existing Review Type and Review Result check", CellMessage(dialog, "gCheckTypeReview", "gcReviewType"));
 			SaveRow(dialog, "gCheckTypeReview", "gcReviewType", "ZONING", "gcReviewResult", "NOPE");
 			Assert.Equal("Invalid value for Review Result", CellMessage(dialog, "gCheckTypeReview", "gcReviewResult"));
