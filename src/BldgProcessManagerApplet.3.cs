@@ -193,7 +193,7 @@ namespace Welririx.CDR.Building
 		{
 			//drop the edits of the milestone
 			this.CompList.GetByID(m_BldgProcessState)?.Clear();
-			return CloseModalView();
+			return CloseView();
 		}
 
 		/// <summary>

@@ -419,7 +419,7 @@ namespace Welririx.CDR.Building
 		/// <returns></returns>
 		public Result OnBldgApTypeProcessStateCancel()
 		{
-			return base.CloseModalView();
+			return base.CloseView();
 		}
 
 		/// <summary>

@@ -198,7 +198,8 @@ namespace Welririx.UI.Web
 		public Result CloseModalView(params object[] values) => Host.CloseWindow(this, values);
 		public Result CloseModalView(string ruleName, params object[] args) => Host.CloseWindow(this, new object[] { ruleName }.Concat(args ?? new object[0]).ToArray());
 		public Result CloseModalView(bool result, params object[] values) { Host.LastFlag = result; return Host.CloseWindow(this, values); }
-		public Result CloseView() => Host.CloseWindow(this, null, true);
+		/// <summary>Ends the current view: a modal window closes, the main window ends the applet.</summary>
+		public Result CloseView() => Host.CloseWindow(this, null, CurrentWindow == null || !CurrentWindow.Modal);
 
 		public Result SwapView(string containerId, string ascxPath)
 		{
