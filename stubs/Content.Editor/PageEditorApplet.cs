@@ -25,25 +25,17 @@ namespace Welririx.Content.Editor
 	}
 
 	/// <summary>The editor's page (served through Web.config as ~/WxPageEditor.axd, no markup).</summary>
-	public class PageEditorPage : Welririx.UI.Web.Controls.Page, IRequiresSessionState
+	public class PageEditorPage : CodePage
 	{
 		public const string Url = "~/WxPageEditor.axd";
 
-		public PageEditorPage() { AppRelativeVirtualPath = Url; }
+		public PageEditorPage() : base(Url) { }
 
-		protected override void OnPreInit(EventArgs e)
+		protected override void Build(HtmlForm form, AppletWindow w)
 		{
-			base.OnPreInit(e);
-			int id;
-			AppletWindow w = int.TryParse(Request.QueryString["wxw"], out id) ? HostOf(Context).Window(id) : null;
-			Controls.Add(new LiteralControl("<!DOCTYPE html>\n<html><head><title>" + HttpUtility.HtmlEncode(w?.Title) + "</title><link rel=\"stylesheet\" href=\"" +
-				ResolveUrl("~/Welririx.css") + "\" /></head><body>"));
-			var form = new HtmlForm { ID = "frmPageEditor" };
-			Controls.Add(form);
 			form.Controls.Add(new LiteralControl("<p>Page class: " + HttpUtility.HtmlEncode(w?.Applet.GetStateValue("ClassName") as string) + "<br />Detail type: " +
 				HttpUtility.HtmlEncode(w?.Applet.GetStateValue("Description") as string) + "</p>"));
 			form.Controls.Add(new NavigationBar { ID = "nbPageEditor", Buttons = "Close|OnClose" });
-			Controls.Add(new LiteralControl("</body></html>"));
 		}
 	}
 }

@@ -33,27 +33,19 @@ namespace Welririx.Core.AgencyUtils
 	}
 
 	/// <summary>The dialog's page (served through Web.config as ~/WxCreateDetailPage.axd, no markup).</summary>
-	public class CreateDetailPage : Welririx.UI.Web.Controls.Page, IRequiresSessionState
+	public class CreateDetailPage : CodePage
 	{
 		public const string Url = "~/WxCreateDetailPage.axd";
 
-		public CreateDetailPage() { AppRelativeVirtualPath = Url; }
+		public CreateDetailPage() : base(Url) { }
 
-		protected override void OnPreInit(EventArgs e)
+		protected override void Build(HtmlForm form, AppletWindow w)
 		{
-			base.OnPreInit(e);
-			int id;
-			AppletWindow w = int.TryParse(Request.QueryString["wxw"], out id) ? HostOf(Context).Window(id) : null;
-			Controls.Add(new LiteralControl("<!DOCTYPE html>\n<html><head><title>" + HttpUtility.HtmlEncode(w?.Title) + "</title><link rel=\"stylesheet\" href=\"" +
-				ResolveUrl("~/Welririx.css") + "\" /></head><body>"));
-			var form = new HtmlForm { ID = "frmCreatePage" };
-			Controls.Add(form);
 			form.Controls.Add(new LiteralControl("<p>Namespace: " + HttpUtility.HtmlEncode(w?.Applet.GetStateValue("Namespace") as string) + "<br />Folder: " +
 				HttpUtility.HtmlEncode(w?.Applet.GetStateValue("Folder") as string) + "</p><p>Page class: "));
 			form.Controls.Add(new EditBox { ID = "ebClassName" });
 			form.Controls.Add(new LiteralControl("</p>"));
 			form.Controls.Add(new NavigationBar { ID = "nbCreatePage", Buttons = "Create|OnCreate;Cancel|OnCancel" });
-			Controls.Add(new LiteralControl("</body></html>"));
 		}
 	}
 }

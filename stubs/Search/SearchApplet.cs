@@ -185,27 +185,19 @@ namespace Welririx.Search
 	/// navigation bar with the search rules, then the applet's search view swapped into "uccSearch",
 	/// or the generic search's own box and grid.
 	/// </summary>
-	public class SearchPage : Welririx.UI.Web.Controls.Page, IRequiresSessionState
+	public class SearchPage : CodePage
 	{
 		public const string Url = "~/WxSearch.axd";
 		public const string ViewContainer = "uccSearch";
 		public const string ResultsGridId = "gSearchResults";
 
-		public SearchPage() { AppRelativeVirtualPath = Url; }
+		public SearchPage() : base(Url) { }
 
-		protected override void OnPreInit(EventArgs e)
+		protected override void Build(HtmlForm form, AppletWindow w)
 		{
-			base.OnPreInit(e);
-			int id;
-			AppletWindow w = int.TryParse(Request.QueryString["wxw"], out id) ? HostOf(Context).Window(id) : null;
-			Controls.Add(new LiteralControl("<!DOCTYPE html>\n<html><head><title>" + HttpUtility.HtmlEncode(w?.Title ?? "Search") +
-				"</title><link rel=\"stylesheet\" href=\"" + ResolveUrl("~/Welririx.css") + "\" /></head><body>"));
-			var form = new HtmlForm { ID = "frmSearch" };
-			Controls.Add(form);
 			form.Controls.Add(new NavigationBar { ID = "nbSearch", Buttons = "Search|OnSearch;Select|OnSelect;Clear|OnClear;Close|OnClose" });
 			if (w?.Applet is GenericSearchApplet generic) generic.BuildView(form, w);
 			else form.Controls.Add(new UserControlContainer { ID = ViewContainer });
-			Controls.Add(new LiteralControl("</body></html>"));
 		}
 	}
 }

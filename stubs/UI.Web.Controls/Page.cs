@@ -315,6 +315,28 @@ namespace Welririx.UI.Web.Controls
 		}
 	}
 
+	/// <summary>A platform page with no markup (served through Web.config): it builds its controls in code for its window.</summary>
+	public abstract class CodePage : Page, System.Web.SessionState.IRequiresSessionState
+	{
+		protected CodePage(string url) { AppRelativeVirtualPath = url; }
+
+		/// <summary>Adds the page's controls to its form.</summary>
+		protected abstract void Build(System.Web.UI.HtmlControls.HtmlForm form, AppletWindow w);
+
+		protected override void OnPreInit(EventArgs e)
+		{
+			base.OnPreInit(e);
+			int id;
+			AppletWindow w = int.TryParse(Request.QueryString["wxw"], out id) ? HostOf(Context).Window(id) : null;
+			Controls.Add(new LiteralControl("<!DOCTYPE html>\n<html><head><title>" + HttpUtility.HtmlEncode(w?.Title) + "</title><link rel=\"stylesheet\" href=\"" +
+				ResolveUrl("~/Welririx.css") + "\" /></head><body>"));
+			var form = new System.Web.UI.HtmlControls.HtmlForm { ID = "frm" + GetType().Name };
+			Controls.Add(form);
+			Build(form, w);
+			Controls.Add(new LiteralControl("</body></html>"));
+		}
+	}
+
 	/// <summary>A page that shows a content item.</summary>
 	public class InfoViewerPage : Page { }
 }
