@@ -25,6 +25,7 @@ error_log $run/nginx-error.log;
 events { worker_connections 64; }
 http {
   access_log off;
+  include /etc/nginx/mime.types;
   client_body_temp_path $run/tmp;
   fastcgi_temp_path $run/tmp;
   proxy_temp_path $run/tmp;
