@@ -141,8 +141,7 @@ namespace Welririx.CDR.Building
 			Result res = LoadByKey();
 			if (res.HasFailed || res.IsNoDataFound)
 				return res;
-			foreach (Component link in InspectionTypes.Cast<Component>().Concat(ReviewTypes.Cast<Component>()))
-				res += link.Delete();
+			res += InspectionTypes.Delete() + ReviewTypes.Delete();
 			return res.IsSuccess ? base.Delete() : res;
 		}
 	}
@@ -187,14 +186,14 @@ namespace Welririx.CDR.Building
 	/// <summary>
 	/// A group the fee schedule files fee types under. The code is the natural ID.
 	/// </summary>
-	public class FeeGroup : Component, IFeeGroup
+	public class FeeGroup : BldgComponent, IFeeGroup
 	{
 		protected override string[] KeyFields => new[] { "FeeGroupKey" };
 		protected override string[] IDFields => new[] { "Code" };
 
 		public int FeeGroupKey { get => Get<int>("FeeGroupKey"); set => Set("FeeGroupKey", value); }
 		public string Code { get => Get<string>("Code"); set => Set("Code", value); }
-		public string Description { get => Get<string>("Description") ?? NullDefault.StringDefault; set => Set("Description", value); }
+		public string Description { get => Text("Description"); set => Set("Description", value); }
 
 		/// <summary>
 		/// The fee types of the group with the given code, in application type order: columns group

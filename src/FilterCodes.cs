@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using Welririx.Core;
 using Welririx.Core.Business;
 
@@ -30,12 +29,12 @@ namespace Welririx.CDR.Building
 	/// Base of the code lookups: code, description and the dates it is in effect. A code that
 	/// exists is not added again.
 	/// </summary>
-	public abstract class FilterCode : Component, IFilterCode
+	public abstract class FilterCode : BldgComponent, IFilterCode
 	{
 		protected override string[] KeyFields => new[] { "Code" };
 
 		/// <summary>An unset code reads as "" (a status check's result is optional, and its rules take the code's Length).</summary>
-		public string Code { get => Get<string>("Code") ?? NullDefault.StringDefault; set => Set("Code", value); }
+		public string Code { get => Text("Code"); set => Set("Code", value); }
 		public string Description { get => Get<string>("Description"); set => Set("Description", value); }
 		/// <summary>DateTime.MinValue means no date (stored empty).</summary>
 		public DateTime EffectiveDate { get => Get<DateTime>("EffectiveDate"); set => Set("EffectiveDate", value == DateTime.MinValue ? (object)null : value); }
@@ -57,8 +56,7 @@ namespace Welririx.CDR.Building
 		{
 			Result res = base.Delete();
 			if (res.IsSuccess && !res.IsNoDataFound)
-				foreach (Component link in GroupLinks.Cast<Component>())
-					res += link.Delete();
+				res += GroupLinks.Delete();
 			return res;
 		}
 	}

@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using Welririx.Core;
 using Welririx.Core.Business;
 
@@ -149,8 +148,7 @@ namespace Welririx.CDR.Building
 				return new Result(6007, ResultSeverity.Error, "Remove ApplicationType-WorkType Group link before deleting this group.");
 			foreach (IComponentCollection links in new IComponentCollection[] { ApplicationTypeLinks, WorkTypeLinks, OccupancyTypeLinks,
 				InspectionTypeLinks, InspectionResultLinks, ReviewTypeLinks, ReviewResultLinks })
-				foreach (Component link in links.Cast<Component>())
-					res += link.Delete();
+				res += links.Delete();
 			return res.IsSuccess ? base.Delete() : res;
 		}
 	}

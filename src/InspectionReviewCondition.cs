@@ -12,7 +12,7 @@ namespace Welririx.CDR.Building
 	/// Common part of inspection, review and condition types: a code within an application type,
 	/// added on either at application-type level (milestone 1) or at one milestone.
 	/// </summary>
-	public abstract class BldgTypeBase : BldgComponent
+	public abstract class BldgTypeBase : BldgComponent, IBldgType
 	{
 		/// <summary>The key field, e.g. "InspectionTypeKey".</summary>
 		protected abstract string Key { get; }
@@ -105,9 +105,9 @@ namespace Welririx.CDR.Building
 		}
 	}
 
-	public interface IInspectionType : IComponent
+	/// <summary>What inspection, review and condition types share (see BldgTypeBase).</summary>
+	public interface IBldgType : IComponent
 	{
-		int InspectionTypeKey { get; set; }
 		string Code { get; set; }
 		string Description { get; set; }
 		DateTime EffectiveDate { get; set; }
@@ -115,6 +115,11 @@ namespace Welririx.CDR.Building
 		IApplicationType ApplicationType { get; set; }
 		IApplicationProcessState AddOnProcessState { get; }
 		IEventHandler AddOnConditionFormula { get; }
+	}
+
+	public interface IInspectionType : IBldgType
+	{
+		int InspectionTypeKey { get; set; }
 		IEventHandler MaximumInspectionFormula { get; }
 		IEventHandler AssignmentGroupFormula { get; }
 		IEventHandler ScheduleConditionFormula { get; }
@@ -165,16 +170,9 @@ namespace Welririx.CDR.Building
 		public int MaximumInspectionFee { get => GetFilter("MaximumInspectionFee"); set => SetFilter("MaximumInspectionFee", value); }
 	}
 
-	public interface IReviewType : IComponent
+	public interface IReviewType : IBldgType
 	{
 		int ReviewTypeKey { get; set; }
-		string Code { get; set; }
-		string Description { get; set; }
-		DateTime EffectiveDate { get; set; }
-		DateTime ExpireDate { get; set; }
-		IApplicationType ApplicationType { get; set; }
-		IApplicationProcessState AddOnProcessState { get; }
-		IEventHandler AddOnConditionFormula { get; }
 		IEventHandler AssignmentGroupFormula { get; }
 		IDepartment Department { get; }
 		IReviewDetailTypeCollection ReviewDetailTypes { get; }
@@ -229,16 +227,9 @@ namespace Welririx.CDR.Building
 		public string Department { get; set; }
 	}
 
-	public interface IConditionType : IComponent
+	public interface IConditionType : IBldgType
 	{
 		int ConditionTypeKey { get; set; }
-		string Code { get; set; }
-		string Description { get; set; }
-		DateTime EffectiveDate { get; set; }
-		DateTime ExpireDate { get; set; }
-		IApplicationType ApplicationType { get; set; }
-		IApplicationProcessState AddOnProcessState { get; }
-		IEventHandler AddOnConditionFormula { get; }
 		Result ValidateConditionType();
 		Result GetDistinctConditionTypes(ref DataSet ds, string codeFilter, int processStateKey);
 	}

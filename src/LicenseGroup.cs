@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using Welririx.Core;
 using Welririx.Core.Business;
 
@@ -40,13 +39,13 @@ namespace Welririx.CDR.Building
 	/// A group of contractor licences an application (or one of its milestones) requires. The
 	/// description is unique within the application type.
 	/// </summary>
-	public class LicenseGroup : Component, ILicenseGroup
+	public class LicenseGroup : BldgComponent, ILicenseGroup
 	{
 		protected override string[] KeyFields => new[] { "LicenseGroupKey" };
 		protected override string[] IDFields => new[] { "Description", "ApplicationType" };
 
 		public int LicenseGroupKey { get => Get<int>("LicenseGroupKey"); set => Set("LicenseGroupKey", value); }
-		public string Description { get => Get<string>("Description") ?? NullDefault.StringDefault; set => Set("Description", value); }
+		public string Description { get => Text("Description"); set => Set("Description", value); }
 		public IApplicationType ApplicationType { get => Child<ApplicationType>("ApplicationType"); set => SetChild("ApplicationType", value); }
 		public DateTime EffectiveDate { get => Get<DateTime>("EffectiveDate"); set => Set("EffectiveDate", value); }
 		public DateTime ExpireDate { get => Get<DateTime>("ExpireDate"); set => Set("ExpireDate", value); }
@@ -71,8 +70,7 @@ namespace Welririx.CDR.Building
 			Result res = LoadByKey();
 			if (res.HasFailed || res.IsNoDataFound)
 				return res;
-			foreach (Component type in LicenseGroupTypes.Cast<Component>())
-				res += type.Delete();
+			res += LicenseGroupTypes.Delete();
 			return res.IsSuccess ? base.Delete() : res;
 		}
 	}

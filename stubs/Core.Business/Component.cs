@@ -225,7 +225,7 @@ namespace Welririx.Core.Business
 
 		public virtual Result Load(DBOperativeCollection where)
 		{
-			var row = Store.Table(TableName).FirstOrDefault(r => where == null || where.Matches((f, id) => SearchPath.Read(GetType(), r, id)));
+			var row = Store.Table(TableName).FirstOrDefault(r => SearchPath.Matches(GetType(), r, where));
 			if (row == null) return Result.NoDataFound;
 			Fill(row); IsLoaded = true;
 			return Result.Success;
@@ -237,7 +237,7 @@ namespace Welririx.Core.Business
 			lock (Store.Lock)
 			{
 				var table = Store.Table(TableName);
-				if (KeyFields.Length == 1 && ComponentRegistry.FieldType(GetType(), KeyFields[0]) == typeof(int) && !HasValue(FieldValue(KeyFields[0]) is int k && k > 1 ? (object)k : null))
+				if (KeyFields.Length == 1 && ComponentRegistry.FieldType(GetType(), KeyFields[0]) == typeof(int) && !(FieldValue(KeyFields[0]) is int k && k > 1))
 				{
 					int max = table.Select(r => r.TryGetValue(KeyFields[0], out var v) ? Converter.CastToInt(v) : 0).DefaultIfEmpty(1).Max();
 					values[KeyFields[0]] = Math.Max(max, 1) + 1;
@@ -335,6 +335,10 @@ namespace Welririx.Core.Business
 			return found.Count == 0 ? null : found.Count == 1 ? found[0] : found;
 		}
 
+		/// <summary>Whether a stored row of the class meets the where list (with none, every row does).</summary>
+		public static bool Matches(Type cls, Dictionary<string, object> row, DBOperativeCollection where) =>
+			where == null || where.Matches((f, id) => Read(cls, row, id));
+
 		static void Walk(object cur, string[] parts, int i, Values found)
 		{
 			if (cur == null) return;
@@ -403,7 +407,7 @@ namespace Welririx.Core.Business
 			if (orderByList != null && orderByList.Count > 0 && orderByList[0] is IDOperativeByCommonID o)
 				orderBy = o.CommonID.Substring(o.CommonID.LastIndexOf('.') + 1);
 			lock (Store.Lock)
-				return Fill(Store.Table(TableName).Where(r => where == null || where.Matches((f, id) => SearchPath.Read(ItemType, r, id))).ToList());
+				return Fill(Store.Table(TableName).Where(r => SearchPath.Matches(ItemType, r, where)).ToList());
 		}
 
 		public Result Add(IComponent item) { items.Add((Component)item); return Result.Success; }

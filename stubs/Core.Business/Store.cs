@@ -117,13 +117,19 @@ namespace Welririx.Core.Business
 			return types;
 		}
 
-		/// <summary>The Welririx assemblies of the application, loaded from its folder where they are not yet.</summary>
+		static bool folderLoaded;
+
+		/// <summary>The Welririx assemblies of the application; the first call loads those of its folder that are not yet.</summary>
 		public static IEnumerable<Assembly> Assemblies()
 		{
-			string dir = AppDomain.CurrentDomain.RelativeSearchPath ?? AppDomain.CurrentDomain.BaseDirectory;
-			foreach (string d in dir.Split(';').Where(Directory.Exists))
-				foreach (string f in Directory.GetFiles(d, "Welririx*.dll"))
-					try { AppDomain.CurrentDomain.Load(AssemblyName.GetAssemblyName(f)); } catch (Exception) { }
+			if (!folderLoaded)
+			{
+				string dir = AppDomain.CurrentDomain.RelativeSearchPath ?? AppDomain.CurrentDomain.BaseDirectory;
+				foreach (string d in dir.Split(';').Where(Directory.Exists))
+					foreach (string f in Directory.GetFiles(d, "Welririx*.dll"))
+						try { AppDomain.CurrentDomain.Load(AssemblyName.GetAssemblyName(f)); } catch (Exception) { }
+				folderLoaded = true;
+			}
 			return AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic && a.GetName().Name.StartsWith("Welririx"));
 		}
 

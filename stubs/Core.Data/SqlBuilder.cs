@@ -1,7 +1,7 @@
 // Stand-in for the Welririx platform (not the real platform): the query builder. The query is
 // evaluated over the in-memory store: the table is the component class named by the first common id
 // (family "CDR.Building" + "StatusCodeLink" = Welririx.CDR.Building.StatusCodeLink), the where list
-// and the selected columns follow their common-id paths from its rows.
+// and the selected columns follow their common-id paths from its rows (SearchPath).
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -58,11 +58,11 @@ namespace Welririx.Core.Data
 			string table = ((Component)Activator.CreateInstance(cls)).TableName;
 			List<Dictionary<string, object>> rows;
 			lock (Store.Lock)
-				rows = Store.Table(table).Where(r => wheres == null || wheres.Matches((f, id) => Read(cls, r, id))).ToList();
+				rows = Store.Table(table).Where(r => SearchPath.Matches(cls, r, wheres)).ToList();
 			if (orders.Count > 0)
 			{
-				IOrderedEnumerable<Dictionary<string, object>> sorted = rows.OrderBy(r => Read(cls, r, orders[0]), ValueComparer.Instance);
-				foreach (string o in orders.Skip(1)) sorted = sorted.ThenBy(r => Read(cls, r, o), ValueComparer.Instance);
+				IOrderedEnumerable<Dictionary<string, object>> sorted = rows.OrderBy(r => SearchPath.Read(cls, r, orders[0]), ValueComparer.Instance);
+				foreach (string o in orders.Skip(1)) sorted = sorted.ThenBy(r => SearchPath.Read(cls, r, o), ValueComparer.Instance);
 				rows = sorted.ToList();
 			}
 			var dt = new DataTable(clsName);
@@ -77,47 +77,12 @@ namespace Welririx.Core.Data
 			var seen = new HashSet<string>();
 			foreach (var r in rows)
 			{
-				object[] values = columns.Select(c => Read(cls, r, c) ?? DBNull.Value).ToArray();
+				object[] values = columns.Select(c => SearchPath.Read(cls, r, c) ?? DBNull.Value).ToArray();
 				if (SelectDistinct && !seen.Add(string.Join("\u0001", values.Select(IDOperativeByCommonID.Norm)))) continue;
 				dt.Rows.Add(values);
 			}
 			result = new DataSetPager(dt);
 			return dt.Rows.Count == 0 ? Result.NoDataFound : Result.Success;
-		}
-
-		/// <summary>
-		/// Reads a common-id path from a stored row. A held component is followed to its own row; its
-		/// class is the one the property actually holds (an interface can have several classes).
-		/// </summary>
-		static object Read(Type cls, Dictionary<string, object> row, string commonId)
-		{
-			string[] parts = commonId.Split('.');
-			object cur = null;
-			for (int i = parts.Length > 1 && parts[0] == cls.Name ? 1 : 0; i < parts.Length; i++)
-			{
-				if (row == null || !row.TryGetValue(parts[i], out cur)) return null;
-				if (i == parts.Length - 1 || cur == null) break;
-				cls = ChildType(cls, parts[i]);
-				if (cls == null) return null;
-				var held = (Component)Activator.CreateInstance(cls);
-				held.SetKeyQuietly(cur);
-				lock (Store.Lock) row = held.FindRow(new[] { held.KeyFieldsPublic[0] });
-			}
-			return cur;
-		}
-
-		static readonly Dictionary<string, Type> childTypes = new Dictionary<string, Type>();
-
-		static Type ChildType(Type cls, string property)
-		{
-			lock (childTypes)
-			{
-				if (childTypes.TryGetValue(cls.FullName + "." + property, out Type t)) return t;
-				PropertyInfo p = cls.GetProperties().FirstOrDefault(x => x.Name == property);
-				if (p != null && typeof(IComponent).IsAssignableFrom(p.PropertyType))
-					t = (p.GetValue(Activator.CreateInstance(cls)) as Component)?.GetType() ?? ComponentRegistry.ClassFor(p.PropertyType);
-				return childTypes[cls.FullName + "." + property] = t;
-			}
 		}
 
 		/// <summary>The DbColumn name of the property a common id ends at, if it declares one.</summary>

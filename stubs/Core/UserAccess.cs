@@ -6,6 +6,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Welririx.Core.Business;
+using static Welririx.Core.AccessControl.AccessGroup;
 
 namespace Welririx.Core
 {
@@ -76,7 +77,6 @@ namespace Welririx.Core
 		}
 
 		static Dictionary<string, object> Group(int key) => key <= 1 ? null : Store.Table("AccessGroup").FirstOrDefault(g => Int(g, "AccessGroupKey") == key);
-		static int Int(Dictionary<string, object> row, string field) => row.TryGetValue(field, out var v) ? Converter.CastToInt(v) : 0;
 		static bool SameName(Dictionary<string, object> row, string field, string name) => string.Equals(Converter.CastToString(row.TryGetValue(field, out var v) ? v : null), name, System.StringComparison.OrdinalIgnoreCase);
 		static Result NotFound(string what) => new Result(StandardSQL.SearchResult_NoItemFound, ResultSeverity.Error, "No access item or group found for " + what + ".");
 	}

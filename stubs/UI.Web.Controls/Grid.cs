@@ -176,8 +176,7 @@ namespace Welririx.UI.Web.Controls
 		internal GridColumn FindColumn(string id, bool byBind)
 		{
 			var cols = Columns.Cast<GridColumn>();
-			return byBind ? cols.FirstOrDefault(c => c.Bind == id) ?? cols.FirstOrDefault(c => c.ID == id)
-				: cols.FirstOrDefault(c => c.ID == id) ?? cols.FirstOrDefault(c => c.Bind == id);
+			return byBind ? cols.FirstOrDefault(c => c.Bind == id) ?? cols.FirstOrDefault(c => c.ID == id) : Columns[id];
 		}
 
 		GridRow NewRow() => new GridRow(this, "r" + nextRow++);
@@ -320,14 +319,7 @@ namespace Welririx.UI.Web.Controls
 		}
 
 		/// <summary>Writes a cell; the row EditorRecord is the row being edited.</summary>
-		public Result SetCellValue(string rowId, WebGridColumn column, object value)
-		{
-			GridRow r = FindRow(rowId);
-			GridColumn c = column == null ? null : FindColumn(column.Key, false);
-			if (r == null || c == null) return Result.NoDataFound;
-			r.Values[c.Key] = value ?? "";
-			return Result.Success;
-		}
+		public Result SetCellValue(string rowId, WebGridColumn column, object value) => column == null ? Result.NoDataFound : SetCellData(rowId, column.Key, value);
 
 		/// <summary>Finds the in-memory item behind a row by its key.</summary>
 		public Result FindSelectedComponent(int key, IEnumerable collection, out IComponent found)
@@ -544,12 +536,18 @@ namespace Welririx.UI.Web.Controls
 			}
 			if (state.AllowAdd || state.EditingExisting) RenderEditor(w, page, win, cols, js);
 			w.Write("</table>");
-			foreach (var m in win.ValidationMessages.Where(m => m.Key == key || m.Key == ID))
+			WriteMessages(w, page, win.ValidationMessages.Where(m => m.Key == key || m.Key == ID));
+			w.Write("</div>");
+		}
+
+		/// <summary>Writes validation messages beside the grid or a cell (the page does not repeat them at the top).</summary>
+		static void WriteMessages(HtmlTextWriter w, Page page, IEnumerable<KeyValuePair<string, string>> messages)
+		{
+			foreach (var m in messages)
 			{
 				page.ShownMessages.Add(m);
 				w.Write("<div class=\"wxval\">{0}</div>", HttpUtility.HtmlEncode(m.Value));
 			}
-			w.Write("</div>");
 		}
 
 		void RenderEditor(HtmlTextWriter w, Page page, AppletWindow win, List<GridState.GridColumn> cols, string js)
@@ -573,11 +571,7 @@ namespace Welririx.UI.Web.Controls
 				else w.Write("<input type=\"text\" name=\"{0}\" value=\"{1}\"{2} />", name, HttpUtility.HtmlAttributeEncode(Text(ed.Get(c))), c.MaxSize > 0 ? " maxlength=\"" + c.MaxSize + "\"" : "");
 				if (!string.IsNullOrEmpty(c.LookupRule))
 					w.Write(" <input type=\"button\" value=\"...\" onclick=\"return wx('{0}','{1}');\" />", HttpUtility.JavaScriptStringEncode(c.LookupRule), HttpUtility.JavaScriptStringEncode(state.ID + "!" + c.ID));
-				foreach (var m in win.ValidationMessages.Where(m => m.Key == state.ID + "!" + c.ID || m.Key == ID + "!" + c.ID))
-				{
-					page.ShownMessages.Add(m);
-					w.Write("<div class=\"wxval\">{0}</div>", HttpUtility.HtmlEncode(m.Value));
-				}
+				WriteMessages(w, page, win.ValidationMessages.Where(m => m.Key == state.ID + "!" + c.ID || m.Key == ID + "!" + c.ID));
 				w.Write("</td>");
 			}
 			w.Write("<td><input type=\"button\" value=\"{0}\" onclick=\"return wx('__grid','{1}','','save','');\" /> <input type=\"button\" value=\"Cancel\" onclick=\"return wx('__grid','{1}','','cancel','');\" /></td></tr>",

@@ -155,7 +155,7 @@ namespace Welririx.UI.Web.Controls
 			foreach (var c in All(this).Where(c => c is IValueControl && c.ID != null))
 			{
 				collected.Add(c);
-				string key = c.NamingContainer is System.Web.UI.Page ? c.ID : c.ClientID;
+				string key = KeyOf(c);
 				Window.DecoratedNames[c.ID] = key;
 				var v = (IValueControl)c;
 				if (!posted && Window.ControlValues.ContainsKey(key)) v.Value = Window.ControlValues[key];
@@ -235,7 +235,7 @@ namespace Welririx.UI.Web.Controls
 				ClientScript.RegisterStartupScript(typeof(Page), "wxfocus", "var e=document.getElementById('" + HttpUtility.JavaScriptStringEncode(focus.ClientId) + "');if(e)e.focus();", true);
 			foreach (var c in All(this).Where(c => c is IValueControl && c.ID != null))
 			{
-				string key = c.NamingContainer is System.Web.UI.Page ? c.ID : c.ClientID;
+				string key = KeyOf(c);
 				Window.DecoratedNames[c.ID] = key;
 				var v = (IValueControl)c;
 				if (!string.IsNullOrEmpty(v.Bind) && !Window.ChangedValues.ContainsKey(key) && ReadBound(v.Bind, out object bound)) Window.ControlValues[key] = bound;
@@ -272,12 +272,10 @@ namespace Welririx.UI.Web.Controls
 		/// <summary>Reads a bound property ("ApplType.Description") from the applet's component list.</summary>
 		bool ReadBound(string bind, out object value)
 		{
-			string[] parts = bind.Split('.');
-			object cur = Window.Applet.CompList.GetByID(parts[0]);
-			for (int i = 1; i < parts.Length && cur != null; i++)
-				cur = cur.GetType().GetProperty(parts[i])?.GetValue(cur);
-			value = cur is Welririx.Core.Business.IComponent held ? held.PrimaryKey : cur;
-			return parts.Length > 1 && Window.Applet.CompList.GetByID(parts[0]) != null;
+			int dot = bind.IndexOf('.');
+			var comp = dot < 0 ? null : Window.Applet.CompList.GetByID(bind.Substring(0, dot));
+			value = GridState.ReadPath(comp, comp == null ? null : bind.Substring(dot + 1));
+			return comp != null;
 		}
 
 		static string Js(string s) => HttpUtility.HtmlAttributeEncode(HttpUtility.JavaScriptStringEncode(s ?? ""));

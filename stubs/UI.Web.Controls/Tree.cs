@@ -79,8 +79,9 @@ namespace Welririx.UI.Web.Controls
 			TreeNodeState parent = Node(parentId);
 			parent.Loaded = true;
 			parent.Leaf = false;
-			if (Nodes.TryGetValue(node.NodeId, out var old)) Remove(node.NodeId);
-			var n = new TreeNodeState { Node = node, ParentId = parentId, Expanded = node.IsInitiallyExpanded };
+			Remove(node.NodeId);
+			// A node added as not expandable is a leaf: loaded, with no children to ask for.
+			var n = new TreeNodeState { Node = node, ParentId = parentId, Expanded = node.IsInitiallyExpanded, Leaf = !expandable, Loaded = !expandable };
 			Nodes[node.NodeId] = n;
 			parent.Children.Add(node.NodeId);
 			if (parent.Node.IsSortedByText)

@@ -176,7 +176,7 @@ namespace Welririx.UI.Web
 			w.Closed = true;
 			AppletWindow opener = wholeView ? null : w.Opener;
 			Result r = Result.Success;
-			if (opener != null && opener.Applet == a && !wholeView)
+			if (opener != null && opener.Applet == a)
 			{
 				Target = opener;
 				a.CurrentWindow = opener;
