@@ -3,7 +3,6 @@ using System.Linq;
 using Welririx.Core;
 using Welririx.Core.AccessControl;
 using Welririx.UI.Web;
-using Welririx.UI.Web.Controls;
 using Xunit;
 
 namespace Welririx.CDR.Building.Tests
@@ -14,18 +13,11 @@ namespace Welririx.CDR.Building.Tests
 		const string Ns = "Welririx.CDR.Building.";
 		const string CheckTypeBox = "uccCheckType_uc_ebCheckType";
 
-		/// <summary>Selects the grid row whose key is given, as a click on it does.</summary>
-		void Pick(AppletWindow w, string grid, object key)
-		{
-			var row = Grid(w, grid).Rows.Cast<GridState.GridRow>().First(r => Converter.CastToString(r.Key) == Converter.CastToString(key));
-			Host.GridAction(w, Grid(w, grid).ID, "select", row.RowId);
-		}
-
 		/// <summary>Opens an editor with the arguments the process manager passes: ({ collection, item, mode }[, milestone node]).</summary>
 		AppletWindow Editor(string applet, object collection, object item, string mode, params object[] more) =>
 			OpenView(Ns + applet, new object[] { new ArrayList { collection, item, mode } }.Concat(more).ToArray());
 
-		static T Stored<T>(int key) where T : Welririx.Core.Business.Component, new()
+		static T Loaded<T>(int key) where T : Welririx.Core.Business.Component, new()
 		{
 			var c = new T { PrimaryKey = key };
 			Assert.Equal(Result.Success, c.LoadByKey());
@@ -35,7 +27,7 @@ namespace Welririx.CDR.Building.Tests
 		[Fact]
 		public void WizardFromTheStartPageCreatesAPageAndHandsBackItsClass()
 		{
-			var wizard = OpenView(Ns + "BldgApplicationDetailWiz", Stored<ApplicationDetailType>(2));
+			var wizard = OpenView(Ns + "BldgApplicationDetailWiz", Loaded<ApplicationDetailType>(2));
 			Assert.Equal("BldgDetail1.aspx", wizard.Url.Substring(2));
 			Assert.Equal("2", wizard.ControlValues["rbaBldgDetail1"]);
 
@@ -56,8 +48,7 @@ namespace Welririx.CDR.Building.Tests
 			var list = OpenView(Ns + "BldgApplicationDetailsPopupApplet");
 			Assert.Equal(new[] { "Contacts", "Valuation", "Valuation" }, Column(list, "DetailTypeGrid", "gridColumn1"));
 
-			Pick(list, "DetailTypeGrid", 3);
-			Host.Invoke(list, "OnSelect");
+			Pick(list, "DetailTypeGrid", null, 3);
 
 			Assert.Equal(new object[] { Ns + "Addon", "ContactsDetail", 3 }, Host.LastReturn.Select(v => v is int ? v : Converter.CastToString(v)).ToArray());
 		}
@@ -77,16 +68,10 @@ namespace Welririx.CDR.Building.Tests
 			detail.DisplayOrder = 3;
 			detail.IsShownInStartApplication = true;
 
-			Host.Invoke(w, "OnProcessStatePopup");
-			var milestones = ShowView(Host.Target);
-			Pick(milestones, "gMilestones", "PLANREVIEW");
-			Host.Invoke(milestones, "OnSelect");
+			Pick(LookUp(w, "btnProcessState", "OnProcessStatePopup"), "gMilestones", null, "PLANREVIEW");
 			Assert.Equal("PLANREVIEW", detail.AddOnProcessState.Code);
 
-			Host.Invoke(w, "OnConditionFormulaPopup");
-			var formulas = ShowView(Host.Target);
-			Pick(formulas, "gFormulas", 10);
-			Host.Invoke(formulas, "OnSelect");
+			Pick(LookUp(w, "btnConditionFormula", "OnConditionFormulaPopup"), "gFormulas", null, 10);
 			Assert.Equal("Commercial Occupancy", w.ControlValues["ebConditionFormula"]);
 
 			Host.Invoke(w, "OnPageClass");
@@ -94,9 +79,7 @@ namespace Welririx.CDR.Building.Tests
 			Assert.Equal("1", wizard.ControlValues["rbaBldgDetail1"]);
 			wizard.ControlValues["rbaBldgDetail1"] = "3";
 			Host.Invoke(wizard, "OnNext");
-			var list = ShowView(Host.Target);
-			Pick(list, "DetailTypeGrid", 3);
-			Host.Invoke(list, "OnSelect");
+			Pick(ShowView(Host.Target), "DetailTypeGrid", null, 3);
 			Assert.True(wizard.Closed);
 			Assert.Equal(Ns + "Addon.ContactsDetail", detail.ClassName);
 
@@ -105,7 +88,7 @@ namespace Welririx.CDR.Building.Tests
 			Assert.True(w.Closed);
 			Assert.Same(detail, Host.LastReturn.Single());
 			Assert.Contains(detail, details.Cast<object>());
-			var stored = Stored<ApplicationDetailType>(detail.ApplicationDetailTypeKey);
+			var stored = Loaded<ApplicationDetailType>(detail.ApplicationDetailTypeKey);
 			Assert.Equal(new object[] { "Permit notes", 3, true, 3, 10, 2, "CDR/BuildingApplication/ContactsDetail.aspx" },
 				new object[] { stored.Description, stored.DisplayOrder, stored.IsShownInStartApplication, stored.AddOnProcessState.ProcessStateKey,
 					stored.AddOnConditionFormula.HandlerKey, stored.ApplicationType.ApplicationTypeKey, stored.PagePath });
@@ -117,7 +100,7 @@ namespace Welririx.CDR.Building.Tests
 		[Fact]
 		public void EditingAReviewDetailTypeMovesItAndRenamesItsAccess()
 		{
-			var applType = Stored<ApplicationType>(2);
+			var applType = Loaded<ApplicationType>(2);
 			var details = new ReviewDetailTypeCollection();
 			foreach (IReviewType type in applType.ReviewTypes)
 				foreach (IReviewDetailType d in type.ReviewDetailTypes)
@@ -145,11 +128,11 @@ namespace Welririx.CDR.Building.Tests
 			Host.Invoke(w, "OnSave");
 
 			Assert.True(w.Closed);
-			var stored = Stored<ReviewDetailType>(2);
+			var stored = Loaded<ReviewDetailType>(2);
 			Assert.Equal(new object[] { "Review remarks", 3, Ns + "Addon.ReviewComments" }, new object[] { stored.Description, stored.ReviewType.ReviewTypeKey, stored.ClassName });
 			Assert.Equal(126, stored.AccessItem.AccessId);
-			Assert.Equal("Review remarks", Stored<AccessItem>(126).AccessName);
-			Assert.Equal("Review remarks", Stored<AccessGroup>(53).AccessGroupName);
+			Assert.Equal("Review remarks", Loaded<AccessItem>(126).AccessName);
+			Assert.Equal("Review remarks", Loaded<AccessGroup>(53).AccessGroupName);
 		}
 
 		[Fact]
@@ -165,7 +148,7 @@ namespace Welririx.CDR.Building.Tests
 			Host.Invoke(wizard, "OnNext");
 
 			Assert.True(wizard.Closed);
-			Assert.Equal("Page is used by: \r\n\r\nApplication Type:\t" + Stored<ApplicationType>(2).ApplicationType + "\r\nDetail Type:\tValuation\r\n", LastMessage);
+			Assert.Equal("Page is used by: \r\n\r\nApplication Type:\t" + Loaded<ApplicationType>(2).ApplicationType + "\r\nDetail Type:\tValuation\r\n", LastMessage);
 			Assert.Equal(Ns + "Addon.ValuationDetail", shared.ClassName);
 
 			// a page no other detail type uses goes
@@ -179,7 +162,7 @@ namespace Welririx.CDR.Building.Tests
 			Host.Invoke(wizard, "OnNext");
 			Host.Invoke(w, "OnSave");
 
-			var stored = Stored<ApplicationDetailType>(3);
+			var stored = Loaded<ApplicationDetailType>(3);
 			Assert.Equal(new[] { "", "" }, new[] { stored.ClassName, stored.PagePath });
 			Assert.Equal(3, stored.AddOnProcessState.ProcessStateKey);
 		}
@@ -209,7 +192,7 @@ namespace Welririx.CDR.Building.Tests
 			Host.Invoke(w, "OnSave");
 
 			Assert.True(w.Closed);
-			var stored = Stored<ReviewDetailType>(milestone.ReviewDetailTypeKey);
+			var stored = Loaded<ReviewDetailType>(milestone.ReviewDetailTypeKey);
 			Assert.Equal(new object[] { 2, 1 }, new object[] { stored.ReviewType.ReviewTypeKey, stored.AddOnProcessState.ProcessStateKey });
 			Result r = Result.Success;
 			Assert.Equal(stored.AccessItem.AccessId, WelririxUser.Current.GetAccessId("CDR/Building/Details/Review Details/Structural notes/Structural notes", ref r));

@@ -65,29 +65,22 @@ namespace Welririx.CDR.Building.Tests
 		public void GridAddsChangesAndDeletesCodesWithTheCodesMessages(CDRFilterCodeGroupType type, string table)
 		{
 			var w = OpenPopup(new object[] { type, null, "" });
-			Host.GridType(w, GridId, "gcDescription", "Temporary code");
-			Host.GridAction(w, GridId, "save");
+			SaveRow(w, GridId, "gcDescription", "Temporary code");
 			Assert.Equal(new[] { new KeyValuePair<string, string>("grid!gcCode", "Enter a code.") }, w.ValidationMessages);
 
-			Host.GridType(w, GridId, "gcCode", "X1");
-			Host.GridType(w, GridId, "gcDescription", "Temporary code");
-			Host.GridType(w, GridId, "gcEffectiveDate", "01/15/2020");
-			Host.GridType(w, GridId, "gcExpireDate", "");
-			Host.GridAction(w, GridId, "save");
+			SaveRow(w, GridId, "gcCode", "X1", "gcDescription", "Temporary code", "gcEffectiveDate", "01/15/2020", "gcExpireDate", "");
 			Assert.Empty(w.ValidationMessages);
 			Assert.Contains("X1", Codes(w));
 			Search(w, "X1", "", true);
 			Assert.Equal(new[] { "X1" }, Codes(w));
 
 			Host.GridAction(w, GridId, "edit", "kX1");
-			Host.GridType(w, GridId, "gcDescription", "Changed code");
-			Host.GridAction(w, GridId, "save");
+			SaveRow(w, GridId, "gcDescription", "Changed code");
 			Assert.Equal("Changed code", Store.Table(table).Single(r => (string)r["Code"] == "X1")["Description"]);
 			Assert.Equal(new[] { "X1" }, Codes(w));
 
 			Host.GridAction(w, GridId, "edit", "kX1");
-			Host.GridType(w, GridId, "gcCode", "ZZ");
-			Host.GridAction(w, GridId, "save");
+			SaveRow(w, GridId, "gcCode", "ZZ");
 			Assert.Equal(new[] { new KeyValuePair<string, string>("grid!gcCode", "Cannot find updating code.") }, w.ValidationMessages);
 
 			Host.GridAction(w, GridId, "delete", "kX1");

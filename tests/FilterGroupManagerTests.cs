@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Welririx.Core.Business;
 using Welririx.UI.Web;
-using Welririx.UI.Web.Controls;
 using Xunit;
 
 namespace Welririx.CDR.Building.Tests
@@ -13,8 +12,6 @@ namespace Welririx.CDR.Building.Tests
 
 		AppletWindow OpenManager() => OpenView("Welririx.CDR.Building.BldgFilterCodeTypeManagerApplet");
 
-		static string Text(AppletWindow w, string node) => w.Tree(Tree).Node(node).Node.Text;
-
 		static FilterGroup Group(string name)
 		{
 			var g = new FilterGroup { Name = name };
@@ -24,8 +21,7 @@ namespace Welririx.CDR.Building.Tests
 		/// <summary>Opens the group dialog from a node's context menu, types the name, saves; gives the dialog window.</summary>
 		AppletWindow SaveGroupDialog(AppletWindow w, string node, string menuRule, string name)
 		{
-			Host.ClickNode(w, Tree, node, menuRule);
-			AppletWindow dialog = ShowView(Host.Target);
+			AppletWindow dialog = Menu(w, Tree, node, menuRule);
 			Assert.EndsWith("/BldgFilterCodeManagerFilterGroup.aspx", dialog.Url);
 			((IFilterGroup)w.Applet.CompList.GetByID("FilterGroup")).Name = name;
 			Host.Invoke(dialog, "OnCreateGroupSave");
@@ -38,19 +34,19 @@ namespace Welririx.CDR.Building.Tests
 			var w = OpenManager();
 			Assert.EndsWith("/BldgFilterCodeTypeManagerTree.aspx", w.Url);
 			Assert.Equal(new[] { "CAT_AWRoot", "CAT_WORoot", "CAT_RRRoot", "CAT_IRRoot" }, w.Tree(Tree).Roots);
-			Assert.Equal(new[] { "Work Group", "Occupancy Group", "Review - Result", "Inspection - Result" }, w.Tree(Tree).Roots.Select(r => Text(w, r)));
+			Assert.Equal(new[] { "Work Group", "Occupancy Group", "Review - Result", "Inspection - Result" }, w.Tree(Tree).Roots.Select(r => Text(w, Tree, r)));
 
 			Host.ExpandNode(w, Tree, "CAT_AWRoot");
 			Assert.Equal(new[] { "GROUP_Any Work¯AW", "GROUP_Commercial Work¯AW", "GROUP_Residential Work¯AW" }, Children(w, Tree, "CAT_AWRoot"));
-			Assert.Equal("Any Work (ALL)", Text(w, "GROUP_Any Work¯AW"));
-			Assert.Equal("Residential Work", Text(w, "GROUP_Residential Work¯AW"));
+			Assert.Equal("Any Work (ALL)", Text(w, Tree, "GROUP_Any Work¯AW"));
+			Assert.Equal("Residential Work", Text(w, Tree, "GROUP_Residential Work¯AW"));
 
 			Host.ExpandNode(w, Tree, "GROUP_Residential Work¯AW");
 			Assert.Equal(new[] { "CODE_Residential Work¯ApplicationTypeAW", "CODE_Residential Work¯WorkTypeAW" }, Children(w, Tree, "GROUP_Residential Work¯AW"));
 			Assert.True(w.Tree(Tree).Node("CODE_Residential Work¯WorkTypeAW").Leaf);
 			Host.ExpandNode(w, Tree, "CAT_WORoot");
 			Host.ExpandNode(w, Tree, "GROUP_Spare Occupancy¯WO");
-			Assert.Equal(new[] { "Work Group", "Occupancy Type" }, Children(w, Tree, "GROUP_Spare Occupancy¯WO").Select(n => Text(w, n)));
+			Assert.Equal(new[] { "Work Group", "Occupancy Type" }, Texts(w, Tree, "GROUP_Spare Occupancy¯WO"));
 		}
 
 		[Fact]
@@ -93,6 +89,12 @@ namespace Welririx.CDR.Building.Tests
 			Host.Answer(Host.Messages.Last(), "Yes");
 			Assert.Equal("This group is being used by Work-Occupancy Type. Remove it before deleting this group.", LastMessage);
 			Assert.NotNull(Group("Residential Work"));
+
+			Host.ExpandNode(w, Tree, "CAT_WORoot");
+			Host.ClickNode(w, Tree, "GROUP_Commercial Occupancy¯WO", "OnDeleteGroup");
+			Host.Answer(Host.Messages.Last(), "Yes");
+			Assert.Equal("Remove ApplicationType-WorkType Group link before deleting this group.", LastMessage);
+			Assert.NotNull(Group("Commercial Occupancy"));
 		}
 
 		[Fact]
@@ -101,16 +103,14 @@ namespace Welririx.CDR.Building.Tests
 			var w = OpenManager();
 			Host.ExpandNode(w, Tree, "CAT_AWRoot");
 			Host.ExpandNode(w, Tree, "GROUP_Residential Work¯AW");
-			Host.ClickNode(w, Tree, "CODE_Residential Work¯WorkTypeAW");
-			Declare(w);
+			Click(w, Tree, "CODE_Residential Work¯WorkTypeAW");
 			Assert.Equal("~/BldgWorkTypeGroupGrid.ascx", w.Swaps[Container]);
 			Assert.Equal(new[] { "ADD", "ALT", "NEW" }, Column(w, "grWorkTypeGroupLink", "gcWorkType"));
 
 			Host.ExpandNode(w, Tree, "GROUP_Any Work¯AW");
 			Host.ClickNode(w, Tree, "CODE_Any Work¯WorkTypeAW");
 			Assert.Equal("~/BldgBlankMsg.ascx", w.Swaps[Container]);
-			Host.ClickNode(w, Tree, "CODE_Any Work¯ApplicationTypeAW");
-			Declare(w);
+			Click(w, Tree, "CODE_Any Work¯ApplicationTypeAW");
 			Assert.Equal(new[] { "Residential Addition" }, Column(w, "grApplTypeGroupLink", "gcApplType"));
 
 			Host.ClickNode(w, Tree, "GROUP_Any Work¯AW");
@@ -123,8 +123,7 @@ namespace Welririx.CDR.Building.Tests
 			var w = OpenManager();
 			Host.ExpandNode(w, Tree, "CAT_" + cat + "Root");
 			Host.ExpandNode(w, Tree, "GROUP_" + group + "¯" + cat);
-			Host.ClickNode(w, Tree, "CODE_" + group + "¯" + list);
-			Declare(w);
+			Click(w, Tree, "CODE_" + group + "¯" + list);
 			return w;
 		}
 
@@ -132,23 +131,11 @@ namespace Welririx.CDR.Building.Tests
 		{
 			string leaf = w.Tree(Tree).Selected;
 			Host.ClickNode(w, Tree, w.Tree(Tree).Node(leaf).ParentId);
-			Host.ClickNode(w, Tree, leaf);
-			Declare(w);
+			Click(w, Tree, leaf);
 		}
 
 		static KeyValuePair<string, string> Message(AppletWindow w, string grid, string column, string text) =>
 			new KeyValuePair<string, string>(Grid(w, grid).ID + "!" + column, text);
-
-		/// <summary>Shows the pick-list the rule opened, selects the row whose cell of the column holds the value and takes it.</summary>
-		void PickFrom(string column, string value)
-		{
-			var list = ShowView(Host.Target);
-			GridState grid = list.ControlValues.Values.OfType<GridState>().Single();
-			var row = grid.Rows.Cast<GridState.GridRow>().First(r => Welririx.Core.Converter.CastToString(r.Cells.GetByInternalColumnID(column).Value) == value);
-			Host.GridAction(list, grid.ID, "select", row.RowId);
-			Host.Invoke(list, "OnSelect");
-			Assert.True(list.Closed);
-		}
 
 		public static readonly object[][] TypedLists =
 		{
@@ -164,12 +151,10 @@ namespace Welririx.CDR.Building.Tests
 			string code, string wrong, string message, string deleteRow, string after)
 		{
 			var w = ShowList(cat, group, list);
-			Host.GridType(w, grid, column, wrong);
-			Host.GridAction(w, grid, "save");
+			SaveRow(w, grid, column, wrong);
 			Assert.Equal(new[] { Message(w, grid, column, message) }, w.ValidationMessages);
 
-			Host.GridType(w, grid, column, code);
-			Host.GridAction(w, grid, "save");
+			SaveRow(w, grid, column, code);
 			Assert.Empty(w.ValidationMessages);
 			Host.GridAction(w, grid, "delete", deleteRow);
 			Assert.Equal(after.Split(','), Column(w, grid, column));
@@ -181,24 +166,17 @@ namespace Welririx.CDR.Building.Tests
 		public void WorkGroupListTakesThePickOfTheWorkGroupSearch()
 		{
 			var w = ShowList("WO", "Spare Occupancy", "WorkTypeWO");
-			string cell = Grid(w, "grApplWorkGroupLink").ID + "!gcApplType";
-			w.SourceID = cell;
-			Host.Invoke(w, "OnWorkGroupPopup");
-			var search = ShowView(Host.Target);
+			var search = LookUp(w, "grApplWorkGroupLink!gcApplType", "OnWorkGroupPopup");
 			Assert.Equal(new[] { "Any Work", "Commercial Work", "Residential Work" }, Column(search, "gSearchResults", "gc0"));
-			var row = Grid(search, "gSearchResults").Rows.Cast<GridState.GridRow>().First(r => (string)r.Cells.GetByInternalColumnID("gc0").Value == "Commercial Work");
-			Host.GridAction(search, "gSearchResults", "select", row.RowId);
-			Host.Invoke(search, "OnSelect");
+			Pick(search, "gSearchResults", "gc0", "Commercial Work");
 			Assert.Same(w, Host.Target);
-			Assert.Equal("Commercial Work", w.Applet.GetControlValue(cell));
+			Assert.Equal("Commercial Work", w.Applet.GetControlValue(w.SourceID));
 			Host.GridAction(w, "grApplWorkGroupLink", "save");
 			Assert.Equal(new[] { "Commercial Work" }, Column(w, "grApplWorkGroupLink", "gcApplType"));
 
-			Host.GridType(w, "grApplWorkGroupLink", "gcApplType", "Residential Occupancy");
-			Host.GridAction(w, "grApplWorkGroupLink", "save");
+			SaveRow(w, "grApplWorkGroupLink", "gcApplType", "Residential Occupancy");
 			Assert.Equal(new[] { Message(w, "grApplWorkGroupLink", "gcApplType", "Enter an ApplicationType/WorkType group.") }, w.ValidationMessages);
-			Host.GridType(w, "grApplWorkGroupLink", "gcApplType", "Nothing");
-			Host.GridAction(w, "grApplWorkGroupLink", "save");
+			SaveRow(w, "grApplWorkGroupLink", "gcApplType", "Nothing");
 			Assert.Equal(new[] { Message(w, "grApplWorkGroupLink", "gcApplType", "Invalid group link.") }, w.ValidationMessages);
 
 			Host.GridAction(w, "grApplWorkGroupLink", "delete", "k3");
@@ -210,37 +188,29 @@ namespace Welririx.CDR.Building.Tests
 		public void TypeAndResultPickListsAddTheirPicksToTheLists()
 		{
 			var w = ShowList("RR", "Zoning Reviews", "ReviewTypeRR");
-			Host.Invoke(w, "OnReviewTypePopup");
-			PickFrom("gcKey", "5");
+			Pick(LookUp(w, "", "OnReviewTypePopup"), "gReviewTypes", "gcKey", 5);
 			Assert.Equal(new[] { "FIRE", "ZONING" }, Column(w, "grReviewTypeGroupLink", "gcReviewType"));
-			Host.Invoke(w, "OnReviewTypePopup");
-			PickFrom("gcKey", "3");
+			Pick(LookUp(w, "", "OnReviewTypePopup"), "gReviewTypes", "gcKey", 3);
 			Assert.Equal("Duplicate found.", LastMessage);
 			Host.GridAction(w, "grReviewTypeGroupLink", "delete", "k3");
 			Reclick(w);
 			Assert.Equal(new[] { "FIRE" }, Column(w, "grReviewTypeGroupLink", "gcReviewType"));
 
 			w = ShowList("IR", "Structural Inspections", "InspectionTypeIR");
-			Host.Invoke(w, "OnInspectionTypePopup");
-			PickFrom("gcKey", "8");
+			Pick(LookUp(w, "", "OnInspectionTypePopup"), "gInspectionTypes", "gcKey", 8);
 			Host.GridAction(w, "grInspectionTypeGroupLink", "delete", "k2");
 			Reclick(w);
 			Assert.Equal(new[] { "FIRE", "FRAMING", "FRAMING" }, Column(w, "grInspectionTypeGroupLink", "gcInspectionType"));
 
-			Host.ClickNode(w, Tree, "CODE_Structural Inspections¯ResultIR");
-			Declare(w);
-			w.SourceID = Grid(w, "grInspectionResultGroupLink").ID + "!gcInspectionResult";
+			Click(w, Tree, "CODE_Structural Inspections¯ResultIR");
 			Host.GridType(w, "grInspectionResultGroupLink", "gcInspectionResult", "NOT");
-			Host.Invoke(w, "OnInspectionResPopup");
-			PickFrom("gcCode", "NOTREADY");
+			Pick(LookUp(w, "grInspectionResultGroupLink!gcInspectionResult", "OnInspectionResPopup"), "gInspectionResults", "gcCode", "NOTREADY");
 			Assert.Equal("NOTREADY", w.Applet.GetControlValue(w.SourceID));
 			Host.GridAction(w, "grInspectionResultGroupLink", "save");
 			Assert.Equal(new[] { "FAIL", "NOTREADY", "PART", "PASS" }, Column(w, "grInspectionResultGroupLink", "gcInspectionResult"));
 
 			w = ShowList("RR", "Plan Reviews", "ResultRR");
-			w.SourceID = Grid(w, "grReviewResultGroupLink").ID + "!gcReviewResult";
-			Host.Invoke(w, "OnReviewResPopup");
-			PickFrom("gcCode", "APPR");
+			Pick(LookUp(w, "grReviewResultGroupLink!gcReviewResult", "OnReviewResPopup"), "gReviewResults", "gcCode", "APPR");
 			Host.GridAction(w, "grReviewResultGroupLink", "save");
 			Assert.Equal(new[] { Message(w, "grReviewResultGroupLink", "gcReviewResult", "Duplicate found.") }, w.ValidationMessages);
 		}
@@ -258,15 +228,14 @@ namespace Welririx.CDR.Building.Tests
 			Host.Invoke(dialog, "OnCreateGroupSave");
 			Assert.True(dialog.Closed);
 			Assert.True(Group("Plan Reviews").ShowAllCode);
-			Assert.Equal("Plan Reviews (ALL)", Text(w, "GROUP_Plan Reviews¯RR"));
+			Assert.Equal("Plan Reviews (ALL)", Text(w, Tree, "GROUP_Plan Reviews¯RR"));
 		}
 
 		[Fact]
 		public void CancelLeavesTheDialogWithoutSaving()
 		{
 			var w = OpenManager();
-			Host.ClickNode(w, Tree, "CAT_WORoot", "OnCreateGroup");
-			var dialog = ShowView(Host.Target);
+			var dialog = Menu(w, Tree, "CAT_WORoot", "OnCreateGroup");
 			((IFilterGroup)w.Applet.CompList.GetByID("FilterGroup")).Name = "Unsaved";
 			Host.Invoke(dialog, "CloseModalView");
 			Assert.True(dialog.Closed);
@@ -275,22 +244,10 @@ namespace Welririx.CDR.Building.Tests
 		}
 
 		[Fact]
-		public void AnOccupancyGroupStillLinkedToAWorkGroupIsNotDeleted()
-		{
-			var w = OpenManager();
-			Host.ExpandNode(w, Tree, "CAT_WORoot");
-			Host.ClickNode(w, Tree, "GROUP_Commercial Occupancy¯WO", "OnDeleteGroup");
-			Host.Answer(Host.Messages.Last(), "Yes");
-			Assert.Equal("Remove ApplicationType-WorkType Group link before deleting this group.", LastMessage);
-			Assert.NotNull(Group("Commercial Occupancy"));
-		}
-
-		[Fact]
 		public void ACodeTypedAgainInAnyCaseIsADuplicate()
 		{
 			var w = ShowList("AW", "Residential Work", "WorkTypeAW");
-			Host.GridType(w, "grWorkTypeGroupLink", "gcWorkType", "add");
-			Host.GridAction(w, "grWorkTypeGroupLink", "save");
+			SaveRow(w, "grWorkTypeGroupLink", "gcWorkType", "add");
 			Assert.Equal(new[] { Message(w, "grWorkTypeGroupLink", "gcWorkType", "Duplicate found.") }, w.ValidationMessages);
 			Assert.Equal(3, Store.Table("WorkTypeGroupLink").Count(r => (int)r["FilterGroup"] == 2));
 		}

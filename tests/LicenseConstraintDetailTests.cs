@@ -1,113 +1,14 @@
-using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Reflection;
-using System.Text.RegularExpressions;
 using Welririx.Core;
 using Welririx.Core.Business;
 using Welririx.UI.Web;
-using Welririx.UI.Web.Controls;
 using Xunit;
 
 namespace Welririx.CDR.Building.Tests
 {
 	/// <summary>Required licences, constraints and detail types of application types and milestones, through the process manager's rules.</summary>
-	public class LicenseConstraintDetailTests : ViewTest
+	public class LicenseConstraintDetailTests : ProcessManagerTest
 	{
-		const string Tree = "trProcessManagerTree";
-
-		/// <summary>Starts the process manager with its tree as the page declares it and expands the nodes given.</summary>
-		AppletWindow OpenPM(params string[] expand)
-		{
-			var w = OpenView("Welririx.CDR.Building.BldgProcessManagerApplet");
-			w.Tree(Tree).ExpandRule = "LoadChildNodes";
-			w.Tree(Tree).ClickRule = "DisplayNodeGrid";
-			foreach (string node in new[] { "treeNodeApplicationTypes" }.Concat(expand))
-				Host.ExpandNode(w, Tree, node);
-			return w;
-		}
-
-		/// <summary>Clicks a node and shows the view it swaps in.</summary>
-		void Click(AppletWindow w, string node)
-		{
-			Host.ClickNode(w, Tree, node);
-			Declare(w);
-		}
-
-		/// <summary>The grid row whose key is given, as the page shows it.</summary>
-		GridState.GridRow Row(AppletWindow w, string grid, object key)
-		{
-			Host.Run(w, () => Grid(w, grid).Refresh(true));
-			return Grid(w, grid).Rows.Cast<GridState.GridRow>().First(r => Converter.CastToString(r.Key) == Converter.CastToString(key));
-		}
-
-		/// <summary>Selects a row of a pick-list and picks it; the pick-list closes.</summary>
-		void Pick(AppletWindow list, string grid, object key)
-		{
-			list = ShowView(list);
-			Host.GridAction(list, Grid(list, grid).ID, "select", Row(list, grid, key).RowId);
-			Host.Invoke(list, "OnSelect");
-			Assert.True(list.Closed);
-		}
-
-		/// <summary>A look-up button beside an edit box: the rule runs with the box as its source.</summary>
-		AppletWindow LookUp(AppletWindow w, string box, string rule)
-		{
-			w.SourceID = box;
-			Host.Invoke(w, rule);
-			return Host.Target;
-		}
-
-		/// <summary>Double-clicks a grid row (its rule gets the row key) and shows the window it opens.</summary>
-		AppletWindow Open(AppletWindow w, string grid, object key)
-		{
-			Host.GridAction(w, Grid(w, grid).ID, "dblclick", Row(w, grid, key).RowId);
-			return ShowView(Host.Target);
-		}
-
-		/// <summary>Types a row into a grid's editor row and adds it.</summary>
-		void AddRow(AppletWindow w, string grid, params string[] columnsAndTexts)
-		{
-			for (int i = 0; i < columnsAndTexts.Length; i += 2)
-				Host.GridType(w, grid, columnsAndTexts[i], columnsAndTexts[i + 1]);
-			Host.GridAction(w, grid, "save");
-		}
-
-		/// <summary>
-		/// Puts a swapped view's grid on the window's page afresh, as the page builds it from the view's
-		/// markup when the view is swapped in (for a rule that finds the grid control and fills it).
-		/// </summary>
-		void PageGrid(AppletWindow w, string container, string ascx, string id)
-		{
-			string dir = System.AppDomain.CurrentDomain.BaseDirectory;
-			while (!File.Exists(Path.Combine(dir, "src", ascx))) dir = Path.GetDirectoryName(dir.TrimEnd('/'));
-			Match m = Regex.Match(File.ReadAllText(Path.Combine(dir, "src", ascx)), "<wx:Grid\\b([^>]*)>(.*?)</wx:Grid>", RegexOptions.Singleline);
-			var grid = new Welririx.UI.Web.Controls.Grid();
-			SetAttributes(grid, m.Groups[1].Value);
-			foreach (Match c in Regex.Matches(m.Groups[2].Value, "<wx:GridColumn\\b([^>]*)/>"))
-			{
-				var column = new GridColumn();
-				SetAttributes(column, c.Groups[1].Value);
-				grid.Columns.Add(column);
-			}
-			grid.State.ID = container + "_uc_" + id;
-			w.Page.Controls.Remove(w.Page.FindControlDeep(grid.ID));
-			w.Page.Controls.Add(grid);
-			w.ControlValues[grid.State.ID] = grid.State;
-		}
-
-		static void SetAttributes(object target, string attributes)
-		{
-			foreach (Match a in Regex.Matches(attributes, "(\\w+)=\"([^\"]*)\""))
-			{
-				PropertyInfo p = target.GetType().GetProperty(a.Groups[1].Value, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
-				p?.SetValue(target, ComponentRegistry.ConvertTo(p.PropertyType, a.Groups[2].Value));
-			}
-		}
-
-		static Dictionary<string, object> Stored(string table, string key, int value) =>
-			Store.Table(table).FirstOrDefault(r => Converter.CastToInt(r[key]) == value);
-
 		static ILicenseGroup Group(AppletWindow w) => (ILicenseGroup)w.Applet.CompList.GetByID("LicenseGroup");
 
 		/// <summary>The stored licence types of a group: code and group number.</summary>
@@ -128,14 +29,14 @@ namespace Welririx.CDR.Building.Tests
 			Assert.Equal("~/BldgContractorLicenseGroupAddOn.aspx", dialog.Url);
 			Group(w).Description = "Electrical";
 			((LicenseGroup)Group(w)).EffectiveDate = new System.DateTime(2024, 1, 1);
-			Pick(LookUp(dialog, "EBAddOnConditionFormula", "OnContractorLicenseConditionFormulaPopup"), "gFormulas", 10);
+			Pick(LookUp(dialog, "EBAddOnConditionFormula", "OnContractorLicenseConditionFormulaPopup"), "gFormulas", null, 10);
 			Assert.Equal("Commercial Occupancy", dialog.ControlValues["EBAddOnConditionFormula"]);
-			Pick(LookUp(dialog, "EBAddOnProcessState", "OnApTypePopup"), "gMilestones", "ISSUED");
+			Pick(LookUp(dialog, "EBAddOnProcessState", "OnApTypePopup"), "gMilestones", null, "ISSUED");
 			Assert.Equal("ISSUED", dialog.ControlValues["EBAddOnProcessState"]);
 			Group(w).AddOnProcessState.Code = "ISSUED"; // the bound box posts the code
-			AddRow(dialog, "gLicenseGroupTypes", "GDColContractorLicenseType", "ELEC", "GDColGroupNumber", "1");
-			AddRow(dialog, "gLicenseGroupTypes", "GDColContractorLicenseType", "GC", "GDColGroupNumber", "2");
-			AddRow(dialog, "gLicenseGroupTypes", "GDColContractorLicenseType", "ELEC", "GDColGroupNumber", "1");
+			SaveRow(dialog, "gLicenseGroupTypes", "GDColContractorLicenseType", "ELEC", "GDColGroupNumber", "1");
+			SaveRow(dialog, "gLicenseGroupTypes", "GDColContractorLicenseType", "GC", "GDColGroupNumber", "2");
+			SaveRow(dialog, "gLicenseGroupTypes", "GDColContractorLicenseType", "ELEC", "GDColGroupNumber", "1");
 			Assert.Equal("ELEC already present for group 1.", dialog.ValidationMessages.Single().Value);
 			Host.Invoke(dialog, "OnSaveLicenseGroup");
 
@@ -155,18 +56,18 @@ namespace Welririx.CDR.Building.Tests
 			Host.Invoke(dialog, "OnLicenseGroupClose");
 
 			// changed: a new description, one licence type removed, one added
-			dialog = Open(w, "gContractorLicenseGrid", 6);
+			dialog = OpenRow(w, "gContractorLicenseGrid", null, 6);
 			Assert.Equal(new[] { "ELEC", "GC" }, Column(dialog, "gLicenseGroupTypes", "GDColContractorLicenseType"));
 			Group(w).Description = "Electrical work";
-			Host.GridAction(dialog, "gLicenseGroupTypes", "delete", Row(dialog, "gLicenseGroupTypes", 9).RowId);
-			AddRow(dialog, "gLicenseGroupTypes", "GDColContractorLicenseType", "RB", "GDColGroupNumber", "2");
+			Host.GridAction(dialog, "gLicenseGroupTypes", "delete", RowId(dialog, "gLicenseGroupTypes", null, 9));
+			SaveRow(dialog, "gLicenseGroupTypes", "GDColContractorLicenseType", "RB", "GDColGroupNumber", "2");
 			Host.Invoke(dialog, "OnSaveLicenseGroup");
 			Assert.True(dialog.Closed);
 			Assert.Equal("Electrical work", Stored("LicenseGroup", "LicenseGroupKey", 6)["Description"]);
 			Assert.Equal(new[] { "ELEC1", "RB2" }, Types(6));
 
 			// deleted with its licence types
-			Host.GridAction(w, Grid(w, "gContractorLicenseGrid").ID, "delete", Row(w, "gContractorLicenseGrid", 6).RowId);
+			Host.GridAction(w, Grid(w, "gContractorLicenseGrid").ID, "delete", RowId(w, "gContractorLicenseGrid", null, 6));
 			Assert.Null(Stored("LicenseGroup", "LicenseGroupKey", 6));
 			Assert.Empty(Types(6));
 			Assert.Equal(new[] { "Builder", "Trades" }, Column(w, "gContractorLicenseGrid", "gcDescription"));
@@ -180,9 +81,8 @@ namespace Welririx.CDR.Building.Tests
 			Host.Invoke(w, "OnContractorLicensesAdd");
 			dialog = ShowView(Host.Target);
 			Assert.Equal("~/BldgContractorLicenseGroup.aspx", dialog.Url);
-			dialog.ControlValues["EBAddOnProcessState"] = Group(w).AddOnProcessState.Code; // the bound box shows it
 			Group(w).Description = "Mechanical";
-			AddRow(dialog, "gLicenseGroupTypes", "GDColContractorLicenseType", "MECH", "GDColGroupNumber", "1");
+			SaveRow(dialog, "gLicenseGroupTypes", "GDColContractorLicenseType", "MECH", "GDColGroupNumber", "1");
 			Host.Invoke(dialog, "OnSaveLicenseGroup");
 			Assert.Equal(new[] { "Mechanical", "Trades" }, Column(w, "gContractorLicenseGrid", "gcDescription"));
 			Assert.Equal(4, Store.Table("LicenseGroup").Single(r => (string)r["Description"] == "Mechanical")["AddOnProcessState"]);
@@ -195,16 +95,14 @@ namespace Welririx.CDR.Building.Tests
 			var w = OpenPM("2@AT", "4@AT", "TYPE_2@AT", "IPS_2@PS", "PS@4");
 			void Show(string node)
 			{
-				PageGrid(w, "uccTypes", "BldgConstraintsGrid.ascx", "gConstraintsGrid");
+				LoadView(w, "uccTypes", "~/BldgConstraintsGrid.ascx");
 				Click(w, node);
 			}
 			string[] Settings() => Column(w, "gConstraintsGrid", "gcSetting");
 			void Set(string constraint, string setting)
 			{
-				var row = Grid(w, "gConstraintsGrid").Rows.Cast<GridState.GridRow>().First(r => (string)r.Cells["gcConstraint"].Value == constraint);
-				Host.GridAction(w, "gConstraintsGrid", "edit", row.RowId);
-				Host.GridType(w, "gConstraintsGrid", "gcSetting", setting);
-				Host.GridAction(w, "gConstraintsGrid", "save");
+				Host.GridAction(w, "gConstraintsGrid", "edit", RowId(w, "gConstraintsGrid", "gcConstraint", constraint));
+				SaveRow(w, "gConstraintsGrid", "gcSetting", setting);
 			}
 			string Setting(int key) => Stored("Constraint", "ConstraintKey", key)["Setting"].ToString();
 
@@ -228,8 +126,7 @@ namespace Welririx.CDR.Building.Tests
 		public void DetailTypesAreCreatedEditedAndDeletedWithTheirAccessGroups()
 		{
 			var w = OpenPM("2@AT", "4@AT", "TYPE_2@AT", "IPS_2@PS", "PS@4");
-			Result found = Result.Success;
-			int GroupOf(string path) => WelririxUser.Current.GetGroupId("CDR/Building/Details/" + path, ref found);
+			int GroupOf(string path) => GroupId("CDR/Building/Details/" + path);
 
 			// an application detail type of the type: its page made through the wizard
 			Click(w, "APPLICATIONDETAILS_2@APPLICATIONTYPE");
@@ -241,8 +138,8 @@ namespace Welririx.CDR.Building.Tests
 			detail.Description = "Permit notes";
 			detail.DisplayOrder = 3;
 			detail.IsShownInStartApplication = true;
-			Pick(LookUp(editor, "ebConditionFormula", "OnConditionFormulaPopup"), "gFormulas", 10);
-			Pick(LookUp(editor, "ebProcessState", "OnProcessStatePopup"), "gMilestones", "ISSUED");
+			Pick(LookUp(editor, "ebConditionFormula", "OnConditionFormulaPopup"), "gFormulas", null, 10);
+			Pick(LookUp(editor, "ebProcessState", "OnProcessStatePopup"), "gMilestones", null, "ISSUED");
 			Host.Invoke(editor, "OnPageClass");
 			var wizard = ShowView(Host.Target);
 			wizard.ControlValues["rbaBldgDetail1"] = "1";
@@ -260,7 +157,7 @@ namespace Welririx.CDR.Building.Tests
 			Assert.True(GroupOf("Application Details/Permit notes") > 0);
 
 			// edited: the access group follows the description
-			editor = Open(w, "gridApplicationDetails", key);
+			editor = OpenRow(w, "gridApplicationDetails", null, key);
 			detail.Description = "Permit remarks";
 			Host.Invoke(editor, "OnSave");
 			Assert.Equal("Permit remarks", Column(w, "gridApplicationDetails", "gcDescription")[2]);
@@ -268,7 +165,7 @@ namespace Welririx.CDR.Building.Tests
 			int group = GroupOf("Application Details/Permit remarks");
 
 			// deleted with its access group
-			Host.GridAction(w, Grid(w, "gridApplicationDetails").ID, "delete", Row(w, "gridApplicationDetails", key).RowId);
+			Host.GridAction(w, Grid(w, "gridApplicationDetails").ID, "delete", RowId(w, "gridApplicationDetails", null, key));
 			Assert.Null(Stored("ApplicationDetailType", "ApplicationDetailTypeKey", key));
 			Assert.Null(Stored("AccessGroup", "AccessGroupKey", group));
 			Assert.Equal(new[] { "Valuation", "Contacts" }, Column(w, "gridApplicationDetails", "gcDescription"));
@@ -276,7 +173,7 @@ namespace Welririx.CDR.Building.Tests
 			// a review detail type of the type is deleted with its group; one of a milestone's inspection type is created
 			Click(w, "REVIEWDETAILS_2@APPLICATIONTYPE");
 			Assert.Equal(new[] { "BLDG" }, Column(w, "gridReviewDetails", "gcReviewType"));
-			Host.GridAction(w, Grid(w, "gridReviewDetails").ID, "delete", Row(w, "gridReviewDetails", 2).RowId);
+			Host.GridAction(w, Grid(w, "gridReviewDetails").ID, "delete", RowId(w, "gridReviewDetails", null, 2));
 			Assert.Empty(Column(w, "gridReviewDetails", "gcDescription"));
 			Assert.Null(Stored("ReviewDetailType", "ReviewDetailTypeKey", 2));
 			Assert.Null(Stored("AccessGroup", "AccessGroupKey", 53));
@@ -297,15 +194,15 @@ namespace Welririx.CDR.Building.Tests
 		{
 			var w = OpenPM("2@AT", "4@AT", "TYPE_2@AT");
 			Click(w, "LCAT_2@AT");
-			var dialog = Open(w, "gContractorLicenseGrid", 2);
+			var dialog = OpenRow(w, "gContractorLicenseGrid", null, 2);
 
-			AddRow(dialog, "gLicenseGroupTypes", "GDColContractorLicenseType", "NOPE", "GDColGroupNumber", "2");
+			SaveRow(dialog, "gLicenseGroupTypes", "GDColContractorLicenseType", "NOPE", "GDColGroupNumber", "2");
 			Assert.Equal("Invalid value for Required License Type", dialog.ValidationMessages.Single(m => m.Key.EndsWith("gLicenseGroupTypes!GDColContractorLicenseType")).Value);
 
-			Host.GridAction(dialog, "gLicenseGroupTypes", "edit", Row(dialog, "gLicenseGroupTypes", 3).RowId);
-			AddRow(dialog, "gLicenseGroupTypes", "GDColGroupNumber", "2");
-			Host.GridAction(dialog, "gLicenseGroupTypes", "edit", Row(dialog, "gLicenseGroupTypes", 3).RowId);
-			AddRow(dialog, "gLicenseGroupTypes", "GDColContractorLicenseType", "GC", "GDColGroupNumber", "1");
+			Host.GridAction(dialog, "gLicenseGroupTypes", "edit", RowId(dialog, "gLicenseGroupTypes", null, 3));
+			SaveRow(dialog, "gLicenseGroupTypes", "GDColGroupNumber", "2");
+			Host.GridAction(dialog, "gLicenseGroupTypes", "edit", RowId(dialog, "gLicenseGroupTypes", null, 3));
+			SaveRow(dialog, "gLicenseGroupTypes", "GDColContractorLicenseType", "GC", "GDColGroupNumber", "1");
 			Assert.Equal("GC already present for group 1.", dialog.ValidationMessages.Single().Value);
 			Assert.Equal(new[] { "GC1", "RB2" }, Types(2));
 		}
@@ -321,7 +218,7 @@ namespace Welririx.CDR.Building.Tests
 			Assert.Equal(4, ((IApplicationDetailType)editor.Applet.CompList.GetByID("Detail")).ApplicationType.ApplicationTypeKey);
 			Host.Invoke(editor, "OnCancel");
 
-			Host.GridAction(w, Grid(w, "gridApplicationDetails").ID, "delete", Row(w, "gridApplicationDetails", 4).RowId);
+			Host.GridAction(w, Grid(w, "gridApplicationDetails").ID, "delete", RowId(w, "gridApplicationDetails", null, 4));
 			Assert.Null(Stored("ApplicationDetailType", "ApplicationDetailTypeKey", 4));
 			Assert.Empty(Column(w, "gridApplicationDetails", "gcDescription"));
 			Assert.Empty(Host.Messages);

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Welririx.Core;
@@ -12,80 +11,13 @@ using Xunit;
 namespace Welririx.CDR.Building.Tests
 {
 	/// <summary>The process manager's milestones, their status checks and application types, and an application type's status codes.</summary>
-	public class MilestoneTests : ViewTest
+	public class MilestoneTests : ProcessManagerTest
 	{
-		const string Tree = "trProcessManagerTree";
-
-		/// <summary>Opens the process manager and expands the nodes, as the user does.</summary>
-		AppletWindow OpenPM(params string[] expand)
-		{
-			var w = OpenView("Welririx.CDR.Building.BldgProcessManagerApplet");
-			foreach (string node in new[] { "treeNodeApplicationTypes" }.Concat(expand)) Host.ExpandNode(w, Tree, node);
-			return w;
-		}
-
-		/// <summary>Clicks a node and shows the list it swaps in.</summary>
-		AppletWindow Click(AppletWindow w, string node)
-		{
-			Host.ClickNode(w, Tree, node);
-			Declare(w);
-			return w;
-		}
-
-		/// <summary>Uses a node's context menu and shows the window it opens.</summary>
-		AppletWindow Menu(AppletWindow w, string node, string rule)
-		{
-			Host.ClickNode(w, Tree, node, rule);
-			return ShowView(Host.Target);
-		}
-
-		/// <summary>Presses a look-up button (its source is the box, or a grid cell "&lt;grid&gt;!&lt;column&gt;") and shows the pick-list.</summary>
-		AppletWindow LookUp(AppletWindow w, string source, string rule)
-		{
-			w.SourceID = source.Contains("!") ? Grid(w, source.Split('!')[0]).ID + "!" + source.Split('!')[1] : source;
-			Host.Invoke(w, rule);
-			AppletWindow list = Host.Target;
-			if (list.Swaps.TryGetValue(SearchPage.ViewContainer, out string view))
-				foreach (Match b in Regex.Matches(File.ReadAllText(SrcFile(view)), "<wx:EditBox id=\"(\\w+)\"[^>]*SearchId=\"([^\"]+)\""))
-					list.SearchFields.Add(new KeyValuePair<string, string>(SearchPage.ViewContainer + "_uc_" + b.Groups[1].Value, b.Groups[2].Value));
-			return ShowView(list);
-		}
-
-		/// <summary>Picks the row of a pick-list whose cell in the column holds the value.</summary>
-		void Pick(AppletWindow list, string grid, string column, object value)
-		{
-			Host.GridAction(list, Grid(list, grid).ID, "select", RowId(list, grid, column, value));
-			Host.Invoke(list, "OnSelect");
-			Assert.True(list.Closed);
-		}
-
-		string RowId(AppletWindow w, string grid, string column, object value)
-		{
-			Host.Run(w, () => Grid(w, grid).Refresh(true));
-			return Grid(w, grid).Rows.Cast<GridState.GridRow>().First(r => Equals(Converter.CastToString(r.Cells.GetByInternalColumnID(column).Value), Converter.CastToString(value))).RowId;
-		}
-
-		/// <summary>Types the cells of a grid's editor row (column, text, ...) and adds or updates the row.</summary>
-		void SaveRow(AppletWindow w, string grid, params string[] cells)
-		{
-			for (int i = 0; i < cells.Length; i += 2) Host.GridType(w, Grid(w, grid).ID, cells[i], cells[i + 1]);
-			Host.GridAction(w, Grid(w, grid).ID, "save");
-		}
-
 		string CellMessage(AppletWindow w, string grid, string column) =>
 			w.ValidationMessages.Where(m => m.Key == Grid(w, grid).ID + "!" + column).Select(m => m.Value).LastOrDefault();
 
-		static string SrcFile(string url)
-		{
-			var d = new DirectoryInfo(System.AppDomain.CurrentDomain.BaseDirectory);
-			while (!File.Exists(Path.Combine(d.FullName, "src", "Default.aspx"))) d = d.Parent;
-			return Path.Combine(d.FullName, "src", url.TrimStart('~', '/'));
-		}
-
 		static IApplicationProcessState Milestone(AppletWindow w, string id = "ApplicationProcessState") => (IApplicationProcessState)w.Applet.CompList.GetByID(id);
 		static IProcessStateStatusCheck Check(AppletWindow w) => (IProcessStateStatusCheck)w.Applet.CompList.GetByID("ProcessStateStatusCheck");
-		static Dictionary<string, object> Row(string table, string key, int value) => Store.Table(table).FirstOrDefault(r => Converter.CastToInt(r[key]) == value);
-		string[] Texts(AppletWindow w, string node) => Children(w, Tree, node).Select(c => w.Tree(Tree).Node(c).Node.Text).ToArray();
 
 		[Fact]
 		public void AnApplicationTypesStatusCodesAreListedAddedThroughTheSearchAndDeleted()
@@ -148,7 +80,7 @@ namespace Welririx.CDR.Building.Tests
 			SaveFlags(dialog, false, false);
 			Assert.True(dialog.Closed);
 			Assert.Equal(new[] { "APPLIED", "PLANREVIEW", "ISSUED", "FINALED", "INSPECT" }, Texts(w, "IPS_2@PS"));
-			var added = Row("ApplicationProcessState", "ProcessStateKey", 11);
+			var added = Stored("ApplicationProcessState", "ProcessStateKey", 11);
 			Assert.Equal(new object[] { "INSPECT", 2, 4, 2, 5 }, new[] { "Code", "ApplicationType", "BuildingApplicationStatus", "NextStateFormula", "DefaultNextState" }.Select(f => f == "Code" ? added[f] : Converter.CastToInt(added[f])));
 
 			dialog = Menu(w, "IPS_2@PS", "OnCreateProcessState");
@@ -165,16 +97,17 @@ namespace Welririx.CDR.Building.Tests
 			dialog.ControlValues["ebNextStateFormula"] = "";
 			SaveFlags(dialog, false, false);
 			Assert.True(dialog.Closed);
-			Assert.Equal(2, Converter.CastToInt(Row("ApplicationProcessState", "ProcessStateKey", 11)["BuildingApplicationStatus"]));
-			Assert.Equal(1, Converter.CastToInt(Row("ApplicationProcessState", "ProcessStateKey", 11)["NextStateFormula"]));
+			Assert.Equal(2, Converter.CastToInt(Stored("ApplicationProcessState", "ProcessStateKey", 11)["BuildingApplicationStatus"]));
+			Assert.Equal(1, Converter.CastToInt(Stored("ApplicationProcessState", "ProcessStateKey", 11)["NextStateFormula"]));
 
 			Host.ClickNode(w, Tree, "PS@4", "OnDeleteProcessState");
 			Assert.Equal("Milestone is being used as a default milestone.", LastMessage);
 			Host.ClickNode(w, Tree, "PS@11", "OnDeleteProcessState");
-			Assert.Null(Row("ApplicationProcessState", "ProcessStateKey", 11));
+			Assert.Null(Stored("ApplicationProcessState", "ProcessStateKey", 11));
 			Assert.Equal(new[] { "APPLIED", "PLANREVIEW", "ISSUED", "FINALED" }, Texts(w, "IPS_2@PS"));
 		}
-			/// <summary>Chooses the kind of check in the drop-down (bound) and shows its rows.</summary>
+
+		/// <summary>Chooses the kind of check in the drop-down (bound) and shows its rows.</summary>
 		void ChooseKind(AppletWindow dialog, BuildingProcessStateCheckType kind)
 		{
 			Check(dialog).CheckType = kind;
@@ -190,15 +123,13 @@ namespace Welririx.CDR.Building.Tests
 			Assert.Equal(new[] { "2" }, Column(w, "gBldgStatusChecks", "gcKey"));
 
 			Host.Invoke(w, "OnBldgStatusCheckAdd");
-			Host.Target.Page.Controls.Add(new DropDownBox { ID = "ddbStatusChecks" });
-			Host.Target.ControlValues["ddbStatusChecks"] = "NoneSelected";
-			var dialog = ShowView(Host.Target);
+			var dialog = ShowForm(Host.Target);
 			Assert.Equal("~/BldgProcessManagerStatusCheck.aspx", dialog.Url);
 			Assert.Equal("~/BldgProcessManagerStatusCheckNoneMessage.ascx", dialog.Swaps["uccCheckTypeGridSwap"]);
 			Assert.Equal("EnforcementCheck", dialog.Commands.OfType<CmdRemoveDropDownSelection>().Single().DisplayText);
 			var kinds = new Welririx.Core.Configuration.EnumerationUtil(typeof(BuildingProcessStateCheckType));
 			Assert.Equal(System.Enum.GetValues(typeof(BuildingProcessStateCheckType)).Cast<object>().Select(kinds.GetDisplayText).Distinct(),
-				Regex.Matches(File.ReadAllText(SrcFile(dialog.Url)), "<asp:ListItem Value=\"(\\w+)\" Text=\"\\1\" />").Cast<Match>().Select(m => m.Groups[1].Value));
+				Regex.Matches(Markup(dialog.Url), "<asp:ListItem Value=\"(\\w+)\" Text=\"\\1\" />").Cast<Match>().Select(m => m.Groups[1].Value));
 
 			ChooseKind(dialog, BuildingProcessStateCheckType.Inspection);
 			Assert.Equal("~/BldgProcessManagerStatusCheckInspection.ascx", dialog.Swaps["uccCheckTypeGridSwap"]);
@@ -211,8 +142,7 @@ namespace Welririx.CDR.Building.Tests
 			Assert.Equal(new[] { "2", "4" }, Column(w, "gBldgStatusChecks", "gcKey"));
 			Assert.Equal(new object[] { 4, 2 }, Store.Table("ProcessStateInspectionStatusCheck").Where(r => Converter.CastToInt(r["ProcessStateStatusCheck"]) == 4).Select(r => Converter.CastToInt(r["InspectionType"])).Cast<object>());
 
-			Host.GridAction(w, Grid(w, "gBldgStatusChecks").ID, "dblclick", RowId(w, "gBldgStatusChecks", "gcKey", 4));
-			dialog = ShowView(Host.Target);
+			dialog = OpenRow(w, "gBldgStatusChecks", "gcKey", 4);
 			Assert.Equal("~/BldgProcessManagerStatusCheckInspection.ascx", dialog.Swaps["uccCheckTypeGridSwap"]);
 			Assert.Equal(new[] { "PASS", "" }, Column(dialog, "gCheckTypeInspection", "gcInspectionResult"));
 			Host.GridAction(dialog, Grid(dialog, "gCheckTypeInspection").ID, "edit", RowId(dialog, "gCheckTypeInspection", "gcInspectionType", "FINAL"));
@@ -223,12 +153,13 @@ namespace Welririx.CDR.Building.Tests
 			Host.Invoke(dialog, "OnStatusCheckClose");
 
 			Host.GridAction(w, Grid(w, "gBldgStatusChecks").ID, "delete", RowId(w, "gBldgStatusChecks", "gcKey", 4));
-			Assert.Null(Row("ProcessStateStatusCheck", "ProcessStateStatusCheckKey", 4));
+			Assert.Null(Stored("ProcessStateStatusCheck", "ProcessStateStatusCheckKey", 4));
 			Assert.DoesNotContain(Store.Table("ProcessStateInspectionStatusCheck"), r => Converter.CastToInt(r["ProcessStateStatusCheck"]) == 4);
 			Assert.Equal(new[] { "2" }, Column(w, "gBldgStatusChecks", "gcKey"));
 			Assert.Empty(Host.Messages);
 		}
-			[Fact]
+
+		[Fact]
 		public void EachKindOfCheckIsSavedWithTheRowsFilledThroughItsPickList()
 		{
 			var w = Click(OpenPM("2@AT", "4@AT", "TYPE_2@AT", "IPS_2@PS", "PS@3"), "PSSTACHK_3");
@@ -241,8 +172,8 @@ namespace Welririx.CDR.Building.Tests
 				Host.Invoke(dialog, "OnProcessStateStatusCheckSave");
 				Assert.True(dialog.Closed);
 				int key = Store.Table("ProcessStateStatusCheck").Max(r => Converter.CastToInt(r["ProcessStateStatusCheckKey"]));
-				Assert.Equal(kind, Row("ProcessStateStatusCheck", "ProcessStateStatusCheckKey", key)["CheckType"]);
-				var rows = table == null ? new[] { Row("ProcessStateStatusCheck", "ProcessStateStatusCheckKey", key) }
+				Assert.Equal(kind, Stored("ProcessStateStatusCheck", "ProcessStateStatusCheckKey", key)["CheckType"]);
+				var rows = table == null ? new[] { Stored("ProcessStateStatusCheck", "ProcessStateStatusCheckKey", key) }
 					: Store.Table(table).Where(r => Converter.CastToInt(r[table == "ProcessStateCaseStatusCheck" ? "ProcessStateStatusCheckKey" : "ProcessStateStatusCheck"]) == key).ToArray();
 				return rows.Single()[field];
 			}
@@ -280,7 +211,8 @@ namespace Welririx.CDR.Building.Tests
 			Assert.Equal(6, Column(w, "gBldgStatusChecks", "gcKey").Length);
 			Assert.Empty(Host.Messages);
 		}
-			[Fact]
+
+		[Fact]
 		public void ApplicationTypesAreLinkedToAMilestoneChangedInItsPageAndRemoved()
 		{
 			var w = OpenPM("2@AT", "4@AT", "TYPE_2@AT", "IPS_2@PS", "PS@3");
@@ -302,8 +234,7 @@ namespace Welririx.CDR.Building.Tests
 
 			foreach (string type in new[] { "Residential Addition", "Single Family Dwelling" })
 			{
-				Host.GridAction(w, Grid(w, "gApplicationTypes").ID, "dblclick", RowId(w, "gApplicationTypes", "gcType", type));
-				var page = ShowView(Host.Target);
+				var page = OpenRow(w, "gApplicationTypes", "gcType", type);
 				Assert.Equal("~/BldgProcessManagerApTypeDetail.aspx", page.Url);
 				Milestone(page, "ApplicationTypeProcessState").IsCompletedProcessState = type == "Residential Addition";
 				Host.Invoke(page, "OnBldgApTypeProcessStateSave");
@@ -312,8 +243,7 @@ namespace Welririx.CDR.Building.Tests
 			Assert.Equal(new[] { "True", "False" }, Column(w, "gApplicationTypes", "gcCompleted"));
 			Assert.Equal(true, link["IsCompletedProcessState"]);
 
-			Host.GridAction(w, Grid(w, "gApplicationTypes").ID, "dblclick", RowId(w, "gApplicationTypes", "gcType", "Residential Addition"));
-			Host.Invoke(ShowView(Host.Target), "OnBldgApTypeProcessStateCancel");
+			Host.Invoke(OpenRow(w, "gApplicationTypes", "gcType", "Residential Addition"), "OnBldgApTypeProcessStateCancel");
 			Assert.Same(w, Host.Target);
 			Host.GridAction(w, Grid(w, "gApplicationTypes").ID, "delete", RowId(w, "gApplicationTypes", "gcType", "Residential Addition"));
 			Assert.DoesNotContain(link, Store.Table("ApplicationProcessState"));
@@ -342,10 +272,9 @@ namespace Welririx.CDR.Building.Tests
 			Store.Table("ProcessStateStatusCheck").Add(new Dictionary<string, object> { { "ProcessStateStatusCheckKey", 4 }, { "ProcessState", 2 }, { "CheckType", BuildingProcessStateCheckType.Fee } });
 			Host.ClickNode(w, Tree, "PS@2", "OnDeleteProcessState");
 			Assert.Equal("Unable to delete the milestone becuase the process state is in use by other records.", LastMessage);
-			Assert.NotNull(Row("ApplicationProcessState", "ProcessStateKey", 2));
+			Assert.NotNull(Stored("ApplicationProcessState", "ProcessStateKey", 2));
 
-			Host.GridAction(Click(w, "PSSTACHK_4"), Grid(w, "gBldgStatusChecks").ID, "dblclick", RowId(w, "gBldgStatusChecks", "gcKey", 2));
-			var dialog = ShowView(Host.Target);
+			var dialog = OpenRow(Click(w, "PSSTACHK_4"), "gBldgStatusChecks", "gcKey", 2);
 			SaveRow(dialog, "gCheckTypeReview", "gcReviewType", "FIRE");
 			Assert.Equal("Invalid value for Review Type", CellMessage(dialog, "gCheckTypeReview", "gcReviewType"));
 			SaveRow(dialog, "gCheckTypeReview", "gcReviewType", "BLDG");

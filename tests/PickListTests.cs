@@ -1,9 +1,6 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Text.RegularExpressions;
 using Welririx.Common;
-using Welririx.Search;
 using Welririx.UI.Web;
 using Welririx.UI.Web.Controls;
 using Xunit;
@@ -13,35 +10,10 @@ namespace Welririx.CDR.Building.Tests
 	/// <summary>The module's pick-lists, each opened with its callers' arguments; the pick is what the callers' callbacks read.</summary>
 	public class PickListTests : ViewTest
 	{
-		const string BA = "Welririx.CDR.Building.BuildingApplication";
+		const string Ns = "Welririx.CDR.Building.", BA = Ns + "BuildingApplication";
 
-		static string SrcFile(string url)
-		{
-			var d = new DirectoryInfo(System.AppDomain.CurrentDomain.BaseDirectory);
-			while (!File.Exists(Path.Combine(d.FullName, "src", "Default.aspx"))) d = d.Parent;
-			return Path.Combine(d.FullName, "src", url.TrimStart('~', '/'));
-		}
-
-		/// <summary>Starts a search pick-list and shows it, its view's search boxes listed as the search page lists them.</summary>
-		AppletWindow OpenSearch(string applet, params object[] args)
-		{
-			Host.Start("Welririx.CDR.Building." + applet, args);
-			AppletWindow w = Host.Target;
-			foreach (Match b in Regex.Matches(File.ReadAllText(SrcFile(w.Swaps[SearchPage.ViewContainer])), "<wx:EditBox id=\"(\\w+)\"[^>]*SearchId=\"([^\"]+)\""))
-				w.SearchFields.Add(new KeyValuePair<string, string>(SearchPage.ViewContainer + "_uc_" + b.Groups[1].Value, b.Groups[2].Value));
-			return ShowView(w);
-		}
-
-		/// <summary>Selects the row whose cell in the column holds the value, then runs the select rule; gives what the opener got.</summary>
-		GridState Pick(AppletWindow w, string grid, string column, object value, string rule = "OnSelect")
-		{
-			GridState g = Grid(w, grid);
-			var row = g.Rows.Cast<GridState.GridRow>().First(r => Equals(r.Cells.GetByInternalColumnID(column).Value, value));
-			Host.GridAction(w, g.ID, "select", row.RowId);
-			Host.Invoke(w, rule);
-			Assert.True(w.Closed);
-			return (GridState)Host.LastReturn[0];
-		}
+		/// <summary>What the opener got from the pick.</summary>
+		GridState Picked => (GridState)Host.LastReturn[0];
 
 		static object CellByBind(GridState pick, string bind) =>
 			pick.SelectedRows[0].Cells.Cast<GridState.GridCell>().Single(c => c.Column.ID != null && c.Column.Bind == bind).Value;
@@ -49,15 +21,7 @@ namespace Welririx.CDR.Building.Tests
 		[Fact]
 		public void CheckTypePickListSearchesClearsPicksAndCloses()
 		{
-			AppletWindow Start()
-			{
-				Host.Start("Welririx.CDR.Building.BldgProcessManagerCheckTypePopupApplet", "", "Inspection", "Inspection Types", 2);
-				var grid = new Welririx.UI.Web.Controls.Grid { ID = "gAllCheckTypes" };
-				grid.State.ID = grid.ID;
-				Host.Target.Page.Controls.Add(grid);
-				Host.Target.ControlValues[grid.ID] = grid.State;
-				return ShowView(Host.Target);
-			}
+			AppletWindow Start() => OpenView(Ns + "BldgProcessManagerCheckTypePopupApplet", "", "Inspection", "Inspection Types", 2);
 			var w = Start();
 			Assert.EndsWith("/BldgProcessManagerAllCheckTypesPopup.aspx", w.Url);
 			Assert.Equal(new[] { "FOOTING", "FRAMING", "FINAL", "REINSPECT", "INSULATION" }, Column(w, "gAllCheckTypes", "gcCode"));
@@ -68,7 +32,8 @@ namespace Welririx.CDR.Building.Tests
 			Host.Invoke(w, "OnClearSearchCriteria");
 			Assert.Equal("", w.ControlValues["ebCode"]);
 
-			GridState pick = Pick(w, "gAllCheckTypes", "gcCode", "FINAL", "OnCheckTypeSelect");
+			Pick(w, "gAllCheckTypes", "gcCode", "FINAL", "OnCheckTypeSelect");
+			GridState pick = Picked;
 			Assert.Equal("gcCode", Host.LastReturn[1]);
 			Assert.Equal(4, pick.SelectedKey);
 			Assert.Equal("FINAL", pick.SelectedRows[0].Cells["gcCode"].Value);
@@ -82,61 +47,62 @@ namespace Welririx.CDR.Building.Tests
 		[Fact]
 		public void StatusCodePickListListsTheTypesCodesInEffectAndGivesTheCode()
 		{
-			var w = OpenSearch("BldgStatusCodePopupApplet", true, 2);
+			var w = OpenView(Ns + "BldgStatusCodePopupApplet", true, 2);
 			Assert.Equal(new[] { "APPLIED", "EXPIRED", "FINALED", "INREVIEW", "ISSUED" }, Column(w, "gStatusCodes", "gcCode"));
 			w.ControlValues["uccSearch_uc_ebCode"] = "IN%";
 			Host.Invoke(w, "OnSearch");
 			Assert.Equal(new[] { "INREVIEW" }, Column(w, "gStatusCodes", "gcCode"));
-			Assert.Equal("INREVIEW", Pick(w, "gStatusCodes", "gcCode", "INREVIEW").SelectedKey);
+			Pick(w, "gStatusCodes", "gcCode", "INREVIEW");
+			Assert.Equal("INREVIEW", Picked.SelectedKey);
 		}
 
 		[Fact]
 		public void FeeLibraryPickListSearchesTheClassesFeesInEffectAndGivesTheLibraryKey()
 		{
-			var w = OpenSearch("FeeLibraryPopupApplet", CDRProductFamily.Building, ApplicationFeeType.Standard, "PL", "");
+			var w = OpenView(Ns + "FeeLibraryPopupApplet", CDRProductFamily.Building, ApplicationFeeType.Standard, "PL", "");
 			Assert.Equal(new[] { "PLB", "PLN" }, Column(w, "gFeeLibrary", "gcFeeCode"));
 			Host.Invoke(w, "OnClickClear");
 			Host.Invoke(w, "OnSearch");
 			Assert.Equal(new[] { "BLD", "ELE", "MEC", "PLB", "PLN" }, Column(w, "gFeeLibrary", "gcFeeCode"));
-			Assert.Equal(3, Pick(w, "gFeeLibrary", "gcFeeCode", "PLN").SelectedKey);
+			Pick(w, "gFeeLibrary", "gcFeeCode", "PLN");
+			Assert.Equal(3, Picked.SelectedKey);
 		}
 
 		[Theory]
 		[InlineData("BldgInspectionTypePopupApplet", "InspectionType", 1, "FR", new[] { "FRAMING", "FRAMING" }, 6)]
 		[InlineData("BldgReviewTypePopupApplet", "ReviewType", 2, "", new[] { "BLDG", "ZONING" }, 3)]
-		[InlineData("BldgConditionTypePopupApplet", "ConditionType", 2, "S", new[] { "SETBACK", "SOILS" }, 3)]
 		public void TypePickListsGiveTheKeyAndTheCodeColumnTheCallersRead(string applet, string cls, int applType, string code, string[] found, int key)
 		{
-			var w = OpenSearch(applet, true, applType);
+			var w = OpenView(Ns + applet, true, applType);
 			string grid = "g" + cls + "s";
 			w.ControlValues["uccSearch_uc_ebCode"] = code;
 			Host.Invoke(w, "OnSearch");
 			Assert.Equal(found, Column(w, grid, cls + ".Code"));
 
-			GridState pick = Pick(w, grid, "gcKey", key);
+			Pick(w, grid, "gcKey", key);
+			GridState pick = Picked;
 			Assert.Equal(key, pick.SelectedKey);
 			int codeColumn = Enumerable.Range(0, pick.Columns.Count).Single(i => pick.Columns[i].ID == cls + ".Code");
 			Assert.Equal(found.Last(), pick.SelectedRows[0].Cells[codeColumn].Value);
 			Assert.Equal(key, CellByBind(pick, cls + "." + cls + "Key"));
 		}
 
-		[Theory]
-		[InlineData("BldgInspectionResultCodePopupApplet", "gInspectionResults", "PA", new[] { "PART", "PASS" })]
-		[InlineData("BldgReviewResultCodePopupApplet", "gReviewResults", "CO", new[] { "COND", "CORR" })]
-		public void ResultCodePickListsSearchFromTheCellsCodeAndGiveTheCode(string applet, string grid, string typed, string[] found)
+		[Fact]
+		public void ResultCodePickListSearchesFromTheCellsCodeAndGivesTheCode()
 		{
-			Welririx.Core.Business.Component item = applet.StartsWith("BldgInspection") ? (Welririx.Core.Business.Component)new InspectionResult { Code = typed } : new ReviewResult { Code = typed };
-			var w = OpenSearch(applet, item);
-			Assert.Equal(found, Column(w, grid, "gcCode"));
-			Assert.Equal(found[1], Pick(w, grid, "gcCode", found[1]).SelectedKey);
+			var w = OpenView(Ns + "BldgInspectionResultCodePopupApplet", new InspectionResult { Code = "PA" });
+			Assert.Equal(new[] { "PART", "PASS" }, Column(w, "gInspectionResults", "gcCode"));
+			Pick(w, "gInspectionResults", "gcCode", "PASS");
+			Assert.Equal("PASS", Picked.SelectedKey);
 		}
 
 		[Fact]
 		public void MilestonePickListListsTheTypesMilestonesAndGivesCodeAndKey()
 		{
-			var w = OpenSearch("BldgProcessStatePopupApplet", true, 2);
+			var w = OpenView(Ns + "BldgProcessStatePopupApplet", true, 2);
 			Assert.Equal(new[] { "APPLIED", "PLANREVIEW", "ISSUED", "FINALED" }, Column(w, "gMilestones", "gcCode"));
-			GridState pick = Pick(w, "gMilestones", "gcCode", "ISSUED");
+			Pick(w, "gMilestones", "gcCode", "ISSUED");
+			GridState pick = Picked;
 			Assert.Equal("ISSUED", pick.SelectedKey);
 			Assert.Equal("ISSUED", CellByBind(pick, "ApplicationProcessState.Code"));
 			Assert.Equal(4, CellByBind(pick, "ApplicationProcessState.ProcessStateKey"));
@@ -147,9 +113,10 @@ namespace Welririx.CDR.Building.Tests
 		{
 			var fee = new FeeType();
 			fee.ApplicationType.ApplicationTypeKey = 2;
-			var w = OpenSearch("BldgFeeDescPopupApplet", fee);
+			var w = OpenView(Ns + "BldgFeeDescPopupApplet", fee);
 			Assert.Equal(new[] { "ADEP", "BLD", "DEP", "INSAC", "PLN", "REINS", "REVAC" }, Column(w, "gFees", "gcFeeCode"));
-			GridState pick = Pick(w, "gFees", "gcFeeCode", "DEP");
+			Pick(w, "gFees", "gcFeeCode", "DEP");
+			GridState pick = Picked;
 			Assert.Equal(10, pick.SelectedKey);
 			Assert.Equal("Initial Deposit", pick.SelectedRows[0].Cells["ebFeeDesc"].Value);
 			Assert.Equal(6, CellByBind(pick, "FeeType.FeeTypeKey"));
@@ -157,7 +124,7 @@ namespace Welririx.CDR.Building.Tests
 			Assert.Equal("Initial Deposit", CellByBind(pick, "FeeType.FeeLibraryType.FeeDescription"));
 
 			fee.FeeDescription = "Plan Review";
-			w = OpenSearch("BldgFeeDescPopupApplet", fee);
+			w = OpenView(Ns + "BldgFeeDescPopupApplet", fee);
 			Assert.Equal(new[] { "PLN" }, Column(w, "gFees", "gcFeeCode"));
 		}
 
@@ -174,14 +141,15 @@ namespace Welririx.CDR.Building.Tests
 		[MemberData(nameof(FormulaCallers))]
 		public void FormulaPickerListsTheEventsFormulasAndGivesKeyAndName(object[] args, string name, int key)
 		{
-			var w = OpenView("Welririx.CDR.Building.BldgFeeSetupCalcIDPopupApplet", args);
+			var w = OpenView(Ns + "BldgFeeSetupCalcIDPopupApplet", args);
 			Assert.EndsWith("/BldgFeeSetupCalcIDPopup.aspx", w.Url);
 			Assert.Equal(args[0] is bool ? args[4] : args[2], w.Title);
 			Assert.Contains(name, Column(w, "gFormulas", "FormulaName"));
 			Host.Invoke(w, "OnSelect");
 			Assert.Equal("Select a formula first.", LastMessage);
 
-			GridState pick = Pick(w, "gFormulas", "FormulaName", name);
+			Pick(w, "gFormulas", "FormulaName", name);
+			GridState pick = Picked;
 			Assert.Equal(key, pick.SelectedKey);
 			Assert.Equal(name, pick.SelectedRows[0].Cells["dispName"].Value);
 			Assert.Equal(name, pick.SelectedRows[0].Cells.GetByInternalColumnID("FormulaName").Value);

@@ -6,32 +6,9 @@ using Xunit;
 
 namespace Welririx.CDR.Building.Tests
 {
-	public class ProcessManagerTests : HostTest
+	public class ProcessManagerTests : ProcessManagerTest
 	{
-		const string Tree = "trProcessManagerTree", Root = "treeNodeApplicationTypes";
-
-		/// <summary>Starts the process manager with its tree as the page declares it; the root opens.</summary>
-		AppletWindow OpenPM()
-		{
-			var w = Open("BldgProcessManagerApplet");
-			w.Tree(Tree).ExpandRule = "LoadChildNodes";
-			w.Tree(Tree).ClickRule = "DisplayNodeGrid";
-			Host.ExpandNode(w, Tree, Root);
-			return w;
-		}
-
-		/// <summary>Uses a node's context menu and shows the window it opens.</summary>
-		AppletWindow Menu(AppletWindow w, string node, string rule)
-		{
-			Host.ClickNode(w, Tree, node, rule);
-			return Follow();
-		}
-
 		static IApplicationType ApplType(AppletWindow w) => (IApplicationType)w.Applet.CompList.GetByID("ApplType");
-		string Text(AppletWindow w, string node) => w.Tree(Tree).Node(node).Node.Text;
-		string[] Texts(AppletWindow w, string node) => Children(w, Tree, node).Select(c => Text(w, c)).ToArray();
-		static System.Collections.Generic.Dictionary<string, object> Row(string table, string key, int value) =>
-			Store.Table(table).FirstOrDefault(r => Converter.CastToInt(r[key]) == value);
 
 		/// <summary>Types the category name in the category dialog (the box is bound) and saves.</summary>
 		void SaveCategory(AppletWindow dialog, string name)
@@ -54,8 +31,7 @@ namespace Welririx.CDR.Building.Tests
 		void PickCategory(AppletWindow dialog, string node)
 		{
 			Host.Invoke(dialog, "OnCategoryPopup");
-			var lookup = Follow();
-			lookup.Tree("trCategoryTree").ExpandRule = "LoadChildNodes";
+			var lookup = FollowView();
 			Host.ExpandNode(lookup, "trCategoryTree", "Root");
 			Host.ClickNode(lookup, "trCategoryTree", node);
 			Host.Invoke(lookup, "OnSelect");
@@ -116,7 +92,7 @@ namespace Welririx.CDR.Building.Tests
 			Host.ExpandNode(w, Tree, "2@AT");
 			SaveCategory(Menu(w, "2@AT", "OnAddCategory"), "Pools");
 			Assert.Equal(new[] { "Alterations", "New Construction", "Pools" }, Texts(w, "2@AT"));
-			Assert.Equal(2, Converter.CastToInt(Row("ApplicationTypeCategory", "ApplicationTypeCategoryKey", 7)["ParentCategory"]));
+			Assert.Equal(2, Converter.CastToInt(Stored("ApplicationTypeCategory", "ApplicationTypeCategoryKey", 7)["ParentCategory"]));
 
 			SaveCategory(Menu(w, "7@AT", "OnUpdateCategory"), "Swimming Pools");
 			Assert.Equal("Swimming Pools", Text(w, "7@AT"));
@@ -124,15 +100,15 @@ namespace Welririx.CDR.Building.Tests
 			Host.ClickNode(w, Tree, "7@AT", "OnDeleteCategory");
 			Assert.Equal("Are you sure you want to delete this category?", LastMessage);
 			Host.Answer(Host.Messages.Last(), "No");
-			Assert.NotNull(Row("ApplicationTypeCategory", "ApplicationTypeCategoryKey", 7));
+			Assert.NotNull(Stored("ApplicationTypeCategory", "ApplicationTypeCategoryKey", 7));
 			Host.ClickNode(w, Tree, "7@AT", "OnDeleteCategory");
 			Host.Answer(Host.Messages.Last(), "Yes");
-			Assert.Null(Row("ApplicationTypeCategory", "ApplicationTypeCategoryKey", 7));
+			Assert.Null(Stored("ApplicationTypeCategory", "ApplicationTypeCategoryKey", 7));
 			Assert.Equal(new[] { "Alterations", "New Construction" }, Texts(w, "2@AT"));
 
 			Host.ClickNode(w, Tree, "5@AT", "OnDeleteCategory");
 			Assert.Equal("Remove child nodes before deleting this category.", LastMessage);
-			Assert.NotNull(Row("ApplicationTypeCategory", "ApplicationTypeCategoryKey", 5));
+			Assert.NotNull(Stored("ApplicationTypeCategory", "ApplicationTypeCategoryKey", 5));
 		}
 
 		[Fact]
@@ -146,10 +122,9 @@ namespace Welririx.CDR.Building.Tests
 			SaveType(dialog, "Garage", "Detached garage");
 			Assert.True(dialog.Closed);
 			Assert.Equal(new[] { "Garage - Detached garage", "Residential Addition - Addition or remodel of a dwelling" }, Texts(w, "5@AT"));
-			Assert.Equal(5, Converter.CastToInt(Row("ApplicationType", "ApplicationTypeKey", 5)["ApplicationTypeCategory"]));
+			Assert.Equal(5, Converter.CastToInt(Stored("ApplicationType", "ApplicationTypeKey", 5)["ApplicationTypeCategory"]));
 			Assert.Equal(3, Store.Table("StatusCodeLink").Count(r => Converter.CastToInt(r["BuildingTypeKey"]) == 5));
-			Result found = Result.Success;
-			Assert.True(WelririxUser.Current.GetAccessId("CDR/Building/Application Types/Garage/Inspection/Inspection", ref found) > 0);
+			Assert.True(AccessId("CDR/Building/Application Types/Garage/Inspection/Inspection") > 0);
 			Host.ExpandNode(w, Tree, "TYPE_5@AT");
 			Assert.Equal(new[] { "Activities and Fees", "Milestones" }, Texts(w, "TYPE_5@AT"));
 
@@ -170,7 +145,7 @@ namespace Welririx.CDR.Building.Tests
 			Assert.Equal("Residential Addition", ApplType(w).ApplicationType);
 			SaveType(dialog, "Residential Addition", "Addition to a dwelling");
 			Assert.True(dialog.Closed);
-			Assert.Equal("Addition to a dwelling", Row("ApplicationType", "ApplicationTypeKey", 3)["Description"]);
+			Assert.Equal("Addition to a dwelling", Stored("ApplicationType", "ApplicationTypeKey", 3)["Description"]);
 			Assert.Equal("Residential Addition - Addition to a dwelling", Text(w, "TYPE_3@AT"));
 		}
 
@@ -186,7 +161,7 @@ namespace Welririx.CDR.Building.Tests
 			Assert.True(dialog.Closed);
 			Assert.Equal(new[] { "Single Family Dwelling - New single family dwelling", "Two Family Dwelling - Duplex" }, Texts(w, "4@AT"));
 
-			var clone = Row("ApplicationType", "ApplicationTypeKey", 5);
+			var clone = Stored("ApplicationType", "ApplicationTypeKey", 5);
 			Assert.Equal("Two Family Dwelling", clone["ApplicationType"]);
 			Assert.Equal(4, Converter.CastToInt(clone["ApplicationTypeCategory"]));
 			string[] Codes(string table) => Store.Table(table).Where(r => Converter.CastToInt(r["ApplicationType"]) == 5).Select(r => (string)r["Code"]).ToArray();
@@ -196,8 +171,7 @@ namespace Welririx.CDR.Building.Tests
 			Assert.Equal(5, Store.Table("StatusCodeLink").Count(r => Converter.CastToInt(r["BuildingTypeKey"]) == 5));
 			Assert.Equal("Required", Store.Table("Constraint").Single(r => Converter.CastToInt(r["ApplicationTypeKey"]) == 5 && (string)r["ConstraintName"] == "Milestone")["Setting"].ToString());
 			Assert.Equal(5, Store.Table("InspectionType").Count(r => Converter.CastToInt(r["ApplicationType"]) == 2));
-			Result found = Result.Success;
-			Assert.True(WelririxUser.Current.GetAccessId("CDR/Building/Application Types/Two Family Dwelling/Inspection/FOOTING/FOOTING", ref found) > 0);
+			Assert.True(AccessId("CDR/Building/Application Types/Two Family Dwelling/Inspection/FOOTING/FOOTING") > 0);
 		}
 
 		[Fact]
@@ -212,14 +186,14 @@ namespace Welririx.CDR.Building.Tests
 			Assert.Equal("Commercial", ApplType(w).ApplicationTypeCategory.CategoryName);
 			Host.Invoke(dialog, "OnSaveChangeApplicationTypeCategory");
 			Assert.True(dialog.Closed);
-			Assert.Equal(3, Converter.CastToInt(Row("ApplicationType", "ApplicationTypeKey", 3)["ApplicationTypeCategory"]));
+			Assert.Equal(3, Converter.CastToInt(Stored("ApplicationType", "ApplicationTypeKey", 3)["ApplicationTypeCategory"]));
 			Host.ExpandNode(w, Tree, "3@AT");
 			Assert.Equal(new[] { "TYPE_4@AT", "TYPE_3@AT" }, Children(w, Tree, "3@AT"));
 
 			dialog = Menu(w, "TYPE_3@AT", "OnCloneApplicationType");
 			PickCategory(dialog, "Root");
 			SaveType(dialog, "Sign", "Sign permit");
-			Assert.Equal(1, Converter.CastToInt(Row("ApplicationType", "ApplicationTypeKey", 5)["ApplicationTypeCategory"]));
+			Assert.Equal(1, Converter.CastToInt(Stored("ApplicationType", "ApplicationTypeKey", 5)["ApplicationTypeCategory"]));
 			Assert.Contains("TYPE_5@AT", Children(w, Tree, Root));
 		}
 
@@ -236,10 +210,9 @@ namespace Welririx.CDR.Building.Tests
 			Host.ClickNode(w, Tree, "TYPE_5@AT", "OnDeleteApplicationType");
 			Assert.Equal("Are you sure you want to delete this application type?", LastMessage);
 			Host.Answer(Host.Messages.Last(), "Yes");
-			Assert.Null(Row("ApplicationType", "ApplicationTypeKey", 5));
+			Assert.Null(Stored("ApplicationType", "ApplicationTypeKey", 5));
 			Assert.Equal(new[] { "TYPE_2@AT" }, Children(w, Tree, "4@AT"));
-			Result found = Result.Success;
-			Assert.Equal(0, WelririxUser.Current.GetGroupId("CDR/Building/Application Types/Garage", ref found));
+			Assert.Equal(0, GroupId("CDR/Building/Application Types/Garage"));
 		}
 
 		[Fact]
@@ -297,7 +270,7 @@ namespace Welririx.CDR.Building.Tests
 			Store.Table("BuildingApplication").Add(new System.Collections.Generic.Dictionary<string, object> { { "BuildingApplicationKey", 3 }, { "ApplicationType", 5 } });
 			Host.ClickNode(w, Tree, "TYPE_5@AT", "OnDeleteApplicationType");
 			Assert.Equal("Unable to delete the record.  Building Applications are currently using this type.", LastMessage);
-			Assert.NotNull(Row("ApplicationType", "ApplicationTypeKey", 5));
+			Assert.NotNull(Stored("ApplicationType", "ApplicationTypeKey", 5));
 		}
 	}
 }
