@@ -18,8 +18,7 @@
       <asp:ListItem Value="Reviews" Text="Reviews" />
       <asp:ListItem Value="ContractorLicense" Text="ContractorLicense" />
       <asp:ListItem Value="OpenCase" Text="OpenCase" />
-      <asp:ListItem Value="ProcessFormula" Text="ProcessFormula" />
-      <asp:ListItem Value="EnforcementCheck" Text="EnforcementCheck" />
+      <asp:ListItem Value="Formula" Text="Formula" />
     </wx:DropDownBox>
   </wx:GroupBox>
   <wx:GroupBox id="GroupBox2" runat="server" Text="Checks">

@@ -20,7 +20,7 @@ namespace Welririx.CDR.Building
 		CheckCondition = ConditionUnApproved,
 		Inspections = Inspection,
 		Reviews = Review,
-		EnforcementCheck = 9,
+		EnforcementCheck = OpenCase,
 		ProcessFormula = Formula
 	}
 

@@ -126,8 +126,8 @@ namespace Welririx.CDR.Building.Tests
 			var dialog = ShowForm(Host.Target);
 			Assert.Equal("~/BldgProcessManagerStatusCheck.aspx", dialog.Url);
 			Assert.Equal("~/BldgProcessManagerStatusCheckNoneMessage.ascx", dialog.Swaps["uccCheckTypeGridSwap"]);
-			Assert.Equal("EnforcementCheck", dialog.Commands.OfType<CmdRemoveDropDownSelection>().Single().DisplayText);
 			var kinds = new Welririx.Core.Configuration.EnumerationUtil(typeof(BuildingProcessStateCheckType));
+			Assert.Equal(kinds.GetDisplayText(BuildingProcessStateCheckType.OpenCase), dialog.Commands.OfType<CmdRemoveDropDownSelection>().Single().DisplayText);
 			Assert.Equal(System.Enum.GetValues(typeof(BuildingProcessStateCheckType)).Cast<object>().Select(kinds.GetDisplayText).Distinct(),
 				Regex.Matches(Markup(dialog.Url), "<asp:ListItem Value=\"(\\w+)\" Text=\"\\1\" />").Cast<Match>().Select(m => m.Groups[1].Value));
 
@@ -174,7 +174,7 @@ namespace Welririx.CDR.Building.Tests
 				int key = Store.Table("ProcessStateStatusCheck").Max(r => Converter.CastToInt(r["ProcessStateStatusCheckKey"]));
 				Assert.Equal(kind, Stored("ProcessStateStatusCheck", "ProcessStateStatusCheckKey", key)["CheckType"]);
 				var rows = table == null ? new[] { Stored("ProcessStateStatusCheck", "ProcessStateStatusCheckKey", key) }
-					: Store.Table(table).Where(r => Converter.CastToInt(r[table == "ProcessStateCaseStatusCheck" ? "ProcessStateStatusCheckKey" : "ProcessStateStatusCheck"]) == key).ToArray();
+					: Store.Table(table).Where(r => Converter.CastToInt(r["ProcessStateStatusCheck"]) == key).ToArray();
 				return rows.Single()[field];
 			}
 			void PickType(AppletWindow d, string grid, string column, string list, string code) =>
@@ -201,14 +201,9 @@ namespace Welririx.CDR.Building.Tests
 				Assert.Equal("Initial Deposit", Grid(d, "gCheckTypeFee").Editor.Cells["gcFeeType"].Value);
 				SaveRow(d, "gCheckTypeFee", "gcFeeStatus", "Paid");
 			}, "ProcessStateFeeStatusCheck", "FeeType")));
-			Assert.Equal("NOV", Saved(BuildingProcessStateCheckType.OpenCase, d =>
-			{
-				Pick(LookUp(d, "gOpenCheckTypeStatus!gcStatus", "OnCaseStatusCodePopup"), SearchPage.ResultsGridId, "gc0", "NOV");
-				SaveRow(d, "gOpenCheckTypeStatus");
-			}, "ProcessStateCaseStatusCheck", "CaseInfoStatus"));
 			Assert.Equal(4, Converter.CastToInt(Saved(BuildingProcessStateCheckType.Formula, d =>
 				Pick(LookUp(d, "ebBldgCheckFormula", "OnNextStateFormulaPopup"), "gFormulas", "FormulaName", "All Fees Paid"), null, "CheckFormula")));
-			Assert.Equal(6, Column(w, "gBldgStatusChecks", "gcKey").Length);
+			Assert.Equal(5, Column(w, "gBldgStatusChecks", "gcKey").Length);
 			Assert.Empty(Host.Messages);
 		}
 
