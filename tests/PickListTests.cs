@@ -29,8 +29,12 @@ namespace Welririx.CDR.Building.Tests
 			w.ControlValues["ebCode"] = "F";
 			Host.Invoke(w, "OnCheckTypeSearch");
 			Assert.Equal(new[] { "FOOTING", "FRAMING", "FINAL" }, Column(w, "gAllCheckTypes", "gcCode"));
+			w.ControlValues["ebCode"] = "XYZ";
+			Host.Invoke(w, "OnCheckTypeSearch");
+			Assert.Empty(Column(w, "gAllCheckTypes", "gcCode"));
 			Host.Invoke(w, "OnClearSearchCriteria");
 			Assert.Equal("", w.ControlValues["ebCode"]);
+			Host.Invoke(w, "OnCheckTypeSearch");
 
 			Pick(w, "gAllCheckTypes", "gcCode", "FINAL", "OnCheckTypeSelect");
 			GridState pick = Picked;
