@@ -38,6 +38,12 @@ namespace Welririx.CDR.Building.Tests
 			SaveRow(dialog, "gLicenseGroupTypes", "GDColContractorLicenseType", "GC", "GDColGroupNumber", "2");
 			SaveRow(dialog, "gLicenseGroupTypes", "GDColContractorLicenseType", "ELEC", "GDColGroupNumber", "1");
 			Assert.Equal("ELEC already present for group 1.", dialog.ValidationMessages.Single().Value);
+			Host.GridAction(dialog, "gLicenseGroupTypes", "cancel", "");
+			SaveRow(dialog, "gLicenseGroupTypes", "GDColContractorLicenseType", "MECH", "GDColGroupNumber", "4");
+			Host.GridAction(dialog, "gLicenseGroupTypes", "delete", RowId(dialog, "gLicenseGroupTypes", "GDColContractorLicenseType", "GC"));
+			Host.GridAction(dialog, "gLicenseGroupTypes", "edit", RowId(dialog, "gLicenseGroupTypes", "GDColContractorLicenseType", "MECH"));
+			SaveRow(dialog, "gLicenseGroupTypes", "GDColGroupNumber", "3");
+			Assert.Equal(new[] { "ELEC", "MECH" }, Column(dialog, "gLicenseGroupTypes", "GDColContractorLicenseType"));
 			Host.Invoke(dialog, "OnSaveLicenseGroup");
 
 			Assert.True(dialog.Closed);
@@ -45,7 +51,7 @@ namespace Welririx.CDR.Building.Tests
 			var stored = Stored("LicenseGroup", "LicenseGroupKey", 6);
 			Assert.Equal(new object[] { "Electrical", 2, 4, 10, new System.DateTime(2024, 1, 1) },
 				new[] { stored["Description"], stored["ApplicationType"], stored["AddOnProcessState"], stored["AddOnConditionFormula"], stored["EffectiveDate"] });
-			Assert.Equal(new[] { "ELEC1", "GC2" }, Types(6));
+			Assert.Equal(new[] { "ELEC1", "MECH3" }, Types(6));
 
 			// the same description again is refused
 			Host.Invoke(w, "OnContractorLicensesAdd");
@@ -57,7 +63,7 @@ namespace Welririx.CDR.Building.Tests
 
 			// changed: a new description, one licence type removed, one added
 			dialog = OpenRow(w, "gContractorLicenseGrid", null, 6);
-			Assert.Equal(new[] { "ELEC", "GC" }, Column(dialog, "gLicenseGroupTypes", "GDColContractorLicenseType"));
+			Assert.Equal(new[] { "ELEC", "MECH" }, Column(dialog, "gLicenseGroupTypes", "GDColContractorLicenseType"));
 			Group(w).Description = "Electrical work";
 			Host.GridAction(dialog, "gLicenseGroupTypes", "delete", RowId(dialog, "gLicenseGroupTypes", null, 9));
 			SaveRow(dialog, "gLicenseGroupTypes", "GDColContractorLicenseType", "RB", "GDColGroupNumber", "2");

@@ -165,6 +165,8 @@ namespace Welririx.UI.Web.Controls
 		public GridRowCollection AddedRows { get; } = new GridRowCollection();
 		public GridRowCollection UpdatedRows { get; } = new GridRowCollection();
 		public ArrayList DeletedKeys { get; } = new ArrayList();
+		/// <summary>The component of the row the last delete removed (rows not yet saved share key 0, so their own item is used).</summary>
+		internal IComponent DeletedItem { get; private set; }
 		public GridRow Editor => editor ?? (editor = new GridRow(this, EditorRecord));
 		internal bool EditingExisting => editingRow;
 
@@ -204,6 +206,7 @@ namespace Welririx.UI.Web.Controls
 					var r = new GridRow(this, null) { Item = item };
 					foreach (GridColumn c in Columns) r.Values[c.Key] = ReadPath(item, c.Bind) ?? "";
 					r.RowId = "k" + IDOperativeByCommonID.Norm(r.Key);
+					if (list.Exists(x => x.RowId == r.RowId)) r.RowId += "_" + list.Count;
 					list.Add(r);
 				}
 			GridColumn sort = string.IsNullOrEmpty(SortColumn) ? null : FindColumn(SortColumn, false);
@@ -425,6 +428,7 @@ namespace Welririx.UI.Web.Controls
 				case "delete":
 					if (row == null) return Result.NoDataFound;
 					DeletedKeys.Add(row.Key);
+					DeletedItem = row.Item;
 					rows.Remove(row); dataRows.Remove(row);
 					return string.IsNullOrEmpty(DeleteRule) ? host.Run(w, () => Guard(host, () => w.Applet.DeleteGridRows(this))) : host.Invoke(w, DeleteRule);
 			}

@@ -88,8 +88,8 @@ namespace Welririx.UI.Web
 			Result r = Result.Success;
 			foreach (GridState.GridRow row in rows)
 			{
-				IComponent item = null;
-				if (update && coll.FindByKey(row.Key, ref item).IsSuccess && item == null && save)
+				IComponent item = update && !save ? row.Item : null;
+				if (update && item == null && coll.FindByKey(row.Key, ref item).IsSuccess && item == null && save)
 				{
 					item = (IComponent)Activator.CreateInstance(itemType);
 					item.PrimaryKey = row.Key;
@@ -116,16 +116,16 @@ namespace Welririx.UI.Web
 			Result r = Result.Success;
 			foreach (object key in grid.DeletedKeys)
 			{
-				IComponent item = null;
-				coll.FindByKey(key, ref item);
+				IComponent item = save ? null : grid.DeletedItem;
+				if (item == null) coll.FindByKey(key, ref item);
 				if (item == null && save)
 				{
 					item = (IComponent)Activator.CreateInstance(itemType);
 					item.PrimaryKey = key;
 				}
 				if (item == null) continue;
-				if (save) r += item.Delete();
-				coll.RemoveByKey(key);
+				if (save) { r += item.Delete(); coll.RemoveByKey(key); }
+				else coll.Remove(item);
 			}
 			grid.Refresh(true);
 			return r;
