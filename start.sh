@@ -34,6 +34,7 @@ http {
   server {
     listen 127.0.0.1:$port;
     root $here/src;
+    charset utf-8;
     location = / { return 302 /Default.aspx; }
     location ~ \.css$ { }
     location / {
@@ -49,6 +50,7 @@ mkdir -p "$run/tmp"
 nginx -c "$run/nginx.conf"
 for i in $(seq 1 60); do
   curl -sf -o /dev/null "http://127.0.0.1:$port/Default.aspx" && break
+  if [ "$i" = 60 ]; then echo "The site did not answer (see $run/fastcgi.log)" >&2; stop; exit 1; fi
   sleep 1
 done
 echo "Site: http://127.0.0.1:$port/Default.aspx"
