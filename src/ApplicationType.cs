@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using Welririx.Core;
 using Welririx.Core.Business;
 using Welririx.Core.Data;
@@ -15,13 +14,22 @@ namespace Welririx.CDR.Building
 	{
 		protected string Text(string name) => Get<string>(name) ?? NullDefault.StringDefault;
 
-		protected static bool NoKey(object key) => key == null || key is DBNull || key is int i && i <= 0 || key is string s && s.Trim().Length == 0;
+		protected static bool NoKey(object key) => key == null || key is DBNull || key is int && (int)key <= 0 || key is string && ((string)key).Trim().Length == 0;
 
-		protected static object Field(Dictionary<string, object> row, string field) => row.TryGetValue(field, out var v) ? v : null;
+		protected static object Field(Dictionary<string, object> row, string field)
+		{
+			object v;
+			return row.TryGetValue(field, out v) ? v : null;
+		}
 
 		/// <summary>The first table of the "Table.Field" pairs that has a row holding the key in that field, or null.</summary>
-		protected static string UsedIn(object key, params string[] tableFields) => tableFields.FirstOrDefault(tf =>
-			Store.Table(tf.Split('.')[0]).Any(r => IDOperativeByCommonID.Same(Field(r, tf.Split('.')[1]), key)))?.Split('.')[0];
+		protected static string UsedIn(object key, params string[] tableFields)
+		{
+			foreach (string tf in tableFields)
+				foreach (Dictionary<string, object> row in Store.Table(tf.Split('.')[0]))
+					if (IDOperativeByCommonID.Same(Field(row, tf.Split('.')[1]), key)) return tf.Split('.')[0];
+			return null;
+		}
 	}
 
 	/// <summary>
@@ -94,17 +102,24 @@ namespace Welririx.CDR.Building
 		/// <summary>Links the generic type's status codes to this type; they are stored with it by Add().</summary>
 		public Result AddStatusCodes()
 		{
-			Result r = Result.Success;
-			var templates = new StatusCodeLinkCollection { BuildingTypeKey = 1 };
+			Result result = Result.Success;
+			StatusCodeLinkCollection templates = new StatusCodeLinkCollection { BuildingTypeKey = 1 };
 			templates.Load();
 			foreach (IStatusCodeLink t in templates)
 			{
-				if (StatusCodes.Cast<IStatusCodeLink>().Any(l => IDOperativeByCommonID.Same(l.StatusCode.PrimaryKey, t.StatusCode.PrimaryKey))) continue;
-				var link = new StatusCodeLink();
+				bool linked = false;
+				foreach (IStatusCodeLink l in StatusCodes)
+					if (IDOperativeByCommonID.Same(l.StatusCode.PrimaryKey, t.StatusCode.PrimaryKey))
+					{
+						linked = true;
+						break;
+					}
+				if (linked) continue;
+				StatusCodeLink link = new StatusCodeLink();
 				link.StatusCode.PrimaryKey = t.StatusCode.PrimaryKey;
-				r += StatusCodes.Add(link);
+				result += StatusCodes.Add(link);
 			}
-			return r;
+			return result;
 		}
 
 		/// <summary>Gives the type the template constraints (application-type level); stored with it by Add().</summary>
@@ -136,8 +151,8 @@ namespace Welririx.CDR.Building
 			string user = UsedIn(ApplicationTypeKey, "ApplicationProcessState.ApplicationType", "InspectionType.ApplicationType", "ReviewType.ApplicationType",
 				"ConditionType.ApplicationType", "FeeType.ApplicationType", "LicenseGroup.ApplicationType", "ApplicationDetailType.ApplicationType", "ApplTypeGroupLink.ApplicationType", "BuildingApplication.ApplicationType");
 			if (user != null) return new Result(6007, ResultSeverity.Error, "Application type " + ApplicationType + " is in use by " + user + ".");
-			Result r = StatusCodes.Delete() + Constraints.Delete();
-			return r.HasFailed ? r : base.Delete();
+			Result result = StatusCodes.Delete() + Constraints.Delete();
+			return result.HasFailed ? result : base.Delete();
 		}
 	}
 

@@ -64,23 +64,23 @@ namespace Welririx.CDR.Building
 			SaveStateValue("MilestoneNode", milestoneNode);
 			SaveStateValue("ApplTypeKey", ApplicationTypeKey(detail));
 			SaveStateValue("OldDescription", detail.Description);
-			Result res = OpenModalWindow(PagePath + "/BldgApplicationDetailsAddOnEditor.aspx", 560, 440, Title);
+			Result result = OpenModalWindow(PagePath + "/BldgApplicationDetailsAddOnEditor.aspx", 560, 440, Title);
 			if (CheckTypeName != null)
-				res += SwapView("uccCheckType", PagePath + "/BldgDetailTypeCheckType.ascx");
-			return res;
+				result += SwapView("uccCheckType", PagePath + "/BldgDetailTypeCheckType.ascx");
+			return result;
 		}
 
 		protected override Result InitialLoad()
 		{
-			Result res = base.InitialLoad();
-			res += SetControlValue("ebConditionFormula", Converter.CastToString(Detail.AddOnConditionFormula.HandlerDisplayName));
+			Result result = base.InitialLoad();
+			result += SetControlValue("ebConditionFormula", Converter.CastToString(Detail.AddOnConditionFormula.HandlerDisplayName));
 			if (CheckTypeName != null)
-				res += SetControlValue("ebCheckType", CheckTypeCode(Detail));
+				result += SetControlValue("ebCheckType", CheckTypeCode(Detail));
 			// On a milestone node the detail type belongs to that milestone.
 			EditBox editBox = FindControl("ebProcessState") as EditBox;
 			if (editBox != null && (bool)GetStateValue("MilestoneNode"))
 				editBox.Enabled = false;
-			return res;
+			return result;
 		}
 
 		/// <summary>A held component now stands for the row with this key (what a picker handed back).</summary>

@@ -45,20 +45,20 @@ namespace Welririx.CDR.Building
 		/// <summary>Fills the grid with the handlers of the event (none when the event does not exist).</summary>
 		protected override Result InitialLoad()
 		{
-			Result res = base.InitialLoad();
+			Result result = base.InitialLoad();
 			string sBusinessObject = (string)GetStateValue("BusinessObject");
 			IWelririxEvent oEvent = (IWelririxEvent)ServerApplication.NewComponent("Welririx.Core.WelririxEvent", null, CurrentUser);
 			oEvent.ProductFamilyName = Moniker.GetFamilyName(sBusinessObject);
 			oEvent.BusinessObjectName = Moniker.GetCompName(sBusinessObject);
 			oEvent.Name = (string)GetStateValue("EventName");
-			res += oEvent.Load();
+			result += oEvent.Load();
 
 			DataTable formulas = new DataTable();
 			formulas.Columns.Add("gcKey", typeof(int));
 			formulas.Columns.Add("dispName", typeof(string));
-			if (res.IsSuccess && !res.IsNoDataFound)
+			if (result.IsSuccess && !result.IsNoDataFound)
 			{
-				res += oEvent.AssociatedEvents.Load();
+				result += oEvent.AssociatedEvents.Load();
 				foreach (IEventHandler oHandler in oEvent.AssociatedEvents)
 					formulas.Rows.Add(oHandler.HandlerKey, oHandler.HandlerDisplayName);
 			}
@@ -69,7 +69,7 @@ namespace Welririx.CDR.Building
 				grid.ClearData();
 				grid.AddData(new DataTablePager(formulas));
 			}
-			return res;
+			return result;
 		}
 
 		public Result OnSelect()

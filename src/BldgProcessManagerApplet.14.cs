@@ -436,7 +436,9 @@ namespace Welririx.CDR.Building
 					TreeNodeWeb newNode = new TreeNodeWeb(strNodeKey, "Fees");
 					newNode.IconUrl = "none";
 					// OnAddFeeType reads the application type (and milestone) from this node's id.
-					newNode.ContextMenu.Add(new MenuCommand(CreateFeeTypeDisplayText, CreateFeeTypeHandler) { ViewAccessId = CreateFeeTypeAccessID });
+					MenuCommand command = new MenuCommand(CreateFeeTypeDisplayText, CreateFeeTypeHandler);
+					command.ViewAccessId = CreateFeeTypeAccessID;
+					newNode.ContextMenu.Add(command);
 					Page.AddCommand(new CmdAddTreeNode(m_PROCESSMANAGER_TREE_ID, nodeID, newNode, true));
 					Page.AddCommand(new CmdNoMoreTreeNodes(m_PROCESSMANAGER_TREE_ID, strNodeKey));
 

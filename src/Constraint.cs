@@ -40,17 +40,17 @@ namespace Welririx.CDR.Building
 		/// <summary>Adds copies of the templates to a new type's or milestone's constraints (the holder's side is filled when it is saved).</summary>
 		internal static Result CopyTemplates(ConstraintCollection target, bool forMilestone)
 		{
-			Result r = Result.Success;
-			var templates = new ConstraintCollection { ApplicationTypeKey = 1, Milestone = 1 };
+			Result result = Result.Success;
+			ConstraintCollection templates = new ConstraintCollection { ApplicationTypeKey = 1, Milestone = 1 };
 			templates.Load();
 			foreach (IConstraint t in templates)
 			{
-				var c = new Constraint { ConstraintName = t.ConstraintName, ConstraintControlType = t.ConstraintControlType, Setting = t.Setting };
+				Constraint c = new Constraint { ConstraintName = t.ConstraintName, ConstraintControlType = t.ConstraintControlType, Setting = t.Setting };
 				if (forMilestone) c.ApplicationTypeKey.ApplicationTypeKey = 1;
 				else c.Milestone.ProcessStateKey = 1;
-				r += target.Add(c);
+				result += target.Add(c);
 			}
-			return r;
+			return result;
 		}
 	}
 

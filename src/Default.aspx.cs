@@ -51,12 +51,12 @@ namespace Welririx.CDR.Building
 				Context.ApplicationInstance.CompleteRequest();
 				return;
 			}
-			var list = new StringBuilder("<ul>");
+			StringBuilder list = new StringBuilder("<ul>");
 			for (int i = 0; i < Entries.Length; i++)
 				list.AppendFormat("<li><a href=\"Default.aspx?open={0}\">{1}</a></li>", i, HttpUtility.HtmlEncode((string)Entries[i][0]));
 			litEntries.Text = list.Append("</ul>").ToString();
-			var back = new StringBuilder();
-			foreach (var m in host.Messages) back.Append("<p class=\"wxmsg\">").Append(HttpUtility.HtmlEncode(m.Text)).Append("</p>");
+			StringBuilder back = new StringBuilder();
+			foreach (HostMessage m in host.Messages) back.Append("<p class=\"wxmsg\">").Append(HttpUtility.HtmlEncode(m.Text)).Append("</p>");
 			host.Messages.Clear();
 			if (host.LastReturn != null)
 			{

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Linq;
 using Welririx.Core;
 using Welririx.Core.Business;
 using Welririx.Core.Data;
@@ -114,9 +113,9 @@ namespace Welririx.CDR.Building
 			IApplicationProcessState state = AddOnProcessState;
 			if (state.ProcessStateKey <= 1 && !string.IsNullOrWhiteSpace(state.Code))
 			{
-				Result res = state.LoadByID();
-				if (res.HasFailed || res.IsNoDataFound)
-					return res;
+				Result result = state.LoadByID();
+				if (result.HasFailed || result.IsNoDataFound)
+					return result;
 			}
 			DBOperativeCollection where = new DBOperativeCollection();
 			where.Add(new IDOperativeByCommonID("CDR.Building", "FeeType.ApplicationType", ComparisonOperator.Equals, ApplicationType.PrimaryKey));
@@ -138,11 +137,11 @@ namespace Welririx.CDR.Building
 		/// </summary>
 		public override Result Delete()
 		{
-			Result res = LoadByKey();
-			if (res.HasFailed || res.IsNoDataFound)
-				return res;
-			res += InspectionTypes.Delete() + ReviewTypes.Delete();
-			return res.IsSuccess ? base.Delete() : res;
+			Result result = LoadByKey();
+			if (result.HasFailed || result.IsNoDataFound)
+				return result;
+			result += InspectionTypes.Delete() + ReviewTypes.Delete();
+			return result.IsSuccess ? base.Delete() : result;
 		}
 	}
 
@@ -178,8 +177,17 @@ namespace Welririx.CDR.Building
 		{
 			FeeTypeCollection all = new FeeTypeCollection();
 			all.Load();
-			return all.Cast<FeeType>().Where(f => Converter.CastToInt(f.FeeGroup.PrimaryKey) == feeGroupKey)
-				.OrderBy(f => Converter.CastToInt(f.ApplicationType.PrimaryKey)).ToList();
+			List<FeeType> found = new List<FeeType>();
+			foreach (FeeType fee in all)
+			{
+				if (Converter.CastToInt(fee.FeeGroup.PrimaryKey) != feeGroupKey) continue;
+				int typeKey = Converter.CastToInt(fee.ApplicationType.PrimaryKey);
+				int index = found.Count;
+				while (index > 0 && Converter.CastToInt(found[index - 1].ApplicationType.PrimaryKey) > typeKey)
+					index--;
+				found.Insert(index, fee);
+			}
+			return found;
 		}
 	}
 
@@ -202,9 +210,9 @@ namespace Welririx.CDR.Building
 		public Result GetFeeGroupsByApplicationType(ref DataSet data, string groupCode)
 		{
 			FeeGroup group = new FeeGroup { Code = groupCode };
-			Result res = group.LoadByID();
-			if (res.HasFailed || res.IsNoDataFound)
-				return res;
+			Result result = group.LoadByID();
+			if (result.HasFailed || result.IsNoDataFound)
+				return result;
 
 			DataTable table = new DataTable("FeeGroup");
 			table.Columns.Add("FeeGroup", typeof(string));

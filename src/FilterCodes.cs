@@ -42,8 +42,8 @@ namespace Welririx.CDR.Building
 
 		public override Result Add()
 		{
-			Result res = CheckInDatabase();
-			if (res.IsSuccess && !res.IsNoDataFound)
+			Result result = CheckInDatabase();
+			if (result.IsSuccess && !result.IsNoDataFound)
 				return new Result(21, ResultSeverity.Error, "Code " + Code + " already exists.");
 			return base.Add();
 		}
@@ -54,10 +54,10 @@ namespace Welririx.CDR.Building
 		/// <summary>A deleted code leaves the groups that listed it.</summary>
 		public override Result Delete()
 		{
-			Result res = base.Delete();
-			if (res.IsSuccess && !res.IsNoDataFound)
-				res += GroupLinks.Delete();
-			return res;
+			Result result = base.Delete();
+			if (result.IsSuccess && !result.IsNoDataFound)
+				result += GroupLinks.Delete();
+			return result;
 		}
 	}
 

@@ -139,17 +139,17 @@ namespace Welririx.CDR.Building
 		/// </summary>
 		public override Result Delete()
 		{
-			Result res = LoadByKey();
-			if (res.HasFailed || res.IsNoDataFound)
-				return res;
+			Result result = LoadByKey();
+			if (result.HasFailed || result.IsNoDataFound)
+				return result;
 			if (WorkOccRelationships.Count > 0)
 				return new Result(6007, ResultSeverity.Error, "This group is being used by Work-Occupancy Type. Remove it before deleting this group.");
 			if (ApplWorkRelationships.Count > 0)
 				return new Result(6007, ResultSeverity.Error, "Remove ApplicationType-WorkType Group link before deleting this group.");
 			foreach (IComponentCollection links in new IComponentCollection[] { ApplicationTypeLinks, WorkTypeLinks, OccupancyTypeLinks,
 				InspectionTypeLinks, InspectionResultLinks, ReviewTypeLinks, ReviewResultLinks })
-				res += links.Delete();
-			return res.IsSuccess ? base.Delete() : res;
+				result += links.Delete();
+			return result.IsSuccess ? base.Delete() : result;
 		}
 	}
 
@@ -166,13 +166,13 @@ namespace Welririx.CDR.Building
 
 		public override Result Add()
 		{
-			Result res = ResolveLinked();
-			if (res.HasFailed)
-				return res;
-			if (res.IsNoDataFound)
+			Result result = ResolveLinked();
+			if (result.HasFailed)
+				return result;
+			if (result.IsNoDataFound)
 				return new Result(100, ResultSeverity.Error, "The linked item does not exist.");
-			res = CheckInDatabase();
-			if (res.IsSuccess && !res.IsNoDataFound)
+			result = CheckInDatabase();
+			if (result.IsSuccess && !result.IsNoDataFound)
 				return new Result(21, ResultSeverity.Error, "Duplicate found.");
 			return base.Add();
 		}

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Linq;
 using Welririx.Core;
 using Welririx.Core.Business;
 using Welririx.Core.Data;
@@ -27,18 +26,26 @@ namespace Welririx.CDR.Building
 		public IApplicationProcessState AddOnProcessState => Child<ApplicationProcessState>("AddOnProcessState");
 		public IEventHandler AddOnConditionFormula => Child<WelririxEventHandler>("AddOnConditionFormula");
 
-		static bool InEffect(Dictionary<string, object> row, DateTime today) =>
-			!(Field(row, "EffectiveDate") is DateTime e && e != DateTime.MinValue && e > today) && !(Field(row, "ExpireDate") is DateTime x && x != DateTime.MinValue && x <= today);
+		static bool InEffect(Dictionary<string, object> row, DateTime today)
+		{
+			object effective = Field(row, "EffectiveDate");
+			if (effective is DateTime && (DateTime)effective != DateTime.MinValue && (DateTime)effective > today) return false;
+			object expire = Field(row, "ExpireDate");
+			return !(expire is DateTime && (DateTime)expire != DateTime.MinValue && (DateTime)expire <= today);
+		}
 
 		/// <summary>Finds the type in effect with this Code in this ApplicationType and fills the key; NoDataFound when there is none.</summary>
 		protected Result Validate()
 		{
 			DateTime today = ServerApplication.GetDateToday();
-			var row = Store.Table(TableName).FirstOrDefault(r => IDOperativeByCommonID.Same(Field(r, "ApplicationType"), ApplicationType.ApplicationTypeKey)
-				&& IDOperativeByCommonID.Same(Field(r, "Code"), Code) && InEffect(r, today));
-			if (row == null) return Result.NoDataFound;
-			PrimaryKey = row[Key];
-			return Result.Success;
+			foreach (Dictionary<string, object> row in Store.Table(TableName))
+				if (IDOperativeByCommonID.Same(Field(row, "ApplicationType"), ApplicationType.ApplicationTypeKey)
+					&& IDOperativeByCommonID.Same(Field(row, "Code"), Code) && InEffect(row, today))
+				{
+					PrimaryKey = row[Key];
+					return Result.Success;
+				}
+			return Result.NoDataFound;
 		}
 
 		/// <summary>
@@ -48,20 +55,21 @@ namespace Welririx.CDR.Building
 		/// </summary>
 		protected Result Distinct(ref DataSet ds, string codeFilter, int processStateKey)
 		{
-			var state = new ApplicationProcessState { ProcessStateKey = processStateKey };
-			Result r = state.LoadByKey();
-			if (r.HasFailed) return r;
-			int appType = r.IsNoDataFound ? -1 : state.ApplicationType.ApplicationTypeKey;
+			ApplicationProcessState state = new ApplicationProcessState { ProcessStateKey = processStateKey };
+			Result result = state.LoadByKey();
+			if (result.HasFailed) return result;
+			int appType = result.IsNoDataFound ? -1 : state.ApplicationType.ApplicationTypeKey;
 			string filter = (codeFilter ?? "").Replace("%", "").Replace("*", "").Trim();
-			var table = new DataTable(TableName);
+			DataTable table = new DataTable(TableName);
 			table.Columns.Add("Code", typeof(string));
 			table.Columns.Add("EffectiveDate", typeof(DateTime));
 			table.Columns.Add("ExpireDate", typeof(DateTime));
 			table.Columns.Add("Description", typeof(string));
 			table.Columns.Add(Key, typeof(int));
-			var seen = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
-			foreach (var row in Store.Table(TableName).Where(x => IDOperativeByCommonID.Same(Field(x, "ApplicationType"), appType)))
+			HashSet<string> seen = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+			foreach (Dictionary<string, object> row in Store.Table(TableName))
 			{
+				if (!IDOperativeByCommonID.Same(Field(row, "ApplicationType"), appType)) continue;
 				string code = Converter.CastToString(Field(row, "Code"));
 				if (code.Length == 0 || !code.StartsWith(filter, StringComparison.OrdinalIgnoreCase) || !seen.Add(code)) continue;
 				table.Rows.Add(code, Db(Field(row, "EffectiveDate")), Db(Field(row, "ExpireDate")), Db(Field(row, "Description")), Converter.CastToInt(row[Key]));
@@ -71,7 +79,7 @@ namespace Welririx.CDR.Building
 			return Result.Success;
 		}
 
-		static object Db(object v) => v == null || v is DateTime d && d == DateTime.MinValue ? DBNull.Value : v;
+		static object Db(object v) => v == null || v is DateTime && (DateTime)v == DateTime.MinValue ? DBNull.Value : v;
 
 		/// <summary>A message naming the first table whose rows use this type, or "" when none does.</summary>
 		protected string InUse(string what, params string[] tableFields)
@@ -95,14 +103,14 @@ namespace Welririx.CDR.Building
 		/// <summary>Adds the type; refused when the application type already has one with this code.</summary>
 		public override Result Add()
 		{
-			Result r = CheckInDatabase().IsNoDataFound ? BeforeSave() : new Result(21, ResultSeverity.Error, Code + " already exists for this application type.");
-			return r.HasFailed ? r : base.Add();
+			Result result = CheckInDatabase().IsNoDataFound ? BeforeSave() : new Result(21, ResultSeverity.Error, Code + " already exists for this application type.");
+			return result.HasFailed ? result : base.Add();
 		}
 
 		public override Result Update()
 		{
-			Result r = BeforeSave();
-			return r.HasFailed ? r : base.Update();
+			Result result = BeforeSave();
+			return result.HasFailed ? result : base.Update();
 		}
 	}
 

@@ -67,11 +67,11 @@ namespace Welririx.CDR.Building
 		/// </summary>
 		public override Result Delete()
 		{
-			Result res = LoadByKey();
-			if (res.HasFailed || res.IsNoDataFound)
-				return res;
-			res += LicenseGroupTypes.Delete();
-			return res.IsSuccess ? base.Delete() : res;
+			Result result = LoadByKey();
+			if (result.HasFailed || result.IsNoDataFound)
+				return result;
+			result += LicenseGroupTypes.Delete();
+			return result.IsSuccess ? base.Delete() : result;
 		}
 	}
 

@@ -78,8 +78,8 @@ namespace Welririx.CDR.Building
 			if (user != null)
 				throw new ResultException("DELETE statement conflicted with COLUMN REFERENCE constraint: milestone " + Code + " is used by " + user + ".",
 					new Result(6007, ResultSeverity.Error, "Milestone " + Code + " is in use."));
-			Result r = Constraints.Delete();
-			return r.HasFailed ? r : base.Delete();
+			Result result = Constraints.Delete();
+			return result.HasFailed ? result : base.Delete();
 		}
 	}
 
@@ -93,7 +93,7 @@ namespace Welririx.CDR.Building
 		/// <summary>The milestones with the code, of every application type.</summary>
 		public static ApplicationProcessStateCollection OfCode(string code)
 		{
-			var states = new ApplicationProcessStateCollection();
+			ApplicationProcessStateCollection states = new ApplicationProcessStateCollection();
 			states.SetFilter("Code", code);
 			states.Load();
 			return states;

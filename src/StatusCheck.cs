@@ -58,9 +58,9 @@ namespace Welririx.CDR.Building
 		/// <summary>Deletes the check with its sub-checks.</summary>
 		public override Result Delete()
 		{
-			Result r = Result.Success;
-			foreach (IComponentCollection c in SubChecks) r += c.Delete();
-			return r.HasFailed ? r : base.Delete();
+			Result result = Result.Success;
+			foreach (IComponentCollection c in SubChecks) result += c.Delete();
+			return result.HasFailed ? result : base.Delete();
 		}
 	}
 
