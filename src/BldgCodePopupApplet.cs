@@ -66,7 +66,8 @@ namespace Welririx.CDR.Building
 				wheres.Add(new IDOperativeByCommonID("CDR.Building", ClassName + ".ApplicationType.ApplicationTypeKey", ComparisonOperator.Equals, nApplTypeKey));
 
 			string effectiveOnly = GetDecoratedName("cbEffectiveOnly");
-			if (effectiveOnly != null && GetControlValue(effectiveOnly) is bool && (bool)GetControlValue(effectiveOnly))
+			object bEffective = effectiveOnly == null ? null : GetControlValue(effectiveOnly);
+			if (bEffective is bool && (bool)bEffective)
 			{
 				// In effect: no effective date or one on or before today, and no expire date or one after today.
 				wheres.Add(EitherNullOr(DatePath + "EffectiveDate", ComparisonOperator.LesserThanOrEquals));

@@ -207,5 +207,57 @@ namespace Welririx.CDR.Building
 			result = types.Load();
 			return result.IsSuccess && result != Result.NoDataFound;
 		}
+
+		/// <summary>
+		/// A fee form opened on a stored fee type shows in its drop-downs the kinds of quantity, value
+		/// and minimum balance the fee type holds (its formula where one is set, else its value where
+		/// one is set), and the form's own rules for those drop-downs swap in the kinds' panels.
+		/// </summary>
+		private Result ShowFeeKinds(string page)
+		{
+			FeeType feeType = CompList.GetByID(m_FeeType) as FeeType;
+			if (feeType == null)
+			{
+				return Result.Success;
+			}
+			if (page == "BldgFeeInitialDeposit.aspx")
+			{
+				SetControlValue("ddMinBalance", FeeKind(feeType.MinimumBalanceFormula, feeType.MinimumBalance, "Qty"));
+				OnFeeMinBalanceSelect();
+				return Result.Success;
+			}
+			if (page != "BldgFeeStandard.aspx" && page != "BldgFeeAtCost.aspx" && page != "BldgFeeAdditionalDeposit.aspx")
+			{
+				return Result.Success;
+			}
+			SetControlValue("ddbFeeQty", FeeKind(feeType.QuantityFormula, feeType.Quantity, "Qty"));
+			SetControlValue("ddbFeeValue", FeeKind(feeType.ValueFormula, feeType.Value, "Val"));
+			if (page == "BldgFeeAtCost.aspx")
+			{
+				SetControlValue("ddbTestUsedFor", feeType.UsedFor.ToString());
+				return OnAtCostFeeQtyValueSwap();
+			}
+			if (page == "BldgFeeAdditionalDeposit.aspx")
+			{
+				return OnAdditionalDepositQtyValueSwap();
+			}
+			OnFeeQtySelect();
+			OnFeeValueSelect();
+			return Result.Success;
+		}
+
+		/// <summary>The drop-down value of a kind: the formula ("...CalculationID") where one is set, else the value ("...DecimalValue") where one is set, else none.</summary>
+		private static string FeeKind(IEventHandler formula, decimal value, string prefix)
+		{
+			if (formula.HandlerKey > 1)
+			{
+				return prefix + "CalculationID";
+			}
+			if (value != 0)
+			{
+				return prefix + "DecimalValue";
+			}
+			return "";
+		}
 	}
 }

@@ -612,6 +612,7 @@ namespace Welririx.CDR.Building
                                 result = InitialLoadLicenseGroup();
                             }
                         }
+                        result += ShowFeeKinds(curPage);
                     }
                     else if (currentPage is BldgProcessManagerApplet.ApplicationCurrentPage)
                     {

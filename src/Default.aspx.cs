@@ -58,7 +58,7 @@ namespace Welririx.CDR.Building
 			StringBuilder back = new StringBuilder();
 			foreach (HostMessage m in host.Messages) back.Append("<p class=\"wxmsg\">").Append(HttpUtility.HtmlEncode(m.Text)).Append("</p>");
 			host.Messages.Clear();
-			if (host.LastReturn != null)
+			if (host.LastReturn != null && (host.LastReturn.Length > 0 || host.LastFlag != null))
 			{
 				back.Append("<p>The dialog handed back:");
 				if (host.LastFlag != null) back.Append(" ").Append(host.LastFlag.Value ? "true" : "false");

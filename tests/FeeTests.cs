@@ -139,17 +139,36 @@ namespace Welririx.CDR.Building.Tests
 		public void AnOpenedFeeTypeSavesItsChangesAndADeletedOneTakesItsAccessGroupButOneInUseStays()
 		{
 			var w = OpenPM("2@AT", "4@AT", "TYPE_2@AT");
-			Click(w, "REGULAR_2@APPLICATIONTYPE");
-			Host.GridAction(w, Grid(w, "gridFeeTypes").ID, "dblclick", RowId(w, "gridFeeTypes", null, 2));
-			var form = ShowForm(Host.Target);
+			Welririx.UI.Web.AppletWindow Open(string node, int key)
+			{
+				Click(w, node);
+				Host.GridAction(w, Grid(w, "gridFeeTypes").ID, "dblclick", RowId(w, "gridFeeTypes", null, key));
+				return ShowForm(Host.Target);
+			}
+			// each form opens with the kinds the fee type holds (its formula, else its value) and their panels
+			FeeType(4)["ValueFormula"] = 28;
+			FeeType(6)["MinimumBalance"] = 500m;
+			var form = Open("ATCOST_2@APPLICATIONTYPE", 4);
+			Assert.Equal(new object[] { "ValCalculationID", "~/BldgFeeAtCostInspectionValueFormula.ascx", "Inspection Flat Amount" },
+				new[] { form.ControlValues["ddbFeeValue"], form.Swaps["uccValueSwap"], form.ControlValues["uccValueSwap_uc_ebInspectionValueCalcID"] });
+			Post(form, "CloseModalView");
+			form = Open("INITIALDEPOSIT_2@APPLICATIONTYPE", 6);
+			Assert.Equal(new object[] { "QtyDecimalValue", "~/BldgFeeInitialValueMinBalanceQty.ascx", "500" },
+				new[] { form.ControlValues["ddMinBalance"], form.Swaps["uccMinBal"], form.ControlValues["uccMinBal_uc_ebMinimumBalance"] });
+			Post(form, "CloseModalView");
+			FeeType(2)["Quantity"] = 3m;
+			FeeType(2)["ValueFormula"] = 24;
+			form = Open("REGULAR_2@APPLICATIONTYPE", 2);
 			Assert.Equal(new[] { "BLD", "PERMIT" }, new[] { form.ControlValues["ebFeeCode"], form.ControlValues["ebFeeGroup"] });
+			Assert.Equal(new object[] { "QtyDecimalValue", "ValCalculationID", "~/BldgFeeSetupQty.ascx", "~/BldgFeeSetupValueCalcID.ascx", "3" },
+				new[] { form.ControlValues["ddbFeeQty"], form.ControlValues["ddbFeeValue"], form.Swaps["uccQtySwap"], form.Swaps["uccValueSwap"], form.ControlValues["uccQtySwap_uc_ebQuantity"] });
 			form.ControlValues["ebFeeCode"] = form.ControlValues["ebFeeDescription"] = "";
 			Pick(Post(form, "OnFeeLibraryPopup", "ebFeeCode"), "gFeeLibrary", "gcFeeCode", "MEC");
 			form.ControlValues["ebFeeGroup"] = "MISC";
 			Post(form, "OnSaveFeeType");
 			Assert.True(form.Closed);
 			Assert.Equal(new[] { "MEC", "PLN", "REINS" }, Column(w, "gridFeeTypes", "gcFeeCode"));
-			Assert.Equal(new[] { 6, 4 }, new[] { "FeeLibraryType", "FeeGroup" }.Select(f => Key(FeeType(2)[f])));
+			Assert.Equal(new[] { 6, 4, 3, 24 }, new[] { "FeeLibraryType", "FeeGroup", "Quantity", "ValueFormula" }.Select(f => Key(FeeType(2)[f])));
 			Assert.True(GroupId("Single Family Dwelling", "MEC - Mechanical Permit Fee") > 0);
 			Assert.Equal(0, GroupId("Single Family Dwelling", "BLD - Building Permit Fee"));
 
