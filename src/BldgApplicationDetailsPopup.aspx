@@ -4,7 +4,7 @@
 <head><title>Application Detail Types</title><link rel="stylesheet" href="Welririx.css" /></head>
 <body>
 <form id="frmApplicationDetailsPopup" runat="server">
-  <wx:NavigationBar id="PageNavBar" runat="server" Buttons="Select|OnSelect;Cancel|CloseModalView" />
+  <wx:NavigationBar id="PageNavBar" runat="server" Buttons="Select|OnSelect|||NavBarSelectButton;Cancel|CloseModalView" />
   <wx:Grid id="DetailTypeGrid" runat="server" KeyColumn="intName" SelectRule="OnRowSelected" OnDoubleClickRuleId="OnGridSelect">
     <wx:GridColumn id="intName" runat="server" Caption="Key" Bind="ApplicationDetailType.ApplicationDetailTypeKey" HideAlways="true" />
     <wx:GridColumn id="gridColumn1" runat="server" Caption="Description" Bind="ApplicationDetailType.Description" />

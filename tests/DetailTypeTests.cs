@@ -45,8 +45,19 @@ namespace Welririx.CDR.Building.Tests
 		[Fact]
 		public void PickListFromTheStartPageHandsBackNamespaceClassAndKey()
 		{
-			var list = OpenView(Ns + "BldgApplicationDetailsPopupApplet");
+			Host.Start(Ns + "BldgApplicationDetailsPopupApplet");
+			var list = ShowForm(Host.Target);
 			Assert.Equal(new[] { "Contacts", "Valuation", "Valuation" }, Column(list, "DetailTypeGrid", "gridColumn1"));
+			// Select stays disabled until a row is picked
+			bool SelectDisabled()
+			{
+				var html = new System.IO.StringWriter();
+				list.Page.FindControlDeep("PageNavBar").RenderControl(new System.Web.UI.HtmlTextWriter(html));
+				return System.Text.RegularExpressions.Regex.IsMatch(html.ToString(), "value=\"Select\"[^>]*disabled");
+			}
+			Assert.True(SelectDisabled());
+			Host.GridAction(list, Grid(list, "DetailTypeGrid").ID, "select", RowId(list, "DetailTypeGrid", null, 3));
+			Assert.False(SelectDisabled());
 
 			Pick(list, "DetailTypeGrid", null, 3);
 

@@ -76,9 +76,11 @@ namespace Welririx.UI.Web.Controls
 		public bool Disabled { get; set; }
 		/// <summary>The page's controls are validated before the rule runs (where the applet asks for it).</summary>
 		public bool Validates { get; set; }
+		/// <summary>The internal id the applet enables or disables the button by (CmdSetInternalButtonDisabled).</summary>
+		public string ID { get; set; }
 	}
 
-	/// <summary>A row of buttons; items are written "Text|Rule|AccessId|v;..." in the markup (v: validates the page first).</summary>
+	/// <summary>A row of buttons; items are written "Text|Rule|AccessId|v|InternalId;..." in the markup (v: validates the page first).</summary>
 	public class NavigationBar : WC.WebControl
 	{
 		public List<NavigationBarItem> Items { get; } = new List<NavigationBarItem>();
@@ -90,7 +92,7 @@ namespace Welririx.UI.Web.Controls
 				foreach (string b in value.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
 				{
 					string[] p = b.Split('|');
-					Items.Add(new NavigationBarItem { Text = p[0], Rule = p.Length > 1 ? p[1] : p[0], ViewAccessId = p.Length > 2 && p[2].Length > 0 ? int.Parse(p[2]) : 0, Validates = p.Length > 3 && p[3] == "v" });
+					Items.Add(new NavigationBarItem { Text = p[0], Rule = p.Length > 1 ? p[1] : p[0], ViewAccessId = p.Length > 2 && p[2].Length > 0 ? int.Parse(p[2]) : 0, Validates = p.Length > 3 && p[3] == "v", ID = p.Length > 4 ? p[4] : null });
 				}
 			}
 		}
@@ -102,7 +104,7 @@ namespace Welririx.UI.Web.Controls
 				var it = Items[i];
 				if (it.ViewAccessId > 0 && !Welririx.Core.WelririxUser.Current.HasAccess(it.ViewAccessId)) continue;
 				w.Write("<input type=\"button\" id=\"{0}_{1}\" value=\"{2}\" onclick=\"{3}\"{4} /> ", ClientID, i, HttpUtility.HtmlAttributeEncode(it.Text),
-					Page.PostRule(it.Rule, ID), it.Disabled || Page.IsButtonDisabled(ID + "_" + i) || Page.IsButtonDisabled(it.Text) ? " disabled=\"disabled\"" : "");
+					Page.PostRule(it.Rule, ID), it.Disabled || it.ID != null && Page.IsButtonDisabled(it.ID) ? " disabled=\"disabled\"" : "");
 			}
 			w.Write("</div>");
 		}

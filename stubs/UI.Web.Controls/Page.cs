@@ -23,7 +23,6 @@ namespace Welririx.UI.Web.Controls
 		public AppletWindow Window { get; internal set; }
 		public string HeaderTitle { get; set; }
 		public ScriptManager ScriptMgr { get; } = new ScriptManager();
-		readonly HashSet<string> disabledButtons = new HashSet<string>();
 		/// <summary>Validation messages a grid showed beside its cells (not repeated at the top).</summary>
 		internal readonly HashSet<KeyValuePair<string, string>> ShownMessages = new HashSet<KeyValuePair<string, string>>();
 		int firstCommand;
@@ -40,12 +39,12 @@ namespace Welririx.UI.Web.Controls
 		public Result AddCommand(object cmd)
 		{
 			if (cmd is Command c && Window != null) c.Apply(Window);
-			if (cmd is CmdSetInternalButtonDisabled d) { if (d.Disabled) disabledButtons.Add(d.ButtonId); else disabledButtons.Remove(d.ButtonId); }
+			if (cmd is CmdSetInternalButtonDisabled d && Window != null) { if (d.Disabled) Window.DisabledButtons.Add(d.ButtonId); else Window.DisabledButtons.Remove(d.ButtonId); }
 			Window?.Commands.Add(cmd);
 			return Result.Success;
 		}
 
-		internal bool IsButtonDisabled(string id) => disabledButtons.Contains(id);
+		internal bool IsButtonDisabled(string id) => Window != null && Window.DisabledButtons.Contains(id);
 
 		public Control FindControlDeep(string id) => FindDeep(this, id);
 		static Control FindDeep(Control parent, string id)

@@ -35,6 +35,8 @@ namespace Welririx.UI.Web
 		public Dictionary<string, TreeModel> Trees { get; } = new Dictionary<string, TreeModel>();
 		public List<KeyValuePair<string, string>> ValidationMessages { get; } = new List<KeyValuePair<string, string>>();
 		public List<object> Commands { get; } = new List<object>();
+		/// <summary>The internal button ids the applet disabled (CmdSetInternalButtonDisabled), kept across requests.</summary>
+		internal HashSet<string> DisabledButtons { get; } = new HashSet<string>();
 		Welririx.UI.Web.Controls.Page page;
 		public Welririx.UI.Web.Controls.Page Page
 		{
