@@ -153,6 +153,7 @@ namespace Welririx.CDR.Building.Tests
 			Assert.True(GroupId("Single Family Dwelling", "MEC - Mechanical Permit Fee") > 0);
 			Assert.Equal(0, GroupId("Single Family Dwelling", "BLD - Building Permit Fee"));
 
+			new Fee { FeeType = 8, ProductFamily = (int)Welririx.Common.ProductFamilies.BU }.Add();
 			Host.GridAction(w, Grid(w, "gridFeeTypes").ID, "delete", RowId(w, "gridFeeTypes", null, 8));
 			Assert.Equal("The fee type cannot be deleted: it is used by fees.", LastMessage);
 			Host.GridAction(w, Grid(w, "gridFeeTypes").ID, "delete", RowId(w, "gridFeeTypes", null, 3));

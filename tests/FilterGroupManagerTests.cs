@@ -45,8 +45,8 @@ namespace Welririx.CDR.Building.Tests
 			Assert.Equal(new[] { "CODE_Residential Work¯ApplicationTypeAW", "CODE_Residential Work¯WorkTypeAW" }, Children(w, Tree, "GROUP_Residential Work¯AW"));
 			Assert.True(w.Tree(Tree).Node("CODE_Residential Work¯WorkTypeAW").Leaf);
 			Host.ExpandNode(w, Tree, "CAT_WORoot");
-			Host.ExpandNode(w, Tree, "GROUP_Spare Occupancy¯WO");
-			Assert.Equal(new[] { "Work Group", "Occupancy Type" }, Texts(w, Tree, "GROUP_Spare Occupancy¯WO"));
+			Host.ExpandNode(w, Tree, "GROUP_Residential Occupancy¯WO");
+			Assert.Equal(new[] { "Work Group", "Occupancy Type" }, Texts(w, Tree, "GROUP_Residential Occupancy¯WO"));
 		}
 
 		[Fact]
@@ -62,7 +62,7 @@ namespace Welririx.CDR.Building.Tests
 			dialog = SaveGroupDialog(w, "CAT_RRRoot", "OnCreateGroup", "Plan Reviews");
 			Assert.False(dialog.Closed);
 			Assert.Contains(new KeyValuePair<string, string>("ebGroupName", "Duplicate group name found."), dialog.ValidationMessages);
-			Assert.Equal(11, Store.Table("FilterGroup").Count);
+			Assert.Equal(10, Store.Table("FilterGroup").Count);
 		}
 
 		[Fact]
@@ -165,6 +165,7 @@ namespace Welririx.CDR.Building.Tests
 		[Fact]
 		public void WorkGroupListTakesThePickOfTheWorkGroupSearch()
 		{
+			new FilterGroup { Name = "Spare Occupancy", GroupType = CDRFilterCodeGroupType.WorkOccupancy, ShowAllCode = false }.Add();
 			var w = ShowList("WO", "Spare Occupancy", "WorkTypeWO");
 			var search = LookUp(w, "grApplWorkGroupLink!gcApplType", "OnWorkGroupPopup");
 			Assert.Equal(new[] { "Any Work", "Commercial Work", "Residential Work" }, Column(search, "gSearchResults", "gc0"));
@@ -203,7 +204,7 @@ namespace Welririx.CDR.Building.Tests
 			Assert.Equal(new[] { "FIRE", "FRAMING", "FRAMING" }, Column(w, "grInspectionTypeGroupLink", "gcInspectionType"));
 
 			Click(w, Tree, "CODE_Structural Inspections¯ResultIR");
-			Host.GridType(w, "grInspectionResultGroupLink", "gcInspectionResult", "NOT");
+			GridType(w, "grInspectionResultGroupLink", "gcInspectionResult", "NOT");
 			Pick(LookUp(w, "grInspectionResultGroupLink!gcInspectionResult", "OnInspectionResPopup"), "gInspectionResults", "gcCode", "NOTREADY");
 			Assert.Equal("NOTREADY", w.Applet.GetControlValue(w.SourceID));
 			Host.GridAction(w, "grInspectionResultGroupLink", "save");

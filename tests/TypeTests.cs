@@ -37,7 +37,7 @@ namespace Welririx.CDR.Building.Tests
 			Click(w, "ICAT_2@AT");
 			Assert.Equal(new[] { "FINAL", "FOOTING", "FRAMING", "INSULATION", "REINSPECT" }, Column(w, G, "gcType"));
 
-			Host.GridType(w, Grid(w, G).ID, "gcType", "PLUMB");
+			GridType(w, G, "gcType", "PLUMB");
 			Pick(LookUp(w, G + "!gcProcessState"), "gMilestones", "gcCode", "ISSUED");
 			Pick(LookUp(w, G + "!gcCondition"), "gFormulas", "FormulaName", "Has Plumbing Work");
 			Pick(LookUp(w, G + "!gcMaxInspFormula"), "gFormulas", "FormulaName", "More Than 3 Failed Inspections");
@@ -84,7 +84,7 @@ namespace Welririx.CDR.Building.Tests
 			const string G = "gridReviewTypes";
 			var w = OpenPM();
 			Click(w, "PCAT_2@AT");
-			Host.GridType(w, Grid(w, G).ID, "gcType", "PLUMB");
+			GridType(w, G, "gcType", "PLUMB");
 			Pick(LookUp(w, G + "!gcProcessState"), "gMilestones", "gcCode", "PLANREVIEW");
 			Pick(LookUp(w, G + "!gcCondition"), "gFormulas", "FormulaName", "Has Plumbing Work");
 			Pick(LookUp(w, G + "!gcAssignGroupFormula"), "gFormulas", "FormulaName", "Reviewer By Department");
@@ -125,7 +125,7 @@ namespace Welririx.CDR.Building.Tests
 			const string G = "gridConditionTypes";
 			var w = OpenPM();
 			Click(w, "CCAT_2@AT");
-			Host.GridType(w, Grid(w, G).ID, "gcType", "FENCE");
+			GridType(w, G, "gcType", "FENCE");
 			Pick(LookUp(w, G + "!gcProcessState"), "gMilestones", "gcCode", "ISSUED");
 			Pick(LookUp(w, G + "!gcCondition"), "gFormulas", "FormulaName", "Valuation Over 50000");
 			Assert.True(SaveRow(w, G, "gcDescription", "Fence height").IsSuccess);
@@ -137,6 +137,9 @@ namespace Welririx.CDR.Building.Tests
 			Assert.Equal("Fence height verified", Stored("ConditionType", "ConditionTypeKey", fence)["Description"]);
 			Assert.Equal(new[] { 4, 9 }, Keys(Stored("ConditionType", "ConditionTypeKey", fence), "AddOnProcessState", "AddOnConditionFormula"));
 
+			var condition = new Condition();
+			condition.ConditionType.ConditionTypeKey = 3;
+			condition.Add();
 			Host.GridAction(w, Grid(w, G).ID, "delete", "k3");
 			Assert.Equal("SOILS is In Use.", LastMessage);
 			Assert.Equal(new[] { "FENCE", "SETBACK", "SOILS" }, Column(w, G, "gcType"));
@@ -164,7 +167,7 @@ namespace Welririx.CDR.Building.Tests
 			Assert.True(Edit(w, I, key, "gcCVGrp", "FIRE", "gcExpDate", "").IsSuccess);
 			Assert.Equal(new object[] { "FIRE", System.DateTime.MinValue }, new[] { link["CodeViolationGroup"], link["ExpireDate"] });
 
-			Host.GridType(w, Grid(w, I).ID, "gcInspType", "framing");
+			GridType(w, I, "gcInspType", "framing");
 			SaveRow(w, I, "gcCVGrp", "FIRE");
 			Assert.Equal("Unable to add Inspsection Type. The Inspection Type framing already exist in Code Violation Group FIRE.", LastMessage);
 			Assert.Single(Store.Table("InspectionTypeCodeViolationGroup"));

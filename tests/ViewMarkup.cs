@@ -168,8 +168,9 @@ namespace Welririx.CDR.Building.Tests
 				string key = prefix + Attr(g, "id");
 				if (w.ControlValues[key] is GridState old && (!gridViews.TryGetValue(old, out string from) || from == url)) continue;
 				var grid = new Grid { ID = Attr(g, "id") };
-				Set(grid.State, g.Groups[1].Value);
-				grid.State.ID = key;
+				GridState state = StateOf(grid);
+				Set(state, g.Groups[1].Value);
+				state.ID = key;
 				foreach (Match c in Regex.Matches(g.Groups[2].Value, "<wx:GridColumn\\b((?:[^>\"]|\"[^\"]*\")*)/>"))
 				{
 					var col = new GridColumn();
@@ -178,8 +179,8 @@ namespace Welririx.CDR.Building.Tests
 				}
 				w.Page.Controls.Remove(w.Page.FindControlDeep(grid.ID));
 				w.Page.Controls.Add(grid);
-				w.ControlValues[key] = grid.State;
-				gridViews[grid.State] = url;
+				w.ControlValues[key] = state;
+				gridViews[state] = url;
 			}
 			foreach (Match b in Regex.Matches(text, "<wx:(EditBox|CheckBox)\\b((?:[^>\"]|\"[^\"]*\")*)/>"))
 			{
@@ -190,6 +191,9 @@ namespace Welririx.CDR.Building.Tests
 					w.SearchFields.Add(new KeyValuePair<string, string>(key, searchId));
 			}
 		}
+
+		/// <summary>The state a grid control keeps its rows and settings in (the page joins it to the window's).</summary>
+		static GridState StateOf(Grid grid) => (GridState)typeof(Grid).GetField("state", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(grid);
 
 		static string Attr(Match m, string name) => Regex.Match(m.Value, "\\b" + name + "=\"([^\"]*)\"").Groups[1].Value;
 
@@ -259,10 +263,20 @@ namespace Welririx.CDR.Building.Tests
 			Assert.True(list.Closed);
 		}
 
+		/// <summary>Types text into a cell of a grid's editor row, converted as the grid converts a posted cell.</summary>
+		protected Result GridType(AppletWindow w, string grid, string column, string text) => Host.Run(w, () =>
+		{
+			GridState state = Grid(w, grid);
+			GridState.GridColumn col = state?.Columns[column];
+			if (col == null) return Result.NoDataFound;
+			object value = typeof(GridState).GetMethod("ConvertText", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(state, new object[] { col, text });
+			return state.SetCellValue(GridState.EditorRecord, col, value);
+		});
+
 		/// <summary>Types the cells of a grid's editor row (column, text, ...) and saves the row; gives what the grid's rule returned.</summary>
 		protected Result SaveRow(AppletWindow w, string grid, params string[] cells)
 		{
-			for (int i = 0; i < cells.Length; i += 2) Host.GridType(w, Grid(w, grid).ID, cells[i], cells[i + 1]);
+			for (int i = 0; i < cells.Length; i += 2) GridType(w, grid, cells[i], cells[i + 1]);
 			return Host.GridAction(w, Grid(w, grid).ID, "save");
 		}
 	}

@@ -17,11 +17,8 @@ namespace Welririx.Core.Business
 			new List<KeyValuePair<string, Dictionary<string, List<Dictionary<string, object>>>>>();
 
 		/// <summary>Folder of the seed files; found from the web root or, for tests, above the running code.</summary>
-		public static string SeedPath { get; set; }
-
 		static string FindSeedPath()
 		{
-			if (SeedPath != null) return SeedPath;
 			string root = System.Web.Hosting.HostingEnvironment.ApplicationPhysicalPath;
 			if (root != null) return Path.Combine(root, "App_Data");
 			for (var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory); dir != null; dir = dir.Parent)

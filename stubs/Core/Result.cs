@@ -14,12 +14,11 @@ namespace Welririx.Core
 		public long Code { get; }
 		public ResultSeverity Severity { get; }
 		public string Description { get; }
-		public Exception Exception { get; }
 
 		public Result(long code, ResultSeverity severity, string description) : this(code, severity, description, null) { }
 		public Result(long code, ResultSeverity severity, string description, Exception exception)
 		{
-			Code = code; Severity = severity; Description = description ?? ""; Exception = exception;
+			Code = code; Severity = severity; Description = description ?? "";
 		}
 
 		public bool IsSuccess => Severity == ResultSeverity.Success || Severity == ResultSeverity.NoDataFound;

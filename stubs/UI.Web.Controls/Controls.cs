@@ -73,7 +73,6 @@ namespace Welririx.UI.Web.Controls
 		public string Text { get; set; }
 		public string Rule { get; set; }
 		public int ViewAccessId { get; set; }
-		public bool Disabled { get; set; }
 		/// <summary>The page's controls are validated before the rule runs (where the applet asks for it).</summary>
 		public bool Validates { get; set; }
 	}
@@ -102,7 +101,7 @@ namespace Welririx.UI.Web.Controls
 				var it = Items[i];
 				if (it.ViewAccessId > 0 && !Welririx.Core.WelririxUser.Current.HasAccess(it.ViewAccessId)) continue;
 				w.Write("<input type=\"button\" id=\"{0}_{1}\" value=\"{2}\" onclick=\"{3}\"{4} /> ", ClientID, i, HttpUtility.HtmlAttributeEncode(it.Text),
-					Page.PostRule(it.Rule, ID), it.Disabled || Page.IsButtonDisabled(ID + "_" + i) || Page.IsButtonDisabled(it.Text) ? " disabled=\"disabled\"" : "");
+					Page.PostRule(it.Rule, ID), Page.IsButtonDisabled(ID + "_" + i) || Page.IsButtonDisabled(it.Text) ? " disabled=\"disabled\"" : "");
 			}
 			w.Write("</div>");
 		}

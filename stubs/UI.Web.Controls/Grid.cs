@@ -69,7 +69,7 @@ namespace Welririx.UI.Web.Controls
 			readonly GridRow row;
 			internal GridCell(GridRow row, GridColumn column) { this.row = row; Column = column; }
 			public GridColumn Column { get; }
-			public object Value { get => row.Get(Column); set => row.Values[Column.Key] = value ?? ""; }
+			public object Value => row.Get(Column);
 		}
 
 		/// <summary>The cells of a row: by Bind path (UseBindForId) or by column ID, by index, or always by ID through GetByInternalColumnID.</summary>
@@ -77,7 +77,6 @@ namespace Welririx.UI.Web.Controls
 		{
 			readonly GridRow row;
 			internal GridCellCollection(GridRow row) { this.row = row; }
-			public int Count => row.Grid.Columns.Count;
 			public GridCell this[int i] => new GridCell(row, row.Grid.Columns[i]);
 			public GridCell this[string id] => Cell(row.Grid.FindColumn(id, row.Grid.UseBindForId));
 			public GridCell GetByInternalColumnID(string id) => Cell(row.Grid.FindColumn(id, false));
@@ -381,8 +380,6 @@ namespace Welririx.UI.Web.Controls
 			catch (Exception) { return text; }
 		}
 
-		internal IEnumerable<GridColumn> EditableColumns => Columns.Cast<GridColumn>().Where(c => c.Shown && !c.ReadOnly);
-
 		/// <summary>Reads the editor row's inputs from a post.</summary>
 		internal void ApplyPosted(NameValueCollection form, string prefix)
 		{
@@ -453,22 +450,21 @@ namespace Welririx.UI.Web.Controls
 	{
 		GridState state = new GridState();
 		bool attached;
-		public GridState State => state;
-		public string Bind { get => state.Bind; set => state.Bind = value; }
-		public string KeyColumn { get => state.KeyColumn; set => state.KeyColumn = value; }
-		public bool UseBindForId { get => state.UseBindForId; set => state.UseBindForId = value; }
-		public bool SendSelectedRow { get => state.SendSelectedRow; set => state.SendSelectedRow = value; }
-		public string OnDoubleClickRuleId { get => state.OnDoubleClickRuleId; set => state.OnDoubleClickRuleId = value; }
-		public string SortColumn { get => state.SortColumn; set { state.SortColumn = value; if (attached) state.Refresh(true); } }
-		public bool SortAscending { get => state.SortAscending; set { state.SortAscending = value; if (attached) state.Refresh(true); } }
-		public string SelectRule { get => state.SelectRule; set => state.SelectRule = value; }
-		public string AddRule { get => state.AddRule; set => state.AddRule = value; }
-		public string UpdateRule { get => state.UpdateRule; set => state.UpdateRule = value; }
-		public string DeleteRule { get => state.DeleteRule; set => state.DeleteRule = value; }
-		public bool AllowAdd { get => state.AllowAdd; set => state.AllowAdd = value; }
-		public bool AllowEdit { get => state.AllowEdit; set => state.AllowEdit = value; }
-		public bool AllowDelete { get => state.AllowDelete; set => state.AllowDelete = value; }
-		public string SearchFamily { get => state.SearchFamily; set => state.SearchFamily = value; }
+		public string Bind { set => state.Bind = value; }
+		public string KeyColumn { set => state.KeyColumn = value; }
+		public bool UseBindForId { set => state.UseBindForId = value; }
+		public bool SendSelectedRow { set => state.SendSelectedRow = value; }
+		public string OnDoubleClickRuleId { set => state.OnDoubleClickRuleId = value; }
+		public string SortColumn { set { state.SortColumn = value; if (attached) state.Refresh(true); } }
+		public bool SortAscending { set { state.SortAscending = value; if (attached) state.Refresh(true); } }
+		public string SelectRule { set => state.SelectRule = value; }
+		public string AddRule { set => state.AddRule = value; }
+		public string UpdateRule { set => state.UpdateRule = value; }
+		public string DeleteRule { set => state.DeleteRule = value; }
+		public bool AllowAdd { set => state.AllowAdd = value; }
+		public bool AllowEdit { set => state.AllowEdit = value; }
+		public bool AllowDelete { set => state.AllowDelete = value; }
+		public string SearchFamily { set => state.SearchFamily = value; }
 		public GridState.ColumnCollection Columns => state.Columns;
 		public Result AddData(DataTablePager data) => state.AddData(data);
 		public string AddRow() => state.AddRow();

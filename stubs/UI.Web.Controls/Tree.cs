@@ -211,14 +211,11 @@ namespace Welririx.UI.Web.Controls
 
 	public class CmdSwapView : Command
 	{
-		public string ContainerId { get; }
-		public string Path { get; }
-		public CmdSwapView(string containerId, string path) { ContainerId = containerId; Path = path; }
 	}
 
 	public class CmdShowMessageBox : Command
 	{
-		public enum MessageBoxType { Ok, YesNo, Prompt }
-		public enum MessageBoxButton { Ok, Yes, No }
+		public enum MessageBoxType { YesNo, Prompt }
+		public enum MessageBoxButton { Yes, No }
 	}
 }

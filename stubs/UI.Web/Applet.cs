@@ -12,7 +12,7 @@ using Welririx.UI.Web.Events;
 
 namespace Welririx.UI.Web
 {
-	public enum PageValidationMode { None, CurrentModeIsNotNone, Always }
+	public enum PageValidationMode { None, CurrentModeIsNotNone }
 
 	/// <summary>The view context of the request an applet rule runs in.</summary>
 	public class ViewContext
@@ -21,7 +21,7 @@ namespace Welririx.UI.Web
 		internal ViewContext(Applet applet) { this.applet = applet; }
 		public string InstanceId => applet.InstanceId;
 		public SessionBag Session => applet.Host.Session;
-		public string SourceID { get => applet.CurrentWindow?.SourceID ?? ""; set { if (applet.CurrentWindow != null) applet.CurrentWindow.SourceID = value; } }
+		public string SourceID => applet.CurrentWindow?.SourceID ?? "";
 		public IDictionary ControlValues => applet.CurrentWindow?.ControlValues ?? new Hashtable();
 		public Welririx.UI.Web.Controls.Page Page => applet.Page;
 	}
@@ -59,8 +59,7 @@ namespace Welririx.UI.Web
 		public AppletHost Host { get; internal set; }
 		/// <summary>The window the current rule runs on.</summary>
 		public AppletWindow CurrentWindow { get; internal set; }
-		/// <summary>The applet that called this one as a child, and its callback.</summary>
-		public Applet ParentApplet { get; internal set; }
+		/// <summary>The callback of the applet that called this one as a child.</summary>
 		internal EventDelegate ParentCallback;
 		internal AppletWindow OpenerWindow;
 
@@ -93,8 +92,6 @@ namespace Welririx.UI.Web
 		internal Result CallInitialLoad() => InitialLoad();
 		internal Result CallSetDefaultValues() => SetDefaultValues();
 		internal void CallCleanUp() => CleanUpStateSettings();
-		internal Result CallRetrieveState() => RetrieveStateSettings();
-		internal void CallSaveState(bool final) => SaveStateSettings(final);
 		#endregion
 
 		#region state
@@ -210,7 +207,7 @@ namespace Welririx.UI.Web
 		}
 		public Result SwapView(string containerId, string ascxPath, out CmdSwapView cmd)
 		{
-			cmd = new CmdSwapView(containerId, ascxPath);
+			cmd = new CmdSwapView();
 			return SwapView(containerId, ascxPath);
 		}
 

@@ -227,15 +227,5 @@ namespace Welririx.UI.Web
 			w.ValidationMessages.Clear();
 			return grid.Perform(this, w, action, rowId);
 		}
-
-		/// <summary>The user types text into a cell of the grid's editor row (converted as a posted cell is).</summary>
-		public Result GridType(AppletWindow w, string gridId, string columnId, string text)
-		{
-			GridState grid = GridState.Find(w.ControlValues, gridId);
-			GridState.GridColumn column = grid?.Columns[columnId];
-			if (column == null) return Result.NoDataFound;
-			grid.Owner = w.Applet;
-			return grid.SetCellValue(GridState.EditorRecord, column, grid.ConvertText(column, text));
-		}
 	}
 }

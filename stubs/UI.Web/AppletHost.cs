@@ -79,7 +79,6 @@ namespace Welririx.UI.Web
 		public bool? LastFlag { get; set; }
 
 		public AppletWindow Window(int id) => windows.TryGetValue(id, out var w) && !w.Closed ? w : null;
-		public IEnumerable<AppletWindow> Windows => windows.Values.Where(w => !w.Closed);
 
 		public static Applet CreateApplet(string moniker)
 		{
@@ -95,20 +94,19 @@ namespace Welririx.UI.Web
 		public Applet Start(string moniker, params object[] args)
 		{
 			Target = null;
-			Applet a = Create(moniker, null, values => { LastReturn = values; return Result.Success; }, null);
+			Applet a = Create(moniker, values => { LastReturn = values; return Result.Success; }, null);
 			if (a == null) return null;
 			Result r = Enter(a, args);
 			if (!r.IsSuccess && r.Description.Length > 0) ShowMessage(r.Description, null, null);
 			return a;
 		}
 
-		Applet Create(string moniker, Applet parent, EventDelegate onClose, AppletWindow opener)
+		Applet Create(string moniker, EventDelegate onClose, AppletWindow opener)
 		{
 			Applet a = CreateApplet(moniker);
 			if (a == null) return null;
 			a.Host = this;
 			a.InstanceId = "A" + nextInstance++;
-			a.ParentApplet = parent;
 			a.ParentCallback = onClose;
 			a.OpenerWindow = opener;
 			a.CurrentWindow = null;
@@ -142,7 +140,7 @@ namespace Welririx.UI.Web
 
 		public Result CallChild(Applet parent, string moniker, EventDelegate onClose, object[] args)
 		{
-			Applet child = Create(moniker, parent, onClose, parent.CurrentWindow);
+			Applet child = Create(moniker, onClose, parent.CurrentWindow);
 			if (child == null) return new Result(100, ResultSeverity.Error, "No applet " + moniker);
 			return Enter(child, args);
 		}
