@@ -199,6 +199,9 @@ namespace Welririx.CDR.Building.Tests
 			{
 				Pick(LookUp(d, "gCheckTypeFee!gcFeeType", "OnFeeTypePopup"), "gFees", "gcFeeCode", "DEP");
 				Assert.Equal("Initial Deposit", Grid(d, "gCheckTypeFee").Editor.Cells["gcFeeType"].Value);
+				SaveRow(d, "gCheckTypeFee", "gcFeeStatus", "bogus");
+				Assert.StartsWith("Exception adding grid data.", LastMessage);
+				Host.Messages.Clear();
 				SaveRow(d, "gCheckTypeFee", "gcFeeStatus", "Paid");
 			}, "ProcessStateFeeStatusCheck", "FeeType")));
 			Assert.Equal(4, Converter.CastToInt(Saved(BuildingProcessStateCheckType.Formula, d =>

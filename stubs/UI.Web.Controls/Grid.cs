@@ -419,7 +419,7 @@ namespace Welririx.UI.Web.Controls
 					(update ? UpdatedRows : AddedRows).Add(Editor.Copy(update ? editedRowId : "new"));
 					bool cont = true;
 					rule = update ? UpdateRule : AddRule;
-					r = string.IsNullOrEmpty(rule) ? host.Run(w, () => Guard(host, () => w.Applet.SaveGridRows(this, update, out cont))) : host.Invoke(w, rule);
+					r = string.IsNullOrEmpty(rule) ? host.RunRule(w, () => Guard(host, () => w.Applet.SaveGridRows(this, update, out cont))) : host.Invoke(w, rule);
 					if (cont && r.IsSuccess && w.ValidationMessages.Count == 0) { AcceptEdits(); Refresh(true); }
 					return r;
 				case "delete":
@@ -427,7 +427,7 @@ namespace Welririx.UI.Web.Controls
 					DeletedKeys.Add(row.Key);
 					DeletedItem = row.Item;
 					rows.Remove(row); dataRows.Remove(row);
-					return string.IsNullOrEmpty(DeleteRule) ? host.Run(w, () => Guard(host, () => w.Applet.DeleteGridRows(this))) : host.Invoke(w, DeleteRule);
+					return string.IsNullOrEmpty(DeleteRule) ? host.RunRule(w, () => Guard(host, () => w.Applet.DeleteGridRows(this))) : host.Invoke(w, DeleteRule);
 			}
 			return Result.NoDataFound;
 		}

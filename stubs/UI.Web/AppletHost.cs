@@ -236,13 +236,18 @@ namespace Welririx.UI.Web
 				call[i] = v == null || ps[i].ParameterType.IsInstanceOfType(v) ? v : Welririx.Core.Business.ComponentRegistry.ConvertTo(ps[i].ParameterType, v);
 				if (call[i] == null && ps[i].ParameterType.IsValueType) call[i] = Activator.CreateInstance(ps[i].ParameterType);
 			}
-			int shown = Messages.Count, marked = w.ValidationMessages.Count;
-			Result r = Run(w, () =>
+			return RunRule(w, () =>
 			{
 				try { return m.Invoke(w.Applet, call) as Result ?? Result.Success; }
 				catch (TargetInvocationException e) { ShowMessage(e.InnerException.Message, null, null); return new Result(100, ResultSeverity.Exception, e.InnerException.Message, e.InnerException); }
 			});
-			// A refusal the rule returns without telling the user itself is shown as an error box.
+		}
+
+		/// <summary>Runs a rule of the window's applet; a refusal it returns without telling the user itself is shown as an error box.</summary>
+		internal Result RunRule(AppletWindow w, Func<Result> rule)
+		{
+			int shown = Messages.Count, marked = w.ValidationMessages.Count;
+			Result r = Run(w, rule);
 			if (r.HasFailed && r.Description.Length > 0 && Messages.Count == shown && w.ValidationMessages.Count == marked) ShowMessage(r.Description, null, null);
 			return r;
 		}
