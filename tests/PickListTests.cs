@@ -68,6 +68,7 @@ namespace Welririx.CDR.Building.Tests
 			Host.Invoke(w, "OnClickClear");
 			Host.Invoke(w, "OnSearch");
 			Assert.Equal(new[] { "BLD", "ELE", "MEC", "PLB", "PLN" }, Column(w, "gFeeLibrary", "gcFeeCode"));
+			Assert.Equal(new System.DateTime(2010, 1, 1), Grid(w, "gFeeLibrary").Rows[0].Cells.GetByInternalColumnID("gcEffDate").Value);
 			Pick(w, "gFeeLibrary", "gcFeeCode", "PLN");
 			Assert.Equal(3, Picked.SelectedKey);
 		}

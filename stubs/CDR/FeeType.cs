@@ -33,6 +33,8 @@ namespace Welririx.CDR
 		public string FeeDescription { get => Get<string>("FeeDescription") ?? NullDefault.StringDefault; set => Set("FeeDescription", value); }
 		public ApplicationFeeType FeeClass => Get<ApplicationFeeType>("FeeClass");
 		public CDRProductFamily CDRProductFamily { get => Get<CDRProductFamily>("CDRProductFamily"); set => Set("CDRProductFamily", value); }
+		public System.DateTime EffectiveDate => Get<System.DateTime>("EffectiveDate");
+		public System.DateTime ExpireDate => Get<System.DateTime>("ExpireDate");
 	}
 
 	public interface IFeeCollection : IComponentCollection
