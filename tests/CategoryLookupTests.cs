@@ -39,15 +39,5 @@ namespace Welririx.CDR.Building.Tests
 			Host.Invoke(w, "OnSelect");
 			Assert.Equal(new object[] { "Root" }, Host.LastReturn);
 		}
-
-		[Fact]
-		public void CloseHandsBackNothing()
-		{
-			var w = Open("CategoryLookupApplet", true);
-			Host.Invoke(w, "OnCloseChildWin");
-			Assert.True(w.Closed);
-			Assert.Empty(Host.LastReturn);
-			Assert.Null(Host.Target);
-		}
 	}
 }

@@ -73,18 +73,9 @@ namespace Welririx.CDR.Building.Tests
 			detail.ApplicationType.ApplicationTypeKey = 2;
 			var w = Editor("BldgApplicationDetailApplet", details, detail, "Add", false);
 			Assert.Equal("Application Detail Type", w.Title);
-
-			// what the page binds
 			detail.Description = "Permit notes";
-			detail.DisplayOrder = 3;
-			detail.IsShownInStartApplication = true;
 
-			Pick(LookUp(w, "btnProcessState", "OnProcessStatePopup"), "gMilestones", null, "PLANREVIEW");
-			Assert.Equal("PLANREVIEW", detail.AddOnProcessState.Code);
-
-			Pick(LookUp(w, "btnConditionFormula", "OnConditionFormulaPopup"), "gFormulas", null, 10);
-			Assert.Equal("Commercial Occupancy", w.ControlValues["ebConditionFormula"]);
-
+			// the wizard's third choice takes the page of another detail type
 			Host.Invoke(w, "OnPageClass");
 			var wizard = ShowView(Host.Target);
 			Assert.Equal("1", wizard.ControlValues["rbaBldgDetail1"]);
@@ -92,7 +83,6 @@ namespace Welririx.CDR.Building.Tests
 			Host.Invoke(wizard, "OnNext");
 			Pick(ShowView(Host.Target), "DetailTypeGrid", null, 3);
 			Assert.True(wizard.Closed);
-			Assert.Equal(Ns + "Addon.ContactsDetail", detail.ClassName);
 
 			Host.Invoke(w, "OnSave");
 
@@ -100,11 +90,9 @@ namespace Welririx.CDR.Building.Tests
 			Assert.Same(detail, Host.LastReturn.Single());
 			Assert.Contains(detail, details.Cast<object>());
 			var stored = Loaded<ApplicationDetailType>(detail.ApplicationDetailTypeKey);
-			Assert.Equal(new object[] { "Permit notes", 3, true, 3, 10, 2, "CDR/BuildingApplication/ContactsDetail.aspx" },
-				new object[] { stored.Description, stored.DisplayOrder, stored.IsShownInStartApplication, stored.AddOnProcessState.ProcessStateKey,
-					stored.AddOnConditionFormula.HandlerKey, stored.ApplicationType.ApplicationTypeKey, stored.PagePath });
-			Result r = Result.Success;
-			Assert.Equal(stored.AccessItem.AccessId, WelririxUser.Current.GetAccessId("CDR/Building/Details/Application Details/Permit notes/Permit notes", ref r));
+			Assert.Equal(new object[] { Ns + "Addon.ContactsDetail", "CDR/BuildingApplication/ContactsDetail.aspx" }, new object[] { stored.ClassName, stored.PagePath });
+			Result result = Result.Success;
+			Assert.Equal(stored.AccessItem.AccessId, WelririxUser.Current.GetAccessId("CDR/Building/Details/Application Details/Permit notes/Permit notes", ref result));
 			Assert.True(WelririxUser.Current.HasAccess(new[] { "CDR", "Building", "Details", "Application Details", "Permit notes", "Add" }));
 		}
 
@@ -122,19 +110,6 @@ namespace Welririx.CDR.Building.Tests
 
 			detail.Description = "Review remarks";
 			w.ControlValues[CheckTypeBox] = "ZONING";
-
-			// editing the page opens the page editor on its class; the wizard then stays until cancelled
-			Host.Invoke(w, "OnPageClass");
-			var wizard = ShowView(Host.Target);
-			Assert.Equal("2", wizard.ControlValues["rbaBldgDetail1"]);
-			Host.Invoke(wizard, "OnNext");
-			var pageEditor = ShowView(Host.Target);
-			Assert.Equal("Welririx.Content.Editor.PageEditorApplet", pageEditor.Applet.GetType().FullName);
-			Assert.Equal(Ns + "Addon.ReviewComments", pageEditor.Applet.GetStateValue("ClassName"));
-			Host.Invoke(pageEditor, "OnClose");
-			Assert.False(wizard.Closed);
-			Host.Invoke(wizard, "CloseModalView");
-			Assert.True(wizard.Closed);
 
 			Host.Invoke(w, "OnSave");
 

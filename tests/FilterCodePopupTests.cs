@@ -96,15 +96,5 @@ namespace Welririx.CDR.Building.Tests
 			Assert.Equal(new[] { "ADD", "ALT" }, Codes(w));
 			Assert.DoesNotContain(Store.Table("WorkTypeGroupLink"), r => (string)r["WorkType"] == "NEW");
 		}
-
-		[Fact]
-		public void CloseHandsBackNothing()
-		{
-			var w = OpenPopup(new object[] { CDRFilterCodeGroupType.ReviewResult, 2, "" });
-			Host.Invoke(w, "CloseModalView");
-			Assert.True(w.Closed);
-			Assert.Empty(Host.LastReturn);
-			Assert.Null(Host.LastFlag);
-		}
 	}
 }

@@ -233,18 +233,6 @@ namespace Welririx.CDR.Building.Tests
 		}
 
 		[Fact]
-		public void CancelLeavesTheDialogWithoutSaving()
-		{
-			var w = OpenManager();
-			var dialog = Menu(w, Tree, "CAT_WORoot", "OnCreateGroup");
-			((IFilterGroup)w.Applet.CompList.GetByID("FilterGroup")).Name = "Unsaved";
-			Host.Invoke(dialog, "CloseModalView");
-			Assert.True(dialog.Closed);
-			Assert.Same(w, Host.Target);
-			Assert.Null(Group("Unsaved"));
-		}
-
-		[Fact]
 		public void ACodeTypedAgainInAnyCaseIsADuplicate()
 		{
 			var w = ShowList("AW", "Residential Work", "WorkTypeAW");

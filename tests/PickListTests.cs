@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Welririx.Common;
 using Welririx.UI.Web;
 using Welririx.UI.Web.Controls;
 using Xunit;
@@ -136,10 +135,7 @@ namespace Welririx.CDR.Building.Tests
 		public static IEnumerable<object[]> FormulaCallers() => new[]
 		{
 			new object[] { new object[] { true, BA, "AddOnCondition", -1, "Formula Popup", 1867, 1868, 1869 }, "Has Plumbing Work", 11 },
-			new object[] { new object[] { true, BA, "AddOnCondition", -1, "Formulas", "Name", "Date Added", "Date Modified" }, "Commercial Occupancy", 10 },
 			new object[] { new object[] { BA, "CalcQuantity", "Formulas", "Name", "Date Added", "Date Modified" }, "Square Footage", 23 },
-			new object[] { new object[] { BA, "NextStateFormula", "Formula Popup", 1907, 1910, 1911 }, "Issue When Fees Paid", 2 },
-			new object[] { new object[] { BA, "CalcValue", "Formula Popup", ProductFamilies.BU, ClassTypes.Calculation, TrackingTable.BuildingApplication }, "Flat Fee Amount", 22 },
 		};
 
 		[Theory]

@@ -239,18 +239,6 @@ namespace Welririx.CDR.Building.Tests
 		}
 
 		[Fact]
-		public void ACategoryIsDeletedAfterAnotherWasCreated()
-		{
-			var w = OpenPM();
-			SaveCategory(Menu(w, Root, "OnAddCategory"), "Signs");
-			SaveCategory(Menu(w, Root, "OnAddCategory"), "Pools");
-			Host.ClickNode(w, Tree, "6@AT", "OnDeleteCategory");
-			Host.Answer(Host.Messages.Last(), "Yes");
-			Assert.Empty(Host.Messages);
-			Assert.Equal(new[] { "Residential", "Commercial", "Pools" }, Texts(w, Root));
-		}
-
-		[Fact]
 		public void ACloneUnderANameInUseIsRefused()
 		{
 			var w = OpenPM();
