@@ -316,11 +316,12 @@ namespace Welririx.CDR.Building
 								}
 							}
 						}
-						// Reloads the collection and refreshes the grid without swapping the view.
+						// Reloads the collection and refreshes the grid without swapping the view;
+						// a failed save keeps its result.
 						// The node ID is rebuilt in the form LoadConstraintsGrid parses.
 						// Application type keys above 1 give "CSCAT_12@AT". Otherwise the
 						// milestone is put after "@", as in "PSCS_XXXX@5".
-						res = conCol.Load();
+						res += conCol.Load();
 
 						bool bHandled;
 						if (con.ApplicationTypeKey.ApplicationTypeKey > 1)

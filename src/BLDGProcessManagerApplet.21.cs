@@ -105,8 +105,8 @@ namespace Welririx.CDR.Building
 			{
 				GridState gridState = (GridState)val[0];
 
-				// An empty selected key leaves the source control unchanged.
-				if(gridState != null && gridState.SelectedKey.ToString().Length >0)
+				// An empty or missing selected key leaves the source control unchanged.
+				if(gridState != null && Converter.CastToString(gridState.SelectedKey).Length >0)
 				{	
 					SetControlValue((string)VContext.Session[SessionPopupSource],gridState.SelectedKey);
 				}
@@ -744,19 +744,22 @@ namespace Welririx.CDR.Building
 				IAccessGroup inAccessGroup = (IAccessGroup) NewComponent("Welririx.Core.AccessControl.AccessGroup");
 				if (inInspectionDetailType != null && inAccessGroup != null) 
 				{
-					// Only the first deleted key is used to find the access group, and at least
-					// one deleted key must be present.
-					inInspectionDetailType.PrimaryKey = gs.DeletedKeys[0];
-					inInspectionDetailType.LoadByKey();
-					// The access group key is read from the stored record before the rows are
-					// deleted.
-					int nAccessGroupKey = inInspectionDetailType.AccessItem.AccessGroup.AccessGroupKey;
+					// Each deleted row's access group key is read from the stored record before
+					// the rows are deleted.
+					int[] nAccessGroupKeys = new int[gs.DeletedKeys.Count];
+					for (int i = 0; i < gs.DeletedKeys.Count; i++)
+					{
+						inInspectionDetailType.PrimaryKey = gs.DeletedKeys[i];
+						inInspectionDetailType.LoadByKey();
+						nAccessGroupKeys[i] = inInspectionDetailType.AccessItem.AccessGroup.AccessGroupKey;
+					}
 					result = DeleteGridRows(gs);
 					if (result.IsSuccess) 
 					{
-						// The access group is deleted only after the rows are deleted without
-						// error, so a failed row delete leaves the group in place.
-						result = inAccessGroup.DeleteAccessGrp( nAccessGroupKey);
+						// The access groups are deleted only after the rows are deleted without
+						// error, so a failed row delete leaves the groups in place.
+						foreach (int nAccessGroupKey in nAccessGroupKeys)
+							result += inAccessGroup.DeleteAccessGrp( nAccessGroupKey);
 					}
 				}
 			}
@@ -776,13 +779,18 @@ namespace Welririx.CDR.Building
 				{
 					// Follows the same order as the inspection delete: load, read the group key,
 					// delete the rows, then delete the group.
-					inReviewDetailType.PrimaryKey = gs.DeletedKeys[0];
-					inReviewDetailType.LoadByKey();
-					int nAccessGroupkey = inReviewDetailType.AccessItem.AccessGroup.AccessGroupKey;
+					int[] nAccessGroupkeys = new int[gs.DeletedKeys.Count];
+					for (int i = 0; i < gs.DeletedKeys.Count; i++)
+					{
+						inReviewDetailType.PrimaryKey = gs.DeletedKeys[i];
+						inReviewDetailType.LoadByKey();
+						nAccessGroupkeys[i] = inReviewDetailType.AccessItem.AccessGroup.AccessGroupKey;
+					}
 					result = DeleteGridRows(gs);
 					if (result.IsSuccess) 
 					{
-						result = AccessGroup.DeleteAccessGrp( nAccessGroupkey);
+						foreach (int nAccessGroupkey in nAccessGroupkeys)
+							result += AccessGroup.DeleteAccessGrp( nAccessGroupkey);
 					}
 				}
 			}
@@ -802,13 +810,18 @@ namespace Welririx.CDR.Building
 				{
 					// Follows the same order as the inspection delete: load, read the group key,
 					// delete the rows, then delete the group.
-					inApplicationDetailType.PrimaryKey = gs.DeletedKeys[0];
-					inApplicationDetailType.LoadByKey();
-					int nAccessGroupKey = inApplicationDetailType.AccessItem.AccessGroup.AccessGroupKey;
+					int[] nAccessGroupKeys = new int[gs.DeletedKeys.Count];
+					for (int i = 0; i < gs.DeletedKeys.Count; i++)
+					{
+						inApplicationDetailType.PrimaryKey = gs.DeletedKeys[i];
+						inApplicationDetailType.LoadByKey();
+						nAccessGroupKeys[i] = inApplicationDetailType.AccessItem.AccessGroup.AccessGroupKey;
+					}
 					result = DeleteGridRows(gs);
 					if (result.IsSuccess) 
 					{
-						result = inAccessGroup.DeleteAccessGrp( nAccessGroupKey);
+						foreach (int nAccessGroupKey in nAccessGroupKeys)
+							result += inAccessGroup.DeleteAccessGrp( nAccessGroupKey);
 					}
 				}
 			}

@@ -376,6 +376,8 @@ namespace Welririx.CDR.Building
                             if (groupColl != null)
                             {
                                 groupColl.Clear();
+                                // As in the other branches, groups of an earlier opening go.
+                                collection.Clear();
 
                                 operCollection.Add(new IDOperativeByCommonID("CDR.Building", "FilterGroup.GroupType", ComparisonOperator.Equals, CDRFilterCodeGroupType.WorkType));
                                 operCollection.Add(new IDOperativeByCommonID("CDR.Building", "FilterGroup.ApplicationTypeLinks.ApplicationType", ComparisonOperator.Equals, oApplType.ApplicationTypeKey));

@@ -647,13 +647,14 @@ namespace Welririx.CDR.Building {
 		public Result WorkGroupPopupClosed(params object[] info) {
 			Result res = Result.Success;
 
-			// Unlike OnResultPopupClosed, this callback does not check that the source id or the
-			// SelectedKey is present before using them.
-			if (info != null && info.Length > 0 && info[0] is GridState) {
+			// As in OnResultPopupClosed, a missing source id or SelectedKey leaves the cell as it
+			// was.
+			if (info != null && info.Length > 0 && info[0] is GridState && VContext.Session[SessionPopupSource] != null) {
 				string controlToSet = (string) VContext.Session[SessionPopupSource];
 				VContext.Session.Remove(SessionPopupSource);
 
-				SetControlValue(controlToSet, ((GridState) info[0]).SelectedKey.ToString());
+				if (((GridState) info[0]).SelectedKey != null)
+					SetControlValue(controlToSet, ((GridState) info[0]).SelectedKey.ToString());
 
 				res = Page.AddCommand(new CmdSetFocus(controlToSet));
 			}
@@ -896,7 +897,7 @@ namespace Welririx.CDR.Building {
 										((IReadOnlyComponent)filtGroup).Clear();
 									}
 								}
-								else if (!res.IsNoDataFound) {
+								else if (res.IsSuccess) {
 									SetValidationMessage("ebGroupName", "Duplicate group name found.");
 								}
 							}

@@ -67,13 +67,12 @@ namespace Welririx.CDR.Building
 
                     try
                     {
-                        // The flag is declared outside the row loop, so once one row has a blank
-                        // formula name it stays set for every later row in the same update.
-                        bool removAddOnCondFormula = false;
                         // Each row is loaded, patched from its cells and saved in its own
                         // transaction. Rows committed before a later failure stay saved.
                         foreach (GridState.GridRow row in gs.UpdatedRows)
                         {
+                            // A blank formula name clears the formula of this row only.
+                            bool removAddOnCondFormula = false;
                             // After the first failed row the remaining rows are skipped, but the
                             // collection is still reloaded and the grid refreshed below.
                             if (result.IsSuccess)
@@ -186,11 +185,12 @@ namespace Welririx.CDR.Building
                                             result = adp.Update();
                                             if (result.IsSuccess)
                                             {
-                                                // The page is marked clean before the commit. A
-                                                // failed commit leaves result failed, which stops
-                                                // later rows.
-                                                IsClean = true;
+                                                // The page is marked clean only after the commit.
+                                                // A failed commit leaves result failed, which
+                                                // stops later rows.
                                                 result = adp.CommitTransaction();
+                                                if (result.IsSuccess)
+                                                    IsClean = true;
                                             }
                                             else
                                             {
@@ -472,9 +472,8 @@ namespace Welririx.CDR.Building
                                         // Commit
                                         if (result.IsSuccess)
                                         {
-                                            // Removal from the cached collection follows the
-                                            // commit, and result then holds the RemoveByKey
-                                            // outcome in place of the commit result.
+                                            // Removal from the cached collection follows a
+                                            // successful commit; a failed commit is returned.
                                             result = inspType.CommitTransaction("OnDeleteInspectionType");
 
                                             //-------------------------------------
@@ -484,7 +483,7 @@ namespace Welririx.CDR.Building
                                             inspTypes = (IInspectionTypeCollection)
                                                 this.CompList.GetByID(m_InspTypeCollCompId);
 
-                                            if (inspTypes != null)
+                                            if (inspTypes != null && result.IsSuccess)
                                             {
                                                 IsClean = true;
                                                 result = inspTypes.RemoveByKey(key);

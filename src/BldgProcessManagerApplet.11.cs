@@ -17,10 +17,6 @@ namespace Welririx.CDR.Building
         {
             Result _result = Result.Success;
 
-            // for fee calc id
-            string _feeCode = "";
-            string _feeDesc = "";
-
             try
             {
                 // find the inspection type collection
@@ -53,19 +49,24 @@ namespace Welririx.CDR.Building
 
                     try
                     {
-                        bool zap_formula_handler = false;
-                        bool zap_max_inspection_formula_handler = false;
-                        bool zap_assignment_group_formula = false;
-                        bool zap_schedule_condition_formula = false;
-                        bool zap_max_fee = false;
-                        bool continue_with_update = true;
-
                         foreach (GridState.GridRow _row in state.UpdatedRows)
                         {
                             // Processing stops at the first row whose steps failed; rows already
                             // committed stay committed.
                             if (!_result.IsSuccess)
                                 break;
+
+                            // The flags and the fee values are those of this row only.
+                            bool zap_formula_handler = false;
+                            bool zap_max_inspection_formula_handler = false;
+                            bool zap_assignment_group_formula = false;
+                            bool zap_schedule_condition_formula = false;
+                            bool zap_max_fee = false;
+                            bool continue_with_update = true;
+
+                            // for fee calc id
+                            string _feeCode = "";
+                            string _feeDesc = "";
 
                             // A fresh component for each row, so values set for the previous row
                             // do not carry over.

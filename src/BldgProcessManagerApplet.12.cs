@@ -130,9 +130,10 @@ namespace Welririx.CDR.Building
             }
             catch (Exception exception)
             {
-                // Exceptions are shown to the user and swallowed, so the caller sees whatever
-                // result was built up before the throw, which may still be Success.
+                // Exceptions are shown to the user and returned as a failure, so the caller
+                // rolls back its transaction.
                 OpenErrorBox(exception);
+                result = new Result(100L, ResultSeverity.Error, exception.Message, exception);
             }
             return result;
         }
@@ -169,14 +170,14 @@ namespace Welririx.CDR.Building
                     {
                         try
                         {
-							// These flags are set inside the row loop but never reset. A cleared
-							// formula in one row also clears the formula in every later row.
-							bool resetConditionFormula = false;
-							bool resetAssignmentFormula = false;
-                            bool canUpdateOrSave = true;
-
                             foreach (GridState.GridRow row in grid.UpdatedRows)
                             {
+								// These flags belong to this row: a cleared formula or a duplicate
+								// code affects this row only.
+								bool resetConditionFormula = false;
+								bool resetAssignmentFormula = false;
+                                bool canUpdateOrSave = true;
+
 								// After the first failing row, later rows are skipped but still
 								// counted by the loop. The collection reload and grid refresh
 								// below run either way.
@@ -203,9 +204,6 @@ namespace Welririx.CDR.Building
                                         if (!result.IsNoDataFound && existingReviewKey != reviewType.ReviewTypeKey)
                                         {
                                             OpenMessageBox("Review Type already exists");
-                                            // The flag is never reset, so once a duplicate is
-                                            // found every remaining row in this save is also
-                                            // skipped.
                                             canUpdateOrSave = false;
                                         }
 
@@ -597,9 +595,10 @@ namespace Welririx.CDR.Building
                             result += appType.Update();
                             if (result.IsSuccess)
                             {
-                                // The commit result is not checked, so the tree is refreshed even
-                                // if the commit fails.
-                                appType.CommitTransaction("UpdateApplicationType");
+                                // A failed commit is returned without refreshing the tree.
+                                result = appType.CommitTransaction("UpdateApplicationType");
+                                if (result.HasFailed)
+                                    return result;
                                 int appCategory = appType.ApplicationTypeCategory.ApplicationTypeCategoryKey;
 
                                 // Category key 1, or an explicit request from the first argument,

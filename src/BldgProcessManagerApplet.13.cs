@@ -1042,7 +1042,7 @@ namespace Welririx.CDR.Building
                                     this.OpenMessageBox("Application type " + strAppType + " already exists.");
                                     return result;
                                 }
-                                myType.RespAccountHolder = EnumerationUtil.GetValue<CDRRespAccountHolder>((string)this.GetControlValue(RespAccountHolderDDBCtrlId));
+                                updateType.RespAccountHolder = EnumerationUtil.GetValue<CDRRespAccountHolder>((string)this.GetControlValue(RespAccountHolderDDBCtrlId));
                                 return this.CloseModalView("UpdateApplicationType");
                             }
                         }
@@ -1057,7 +1057,7 @@ namespace Welririx.CDR.Building
                             this.OpenMessageBox("Application type " + strAppType + " already exists.");
                             return result;
                         }
-                        myType.RespAccountHolder = EnumerationUtil.GetValue<CDRRespAccountHolder>((string)this.GetControlValue(RespAccountHolderDDBCtrlId));
+                        ((IApplicationType)this.CompList.GetByID(m_AppTypeCompId)).RespAccountHolder = EnumerationUtil.GetValue<CDRRespAccountHolder>((string)this.GetControlValue(RespAccountHolderDDBCtrlId));
                         result = this.CloseModalView("SaveApplicationType");
                     }
                 }

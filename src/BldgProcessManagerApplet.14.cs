@@ -610,7 +610,7 @@ namespace Welririx.CDR.Building
 							// process state = 1
 							inspTypeColl.AddOnProcessState = 1;
 						}
-						type.ApplicationTypeKey = inspTypeColl.AddOnProcessState;
+						type.ApplicationTypeKey = inspTypeColl.ApplicationType;
 						inspTypeColl.Load();
 
 
@@ -675,7 +675,7 @@ namespace Welririx.CDR.Building
 							// process state = 1
 							reviewTypeColl.AddOnProcessState = 1;
 						}
-						type.ApplicationTypeKey = reviewTypeColl.AddOnProcessState;
+						type.ApplicationTypeKey = reviewTypeColl.ApplicationType;
 						reviewTypeColl.Load();
 
 
@@ -739,7 +739,7 @@ namespace Welririx.CDR.Building
 							// process state = 1
 							conditionTypeColl.AddOnProcessState = 1;
 						}
-						type.ApplicationTypeKey = conditionTypeColl.AddOnProcessState;
+						type.ApplicationTypeKey = conditionTypeColl.ApplicationType;
 						conditionTypeColl.Load();
 
 

@@ -183,13 +183,14 @@ namespace Welririx.CDR.Building
         public Result SaveFeeType()
         {
             Result rc = Result.Success;
+            IFeeType thisFeeType = null;
 
             try
             {
                 IApplicationType thisAppType = (IApplicationType)CompList.GetByID(m_AppTypeCompId);
                 if (thisAppType != null)
                 {
-                    IFeeType thisFeeType = (IFeeType)CompList.GetByID(m_FeeType);
+                    thisFeeType = (IFeeType)CompList.GetByID(m_FeeType);
 
                     if (thisFeeType != null)
                     {
@@ -271,6 +272,9 @@ namespace Welririx.CDR.Building
             }
             catch (System.Exception E)
             {
+                // An Add that throws leaves its transaction open: it is rolled back.
+                if (thisFeeType != null)
+                    thisFeeType.RollBackTransaction("SaveFeeType");
                 OpenErrorBox(E);
                 return rc;
             }
@@ -717,11 +721,11 @@ namespace Welririx.CDR.Building
                             OpenMessageBox("Could not load InspectionTypeCodeViolationGroup component.");
                         }
                     }
-                }
-                else if (gState.SelectedKey != null)
-                {
-                    // load description only into grid
-                    return SetControlValue(sourceID, Converter.CastToString(gState.SelectedKey));	
+                    else if (gState.SelectedKey != null)
+                    {
+                        // load description only into grid
+                        return SetControlValue(sourceID, Converter.CastToString(gState.SelectedKey));	
+                    }
                 }
             }
 
@@ -764,12 +768,13 @@ namespace Welririx.CDR.Building
                             foreach (GridState.GridRow row in grInspCVGrp.AddedRows)
                             {
                                 fieldName = row.Cells["gcEffDate"].Column.Bind;
-                                // Each assignment overwrites rc, so only the last SetProperty
-                                // result is kept, and a failed effective date setting goes
-                                // unnoticed.
                                 rc = inspTypeCVGroup.SetProperty(fieldName, row.Cells["gcEffDate"].Value);
                                 fieldName = row.Cells["gcExpDate"].Column.Bind;
-                                rc = inspTypeCVGroup.SetProperty(fieldName, row.Cells["gcExpDate"].Value);
+                                rc += inspTypeCVGroup.SetProperty(fieldName, row.Cells["gcExpDate"].Value);
+                                // A date that cannot be set fails the add, which is rolled back
+                                // below.
+                                if (rc.HasFailed)
+                                    break;
 
                                 // load the IT
                                 inspTypeCVGroup.InspectionType.Code = (string)row.Cells["gcInspType"].Value;
@@ -803,7 +808,7 @@ namespace Welririx.CDR.Building
 		                            {
                                         OpenMessageBox("Unable to find Code Violation Group " + (string)row.Cells["gcCVGrp"].Value + ".");
 		                            }
-                                    else
+                                    else if (rc.IsSuccess)
                                     {
             			                inspTypeCVGroup.CodeViolationGroup.Code = (string)row.Cells["gcCVGrp"].Value;
             			

@@ -73,7 +73,10 @@ namespace Welririx.CDR.Building
                                     rslt = comp.SetProperty(prop2, row.Cells["gcEffDate"].Value);
 
                                     prop2 = row.Cells["gcExpDate"].Column.Bind;
-                                    rslt = comp.SetProperty(prop2, row.Cells["gcExpDate"].Value);
+                                    rslt += comp.SetProperty(prop2, row.Cells["gcExpDate"].Value);
+                                    // A date that cannot be set fails the row, which is rolled back below.
+                                    if (rslt.HasFailed)
+                                        break;
 
                                     // The code and application type are set on the linked
                                     // inspection type so that ValidateInspectionType can look the
@@ -111,7 +114,7 @@ namespace Welririx.CDR.Building
                                         {
                                             OpenMessageBox("Unable to find Code Violation Group " + ((string)row.Cells["gcCVGrp"].Value) + ".");
                                         }
-                                        else
+                                        else if (rslt.IsSuccess)
                                         {
                                             comp.CodeViolationGroup.Code = (string)row.Cells["gcCVGrp"].Value;
                                             int i = doesInspLinkExist(comp.InspectionType.InspectionTypeKey, comp.CodeViolationGroup.Code);
@@ -278,10 +281,10 @@ namespace Welririx.CDR.Building
                         }
                         
                     }
-                }
-                else if (state.SelectedKey != null)
-                {                    
-                    return SetControlValue(source, Welririx.Core.Converter.CastToString(state.SelectedKey));                    
+                    else if (state.SelectedKey != null)
+                    {                    
+                        return SetControlValue(source, Welririx.Core.Converter.CastToString(state.SelectedKey));                    
+                    }
                 }
             }
             return Result.Success;
@@ -326,7 +329,10 @@ namespace Welririx.CDR.Building
                                 rslt = comp.SetProperty(prop2, row.Cells["gcEffDate"].Value);
 
                                 prop2 = row.Cells["gcExpDate"].Column.Bind;
-                                rslt = comp.SetProperty(prop2, row.Cells["gcExpDate"].Value);
+                                rslt += comp.SetProperty(prop2, row.Cells["gcExpDate"].Value);
+                                // A date that cannot be set fails the row, which is rolled back below.
+                                if (rslt.HasFailed)
+                                    break;
 
                                 // The code typed in the grid replaces whatever review type the
                                 // picker set. It is then looked up again within the current
@@ -363,7 +369,7 @@ namespace Welririx.CDR.Building
                                     {
                                         OpenMessageBox("Unable to find Code Violation Group " + ((string)row.Cells["gcCVGrp"].Value) + ".");
                                     }
-                                    else
+                                    else if (rslt.IsSuccess)
                                     {
                                         comp.CodeViolationGroup.Code = (string)row.Cells["gcCVGrp"].Value;
                                         int i = doesReviewLinkExist(comp.ReviewType.ReviewTypeKey, comp.CodeViolationGroup.Code);
@@ -385,7 +391,7 @@ namespace Welririx.CDR.Building
                             }
                             if (rslt.IsSuccess && !(rslt.IsNoDataFound))
                             {
-                                comp.CommitTransaction();
+                                rslt = comp.CommitTransaction();
                             }
                             else
                             {
@@ -463,7 +469,10 @@ namespace Welririx.CDR.Building
                                     rslt = comp.SetProperty(prop2, row.Cells["gcEffDate"].Value);
 
                                     prop2 = row.Cells["gcExpDate"].Column.Bind;
-                                    rslt = comp.SetProperty(prop2, row.Cells["gcExpDate"].Value);
+                                    rslt += comp.SetProperty(prop2, row.Cells["gcExpDate"].Value);
+                                    // A date that cannot be set fails the row, which is rolled back below.
+                                    if (rslt.HasFailed)
+                                        break;
 
                                     comp.ReviewType.Code = (string)row.Cells["gcReviewType"].Value;
                                     comp.ReviewType.ApplicationType.ApplicationTypeKey = ApplTypeKey;
@@ -493,7 +502,7 @@ namespace Welririx.CDR.Building
                                         {
                                             OpenMessageBox("Unable to find Code Violation Group " + ((string)row.Cells["gcCVGrp"].Value) + ".");
                                         }
-                                        else
+                                        else if (rslt.IsSuccess)
                                         {
                                             comp.CodeViolationGroup.Code = (string)row.Cells["gcCVGrp"].Value;
                                             int i = doesReviewLinkExist(comp.ReviewType.ReviewTypeKey, comp.CodeViolationGroup.Code);

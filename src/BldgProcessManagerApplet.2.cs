@@ -288,8 +288,8 @@ namespace Welririx.CDR.Building
 						resultStatus= appType.StatusCodes.Remove(rmvCode);
 					}
 				}
+				gridStatus.Refresh(true);
 			}
-			gridStatus.Refresh(true);
 			return resultStatus;
 		}
 

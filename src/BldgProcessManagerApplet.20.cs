@@ -534,6 +534,7 @@ namespace Welririx.CDR.Building
 								if (ft == null)
 								{
 									ft		= (IFeeType)NewComponent("Welririx.CDR.Building.FeeType");
+									CompList.Add(ft, m_FeeType);
 								}
 								ft.Clear();		// clear because may have previous values
 			

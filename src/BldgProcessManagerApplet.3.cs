@@ -112,6 +112,7 @@ namespace Welririx.CDR.Building
 		public Result OnDeleteProcessState()
 		{
 			Result result = Result.Success;
+			IApplicationProcessState processState = null;
 			try
 			{
 				TreeSelectionState treeState = GetControlValue(m_PROCESSMANAGER_TREE_ID) as TreeSelectionState;
@@ -119,7 +120,7 @@ namespace Welririx.CDR.Building
 				if (treeState == null) return result;
 				string nodeKey = treeState.ActionNodeId;
 
-				IApplicationProcessState processState = (IApplicationProcessState) ServerApplication.NewComponent(ProcessStateMoniker, null, this.CurrentUser);
+				processState = (IApplicationProcessState) ServerApplication.NewComponent(ProcessStateMoniker, null, this.CurrentUser);
 				if (processState != null)
 				{
 					string[] nodeValues = nodeKey.Split('@');//we will use the processStateKey
@@ -163,6 +164,9 @@ namespace Welririx.CDR.Building
 			}
 			catch (Exception ex)
 			{
+				// A delete that throws leaves its transaction open: it is rolled back.
+				if (processState != null)
+					processState.RollBackTransaction();
 				if(ex is ResultException)
 				{
 					ResultException ex2 = (ResultException)ex;
@@ -628,7 +632,7 @@ namespace Welririx.CDR.Building
 									result = comp.CommitTransaction();
 
 									IApplicationProcessState temp = (IApplicationProcessState)CompList.GetByID(m_BldgProcessState);
-									if (temp != null)
+									if (temp != null && result.IsSuccess)
 									{
 										temp.ProcessStateStatusChecks.RemoveByKey(key);
 									}
@@ -663,6 +667,7 @@ namespace Welririx.CDR.Building
 		public Result OnProcessStateStatusCheckSave()
 		{
 			Result result = Result.Success;
+			IProcessStateStatusCheck tmpCheck = null;
 
 			try
 			{
@@ -670,7 +675,7 @@ namespace Welririx.CDR.Building
 				{
 					string mode = (string)GetStateValue("CurrentStatusCheckMode");
 
-					IProcessStateStatusCheck tmpCheck = (IProcessStateStatusCheck) CompList.GetByID(m_BldgProcessStateStatusCheck);
+					tmpCheck = (IProcessStateStatusCheck) CompList.GetByID(m_BldgProcessStateStatusCheck);
 					
 					if (tmpCheck != null)
 					{
@@ -726,6 +731,9 @@ namespace Welririx.CDR.Building
 			}
 			catch (Exception ex)
 			{
+				// An Update or Add that throws leaves its transaction open: it is rolled back.
+				if (tmpCheck != null)
+					tmpCheck.RollBackTransaction();
 				OpenErrorBox(ex);
 			}
 

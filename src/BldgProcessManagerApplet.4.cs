@@ -126,8 +126,9 @@ namespace Welririx.CDR.Building
                         }
 
                         // Only the first selected row is used. Any other selected rows are
-                        // ignored.
-                        base.SetControlValue(sName, Converter.CastToString(grid.SelectedRows[0].Cells[ncheckTypeKey].Value));
+                        // ignored. Nothing is copied when no column matches the check type.
+                        if (ncheckTypeKey < grid.Columns.Count)
+                            base.SetControlValue(sName, Converter.CastToString(grid.SelectedRows[0].Cells[ncheckTypeKey].Value));
 
                         // Was the selection made from a non-blank row?
                         if (int.Parse(grid.SelectedKey.ToString()) > 1)
@@ -466,7 +467,7 @@ namespace Welririx.CDR.Building
 
                             // The commit happens only when both the database delete and the
                             // collection removal succeeded. Otherwise the transaction is rolled
-                            // back, and the rollback result replaces the original error in sr.
+                            // back, and sr keeps the original error.
                             if (sr.IsSuccess)
                             {
                                 sr = ocsc.CommitTransaction();
@@ -476,7 +477,7 @@ namespace Welririx.CDR.Building
                             }
                             else
                             {
-                                sr = ocsc.RollBackTransaction();
+                                ocsc.RollBackTransaction();
                             }
                         }
                     }
@@ -536,7 +537,7 @@ namespace Welririx.CDR.Building
                             }
                             else
                             {
-                                sr = iun.RollBackTransaction();
+                                iun.RollBackTransaction();
                             }
                         }
                     }
@@ -591,7 +592,7 @@ namespace Welririx.CDR.Building
                             }
                             else
                             {
-                                sr = ifc.RollBackTransaction();
+                                ifc.RollBackTransaction();
                             }
                         }
                     }
@@ -647,7 +648,7 @@ namespace Welririx.CDR.Building
                             }
                             else
                             {
-                                sr = ii.RollBackTransaction();
+                                ii.RollBackTransaction();
                             }
                         }
                     }
@@ -702,7 +703,7 @@ namespace Welririx.CDR.Building
                             }
                             else
                             {
-                                sr = ir.RollBackTransaction();
+                                ir.RollBackTransaction();
                             }
                         }
                     }
@@ -886,9 +887,8 @@ namespace Welririx.CDR.Building
                                                         }
                                                         else
                                                         {
-                                                            // The rollback result replaces the Add failure in
-                                                            // sr.
-                                                            sr = isosc.RollBackTransaction();
+                                                            // sr keeps the Add failure.
+                                                            isosc.RollBackTransaction();
                                                         }
                                                     }
                                                 }
@@ -914,9 +914,8 @@ namespace Welririx.CDR.Building
                                                         }
                                                         else
                                                         {
-                                                            // As for adds, the rollback result replaces the
-                                                            // Update failure in sr.
-                                                            sr = isosc.RollBackTransaction();
+                                                            // As for adds, sr keeps the Update failure.
+                                                            isosc.RollBackTransaction();
                                                         }
                                                     }
                                                 }

@@ -135,7 +135,7 @@ namespace Welririx.CDR.Building
 														oState.Refresh(true);
 													}
 												} else {
-													oResult = oFee.RollBackTransaction();
+													oFee.RollBackTransaction();
 												}
 											}
 										} else {// if its a modification to existing one, update it
@@ -153,7 +153,7 @@ namespace Welririx.CDR.Building
 														oState.Refresh(true);
 													}
 												} else {
-													oResult = oFee.RollBackTransaction();
+													oFee.RollBackTransaction();
 												}
 											}
 										}
@@ -216,7 +216,7 @@ namespace Welririx.CDR.Building
 									}
 								}
 							} else {
-								oStatusOpenInfo.CaseInfoStatus = (string) oState.AddedRows[0].Cells["gcStatus"].Value;
+								oStatusOpenInfo.CaseInfoStatus = (string) oRow.Cells["gcStatus"].Value;
 							}
 
 							//Set the component properties from the column values

@@ -162,9 +162,12 @@ namespace Welririx.CDR.Building
 						// existing result of a single space counts as blank) or result codes equal
 						// ignoring case. For example, "pass" against an existing "PASS" conflicts,
 						// and blank against " " conflicts.
-						if ( ( (oInsp.InspectionResult.Code.Length == 0 )
-							&& ( (oCheck.InspectionResult.Code.Length == 0) || (oCheck.InspectionResult.Code.CompareTo(" ") == 0) ) )
-							|| ( (oInsp.InspectionResult.Code.Length > 0) && (oCheck.InspectionResult.Code.ToUpper() == oInsp.InspectionResult.Code.ToUpper()))
+						// A missing result code counts as blank.
+						string sInspResult = Welririx.Core.Converter.CastToString(oInsp.InspectionResult.Code);
+						string sCheckResult = Welririx.Core.Converter.CastToString(oCheck.InspectionResult.Code);
+						if ( ( (sInspResult.Length == 0 )
+							&& ( (sCheckResult.Length == 0) || (sCheckResult.CompareTo(" ") == 0) ) )
+							|| ( (sInspResult.Length > 0) && (sCheckResult.ToUpper() == sInspResult.ToUpper()))
 							)
 						{
 								// OK Found the row already...
@@ -236,9 +239,12 @@ namespace Welririx.CDR.Building
 					{
 						// Same conflict rule as for inspections: same review type, and both
 						// results blank (" " counts as blank) or codes equal ignoring case.
-						if ( ( (oReview.ReviewResult.Code.Length == 0 )
-									&& ( (oCheck.ReviewResult.Code.Length == 0) || (oCheck.ReviewResult.Code.CompareTo(" ") == 0) ) )
-							|| ( (oReview.ReviewResult.Code.Length > 0) && (oCheck.ReviewResult.Code.ToUpper() == oReview.ReviewResult.Code.ToUpper()))
+						// A missing result code counts as blank.
+						string sReviewResult = Welririx.Core.Converter.CastToString(oReview.ReviewResult.Code);
+						string sCheckResult = Welririx.Core.Converter.CastToString(oCheck.ReviewResult.Code);
+						if ( ( (sReviewResult.Length == 0 )
+									&& ( (sCheckResult.Length == 0) || (sCheckResult.CompareTo(" ") == 0) ) )
+							|| ( (sReviewResult.Length > 0) && (sCheckResult.ToUpper() == sReviewResult.ToUpper()))
 							)
 						{
 								// OK Found the row already...
@@ -415,7 +421,7 @@ namespace Welririx.CDR.Building
 				if (gs != null)
 				{
 					string sKey = "";
-					sKey = gs.SelectedKey.ToString();
+					sKey = gs.SelectedKey == null ? null : gs.SelectedKey.ToString();
 
 					if (sKey != null)
 					{
@@ -643,7 +649,7 @@ namespace Welririx.CDR.Building
 				// Milestone nodes derive the application type key again from the current milestone
 				// before opening the popup.
 				default:
-					if (psAp != null)
+					if (psAp != null && ap != null)
 					{
 					
 						ap.ApplicationTypeKey	= psAp.ApplicationType.ApplicationTypeKey;
@@ -728,7 +734,7 @@ namespace Welririx.CDR.Building
 					break;
 				default:
 					psAg = (IApplicationProcessState) CompList.GetByID(m_BldgProcessState);
-					if (psAg != null)
+					if (psAg != null && apType != null)
 					{
 						apType.ApplicationTypeKey	= psAg.ApplicationType.ApplicationTypeKey;
 						param[1] = apType.ApplicationTypeKey; 

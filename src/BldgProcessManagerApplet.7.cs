@@ -598,7 +598,7 @@ namespace Welririx.CDR.Building
 									CloseModalView("OnBldgApTypeRefreshGrid");
 								}
 								else
-									rResult = _tempApplicationTypeProcState.RollBackTransaction();
+									_tempApplicationTypeProcState.RollBackTransaction();
 							}
 						}
 					}

@@ -82,7 +82,8 @@ namespace Welririx.CDR.Building
                     ILicenseGroup licGroup = (ILicenseGroup)CompList.GetByID(m_LicGroup);
                     if (licGroup == null)
                     {
-                        licGroup = (ILicenseGroup)NewComponent("Welririx.CDR.Building.ILicenseGroup");
+                        licGroup = (ILicenseGroup)NewComponent("Welririx.CDR.Building.LicenseGroup");
+                        CompList.Add(licGroup, m_LicGroup);
                     }
                     // Clear resets any group left over from an earlier edit before this add
                     // starts. The application type key is then set again after clearing.
@@ -115,7 +116,8 @@ namespace Welririx.CDR.Building
                     ILicenseGroup licGroup = (ILicenseGroup)CompList.GetByID(m_LicGroup);
                     if (licGroup == null)
                     {
-                        licGroup = (ILicenseGroup)NewComponent("Welririx.CDR.Building.ILicenseGroup");
+                        licGroup = (ILicenseGroup)NewComponent("Welririx.CDR.Building.LicenseGroup");
+                        CompList.Add(licGroup, m_LicGroup);
                     }
                     licGroup.Clear();
                     licGroup.AddOnProcessState.ProcessStateKey = keyToUse;
@@ -210,9 +212,10 @@ namespace Welririx.CDR.Building
         {
             Result res = Result.Success;
             bool checkRes = true;
+            ILicenseGroup licGroup = null;
             try
             {
-                ILicenseGroup licGroup = (ILicenseGroup)CompList.GetByID(m_LicGroup);
+                licGroup = (ILicenseGroup)CompList.GetByID(m_LicGroup);
                 if (licGroup != null)
                 {
                     // A single space counts as no code. In that case the add-on state is cleared
@@ -284,6 +287,9 @@ namespace Welririx.CDR.Building
             }
             catch (Exception ex)
             {
+                // An Add or Update that throws leaves its transaction open: it is rolled back.
+                if (licGroup != null)
+                    licGroup.RollBackTransaction();
                 OpenErrorBox(ex);
             }
 
@@ -484,7 +490,8 @@ namespace Welririx.CDR.Building
 
                         result = appProcess.LoadByID();
 
-                        if (result.IsSuccess)
+                        // An unknown code leaves the add-on state key as it was.
+                        if (result.IsSuccess && !result.IsNoDataFound)
                         {
                             licGroup.AddOnProcessState.ProcessStateKey = appProcess.ProcessStateKey;
                         }

@@ -244,7 +244,8 @@ namespace Welririx.CDR.Building
                                         //add to DB
                                         result = inspectionType.BeginTransaction("OnCreateInspectionType");
 
-                                        result = inspectionType.Add();
+                                        if (result.IsSuccess)
+                                            result = inspectionType.Add();
 
                                         if (result.IsSuccess)
                                         {
@@ -282,7 +283,10 @@ namespace Welririx.CDR.Building
                     }
                     catch (Exception ex)
                     {
+                        // A row that throws inside its transaction is rolled back and fails.
+                        inspectionType.RollBackTransaction("OnCreateInspectionType");
                         OpenErrorBox(ex);
+                        result = new Result(100L, ResultSeverity.Error, ex.Message, ex);
                     }
                 }
             }
@@ -339,9 +343,10 @@ namespace Welririx.CDR.Building
             }
             catch (Exception exception)
             {
-                // An exception is reported here. The result built so far is still returned to the
-                // caller.
+                // An exception is reported here and returned as a failure, so the caller rolls
+                // back the new type.
                 OpenErrorBox(exception);
+                result = new Result(100L, ResultSeverity.Error, exception.Message, exception);
             }
 
             return result;
@@ -411,7 +416,7 @@ namespace Welririx.CDR.Building
                                 int sourceAccessId = CurrentUser.GetAccessId("CDR/Building/Application Types/" + InspectionType.ApplicationType.ApplicationType + "/Inspection/Inspection", ref searchResult);
                                 IAccessItem iAccessItem = (IAccessItem)NewComponent("Welririx.Core.AccessControl.AccessItem");
 
-                                if (iAccessItem != null)
+                                if (iAccessItem != null && sourceAccessId > 0)
                                 {
                                     iAccessItem.AccessId = sourceAccessId;
                                     iAccessItem.LoadByKey();
@@ -433,7 +438,7 @@ namespace Welririx.CDR.Building
                                     int sourceAccessId = CurrentUser.GetAccessId("CDR/Building/Application Types/" + InspectionType.ApplicationType.ApplicationType + "/Inspection/Inspection", ref searchResult);
                                     IAccessItem iAccessItem = (IAccessItem)NewComponent("Welririx.Core.AccessControl.AccessItem");
 
-                                    if (iAccessItem != null)
+                                    if (iAccessItem != null && sourceAccessId > 0)
                                     {
                                         iAccessItem.AccessId = sourceAccessId;
                                         iAccessItem.LoadByKey();
@@ -563,7 +568,7 @@ namespace Welririx.CDR.Building
                                     int sourceAccessId = CurrentUser.GetAccessId("CDR/Building/Application Types/" + FeeType.ApplicationType.ApplicationType + "/Fee/Fee", ref searchResult);
                                     IAccessItem iAccessItem = (IAccessItem)NewComponent("Welririx.Core.AccessControl.AccessItem");
 
-                                    if (iAccessItem != null)
+                                    if (iAccessItem != null && sourceAccessId > 0)
                                     {
                                         iAccessItem.AccessId = sourceAccessId;
                                         iAccessItem.LoadByKey();
@@ -658,10 +663,10 @@ namespace Welririx.CDR.Building
                                         result = conditionType.CommitTransaction();
 
                                         // The in-memory collection loses the row only after the
-                                        // database delete succeeded.
+                                        // database delete was committed.
                                         IConditionTypeCollection conditionTypeCollection = (IConditionTypeCollection)CompList.GetByID(m_ConditionTypeCollCompId);
 
-                                        if (conditionTypeCollection != null)
+                                        if (conditionTypeCollection != null && result.IsSuccess)
                                         {
                                             IsClean = true;
                                             result = conditionTypeCollection.RemoveByKey(conditionTypeKey);
@@ -683,7 +688,7 @@ namespace Welririx.CDR.Building
                         }
                         else
                         {
-                            OpenMessageBox(conditionType.Code + " is In Use.");
+                            OpenMessageBox(foundUsage ? conditionType.Code + " is In Use." : result.Description);
                             // The refresh puts back the row the user deleted, since it was not
                             // removed.
                             gridDeleted.Refresh(true);

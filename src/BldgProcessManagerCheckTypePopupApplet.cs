@@ -418,8 +418,8 @@ namespace Welririx.CDR.Building
 				}
 			}
 			
-			//If query was successfull then load data to grid
-			if (res.IsSuccess && (res != Result.NoDataFound)) 
+			//If query was successfull then load data to grid; a search with no match empties it
+			if (res.IsSuccess) 
 			{
 				CmdModifyGrid modGrid = new CmdModifyGrid("gAllCheckTypes");
 				DataTable gridData = new DataTable();

@@ -51,7 +51,7 @@ namespace Welririx.CDR.Building
 		/// <summary>
 		/// The types of the milestone's application type whose code starts with codeFilter, one row per
 		/// code: [0] code, [1] effective date, [2] expire date, [3] description, [4] key (DBNull when unset);
-		/// an empty table when none matches.
+		/// an empty table and NoDataFound when none matches.
 		/// </summary>
 		protected Result Distinct(ref DataSet ds, string codeFilter, int processStateKey)
 		{
@@ -76,7 +76,7 @@ namespace Welririx.CDR.Building
 			}
 			ds = new DataSet();
 			ds.Tables.Add(table);
-			return Result.Success;
+			return table.Rows.Count == 0 ? Result.NoDataFound : Result.Success;
 		}
 
 		static object Db(object v) => v == null || v is DateTime && (DateTime)v == DateTime.MinValue ? DBNull.Value : v;
