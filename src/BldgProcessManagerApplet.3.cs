@@ -731,8 +731,9 @@ namespace Welririx.CDR.Building
 			}
 			catch (Exception ex)
 			{
-				// An Update or Add that throws leaves its transaction open: it is rolled back.
-				if (tmpCheck != null)
+				// An Update or Add that throws leaves its transaction open: it is rolled back. A
+				// failed result was rolled back before it was thrown.
+				if (tmpCheck != null && result.IsSuccess)
 					tmpCheck.RollBackTransaction();
 				OpenErrorBox(ex);
 			}

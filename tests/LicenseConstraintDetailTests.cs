@@ -65,11 +65,13 @@ namespace Welririx.CDR.Building.Tests
 			dialog = OpenRow(w, "gContractorLicenseGrid", null, 6);
 			Assert.Equal(new[] { "ELEC", "MECH" }, Column(dialog, "gLicenseGroupTypes", "GDColContractorLicenseType"));
 			Group(w).Description = "Electrical work";
+			Group(w).AddOnProcessState.Code = "NOPE"; // an unknown milestone code keeps the milestone
 			Host.GridAction(dialog, "gLicenseGroupTypes", "delete", RowId(dialog, "gLicenseGroupTypes", null, 9));
 			SaveRow(dialog, "gLicenseGroupTypes", "GDColContractorLicenseType", "RB", "GDColGroupNumber", "2");
 			Host.Invoke(dialog, "OnSaveLicenseGroup");
 			Assert.True(dialog.Closed);
 			Assert.Equal("Electrical work", Stored("LicenseGroup", "LicenseGroupKey", 6)["Description"]);
+			Assert.Equal(4, Stored("LicenseGroup", "LicenseGroupKey", 6)["AddOnProcessState"]);
 			Assert.Equal(new[] { "ELEC1", "RB2" }, Types(6));
 
 			// deleted with its licence types
@@ -193,6 +195,30 @@ namespace Welririx.CDR.Building.Tests
 			Assert.Equal(new[] { "REINSPECT" }, Column(w, "gridInspectionDetails", "gcInspectionType"));
 			Assert.Equal(5, Store.Table("InspectionDetailType").Single(r => (string)r["Description"] == "Correction notice")["InspectionType"]);
 			Assert.Empty(Host.Messages);
+		}
+
+		[Fact]
+		public void DetailRowsDeletedTogetherTakeEachRowsAccessGroup()
+		{
+			var w = OpenPM("2@AT", "4@AT", "TYPE_2@AT");
+			foreach (var (node, table, seeded, group, parent) in new[] {
+				("APPLICATIONDETAILS_2@APPLICATIONTYPE", "ApplicationDetailType", 2, 50, "ApplicationType"),
+				("REVIEWDETAILS_2@APPLICATIONTYPE", "ReviewDetailType", 2, 53, "ReviewType"),
+				("INSPECTIONDETAILS_2@APPLICATIONTYPE", "InspectionDetailType", 2, 52, "InspectionType") })
+			{
+				// a second row of the grid's kind with an access group of its own
+				int added = 900 + seeded + group;
+				Store.Table("AccessGroup").Add(new System.Collections.Generic.Dictionary<string, object> { { "AccessGroupKey", added }, { "AccessGroupName", "Second" } });
+				Store.Table("AccessItem").Add(new System.Collections.Generic.Dictionary<string, object> { { "AccessId", added }, { "AccessName", "Second" }, { "AccessGroup", added } });
+				Store.Table(table).Add(new System.Collections.Generic.Dictionary<string, object> { { table + "Key", added }, { "Description", "Second" }, { parent, 2 }, { "AccessItem", added } });
+				Click(w, node);
+				var grid = Grid(w, node.StartsWith("APPL") ? "gridApplicationDetails" : node.StartsWith("REV") ? "gridReviewDetails" : "gridInspectionDetails");
+				grid.DeletedKeys.AddRange(new object[] { seeded, added });
+				Assert.True(Host.Invoke(w, grid.DeleteRule).IsSuccess);
+				Assert.Null(Stored(table, table + "Key", added));
+				Assert.Null(Stored("AccessGroup", "AccessGroupKey", group));
+				Assert.Null(Stored("AccessGroup", "AccessGroupKey", added));
+			}
 		}
 
 		[Fact]

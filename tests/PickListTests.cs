@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using Welririx.Core.Business;
 using Welririx.UI.Web;
 using Welririx.UI.Web.Controls;
 using Xunit;
@@ -50,6 +51,9 @@ namespace Welririx.CDR.Building.Tests
 		[Fact]
 		public void StatusCodePickListListsTheTypesCodesInEffectAndGivesTheCode()
 		{
+			// an expired code and one in force next year are not listed
+			Store.Table("StatusCode").Add(new Dictionary<string, object> { { "StatusCodeKey", 8 }, { "Code", "NEXTYEAR" }, { "EffectiveDate", System.DateTime.Today.AddYears(1) } });
+			foreach (int code in new[] { 7, 8 }) Store.Table("StatusCodeLink").Add(new Dictionary<string, object> { { "BuildingTypeKey", 2 }, { "StatusCode", code } });
 			var w = OpenView(Ns + "BldgStatusCodePopupApplet", true, 2);
 			Assert.Equal(new[] { "APPLIED", "EXPIRED", "FINALED", "INREVIEW", "ISSUED" }, Column(w, "gStatusCodes", "gcCode"));
 			w.ControlValues["uccSearch_uc_ebCode"] = "IN%";

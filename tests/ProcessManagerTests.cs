@@ -96,6 +96,10 @@ namespace Welririx.CDR.Building.Tests
 
 			SaveCategory(Menu(w, "7@AT", "OnUpdateCategory"), "Swimming Pools");
 			Assert.Equal("Swimming Pools", Text(w, "7@AT"));
+			// another category is deleted after the rename
+			Host.ClickNode(w, Tree, "6@AT", "OnDeleteCategory");
+			Host.Answer(Host.Messages.Last(), "Yes");
+			Assert.Null(Stored("ApplicationTypeCategory", "ApplicationTypeCategoryKey", 6));
 
 			Host.ClickNode(w, Tree, "7@AT", "OnDeleteCategory");
 			Assert.Equal("Are you sure you want to delete this category?", LastMessage);

@@ -181,6 +181,25 @@ namespace Welririx.CDR.Building.Tests
 		}
 
 		[Fact]
+		public void RowsEditedTogetherKeepTheirOwnFormulaAndACodeInUseSkipsOnlyItsRow()
+		{
+			var w = OpenPM();
+			foreach (var (node, grid, table, first, second, secondCode) in new[] {
+				("ICAT_2@AT", "gridInspectionTypes", "InspectionType", 2, 4, "FINAL"),
+				("PCAT_2@AT", "gridReviewTypes", "ReviewType", 2, 3, "ZONING"),
+				("CCAT_2@AT", "gridConditionTypes", "ConditionType", 2, 3, null) })
+			{
+				Click(w, node);
+				Assert.True(SaveRows(w, grid, new object[] { first, "gcCondition", "" }, new object[] { second, "gcCondition", "Permit Issued", "gcConditionKey", 15 }).IsSuccess);
+				Assert.Equal(15, Keys(Stored(table, table + "Key", second), "AddOnConditionFormula")[0]);
+				if (secondCode == null) continue;
+				SaveRows(w, grid, new object[] { first, "gcType", secondCode }, new object[] { second, "gcDescription", "Edited with another row" });
+				Assert.EndsWith("Type already exists", LastMessage);
+				Assert.Equal("Edited with another row", Stored(table, table + "Key", second)["Description"]);
+			}
+		}
+
+		[Fact]
 		public void AnAddOnMilestoneMovesOnEditAndAnEditToACodeInUseIsRefused()
 		{
 			var w = OpenPM();

@@ -273,6 +273,24 @@ namespace Welririx.CDR.Building.Tests
 			return state.SetCellValue(GridState.EditorRecord, col, value);
 		});
 
+		/// <summary>
+		/// Several rows edited and saved with one post, as the grid sends them: each row is its key, then
+		/// column and value pairs; gives what the grid's update rule returned.
+		/// </summary>
+		protected Result SaveRows(AppletWindow w, string grid, params object[][] rows)
+		{
+			Grid(w, grid).UpdatedRows.Clear();
+			var edited = new List<GridState.GridRow>();
+			foreach (object[] row in rows)
+			{
+				string rowId = RowId(w, grid, null, row[0]);
+				edited.Add(Grid(w, grid).Rows.Cast<GridState.GridRow>().Single(r => r.RowId == rowId));
+				for (int i = 1; i < row.Length; i += 2) Grid(w, grid).SetCellData(rowId, (string)row[i], row[i + 1]);
+			}
+			foreach (GridState.GridRow row in edited) Grid(w, grid).UpdatedRows.Add(row);
+			return Host.Invoke(w, Grid(w, grid).UpdateRule);
+		}
+
 		/// <summary>Types the cells of a grid's editor row (column, text, ...) and saves the row; gives what the grid's rule returned.</summary>
 		protected Result SaveRow(AppletWindow w, string grid, params string[] cells)
 		{
