@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using Welririx.Core;
 using Welririx.Core.Business;
@@ -201,18 +202,18 @@ namespace Welririx.CDR.Building.Tests
 		public void DetailRowsDeletedTogetherTakeEachRowsAccessGroup()
 		{
 			var w = OpenPM("2@AT", "4@AT", "TYPE_2@AT");
-			foreach (var (node, table, seeded, group, parent) in new[] {
-				("APPLICATIONDETAILS_2@APPLICATIONTYPE", "ApplicationDetailType", 2, 50, "ApplicationType"),
-				("REVIEWDETAILS_2@APPLICATIONTYPE", "ReviewDetailType", 2, 53, "ReviewType"),
-				("INSPECTIONDETAILS_2@APPLICATIONTYPE", "InspectionDetailType", 2, 52, "InspectionType") })
+			foreach (var (node, gridId, table, seeded, group, parent) in new[] {
+				("APPLICATIONDETAILS_2@APPLICATIONTYPE", "gridApplicationDetails", "ApplicationDetailType", 2, 50, "ApplicationType"),
+				("REVIEWDETAILS_2@APPLICATIONTYPE", "gridReviewDetails", "ReviewDetailType", 2, 53, "ReviewType"),
+				("INSPECTIONDETAILS_2@APPLICATIONTYPE", "gridInspectionDetails", "InspectionDetailType", 2, 52, "InspectionType") })
 			{
 				// a second row of the grid's kind with an access group of its own
 				int added = 900 + seeded + group;
-				Store.Table("AccessGroup").Add(new System.Collections.Generic.Dictionary<string, object> { { "AccessGroupKey", added }, { "AccessGroupName", "Second" } });
-				Store.Table("AccessItem").Add(new System.Collections.Generic.Dictionary<string, object> { { "AccessId", added }, { "AccessName", "Second" }, { "AccessGroup", added } });
-				Store.Table(table).Add(new System.Collections.Generic.Dictionary<string, object> { { table + "Key", added }, { "Description", "Second" }, { parent, 2 }, { "AccessItem", added } });
+				Store.Table("AccessGroup").Add(new Dictionary<string, object> { { "AccessGroupKey", added }, { "AccessGroupName", "Second" } });
+				Store.Table("AccessItem").Add(new Dictionary<string, object> { { "AccessId", added }, { "AccessName", "Second" }, { "AccessGroup", added } });
+				Store.Table(table).Add(new Dictionary<string, object> { { table + "Key", added }, { "Description", "Second" }, { parent, 2 }, { "AccessItem", added } });
 				Click(w, node);
-				var grid = Grid(w, node.StartsWith("APPL") ? "gridApplicationDetails" : node.StartsWith("REV") ? "gridReviewDetails" : "gridInspectionDetails");
+				var grid = Grid(w, gridId);
 				grid.DeletedKeys.AddRange(new object[] { seeded, added });
 				Assert.True(Host.Invoke(w, grid.DeleteRule).IsSuccess);
 				Assert.Null(Stored(table, table + "Key", added));
