@@ -119,16 +119,16 @@ namespace Welririx.CDR.Building {
 					}
 
 					if (CompList.GetByID(m_AWGroupId) == null) {
-						IFilterGroup vehicleGroup = (IFilterGroup) ServerApplication.NewComponent("Welririx.CDR.Building.FilterGroup", null, CurrentUser);
-						if (vehicleGroup != null) {
-							CompList.Add(vehicleGroup, m_AWGroupId);
+						IFilterGroup appWorkGroup = (IFilterGroup) ServerApplication.NewComponent("Welririx.CDR.Building.FilterGroup", null, CurrentUser);
+						if (appWorkGroup != null) {
+							CompList.Add(appWorkGroup, m_AWGroupId);
 						}
 					}
 
 					if (CompList.GetByID(m_WOGroupId) == null) {
-						IFilterGroup vehicleGroup = (IFilterGroup) ServerApplication.NewComponent("Welririx.CDR.Building.FilterGroup", null, CurrentUser);
-						if (vehicleGroup != null) {
-							CompList.Add(vehicleGroup, m_WOGroupId);
+						IFilterGroup workOccGroup = (IFilterGroup) ServerApplication.NewComponent("Welririx.CDR.Building.FilterGroup", null, CurrentUser);
+						if (workOccGroup != null) {
+							CompList.Add(workOccGroup, m_WOGroupId);
 						}
 					}
 
@@ -260,47 +260,47 @@ namespace Welririx.CDR.Building {
 		protected Result InitialFilterGroup(string RootNodeTextIndex, string DisplayText, string imageFile) {
 			Result res = Result.Success;
 
-			TreeNodeWeb vehicleGroupNode = new TreeNodeWeb("CAT_" + RootNodeTextIndex + "Root", DisplayText);
-			vehicleGroupNode.IconUrl = "none";
+			TreeNodeWeb categoryNode = new TreeNodeWeb("CAT_" + RootNodeTextIndex + "Root", DisplayText);
+			categoryNode.IconUrl = "none";
 
-			vehicleGroupNode.IsInitiallyExpanded = false;
+			categoryNode.IsInitiallyExpanded = false;
 
 			MenuCommand modify = new MenuCommand("Create a group", "OnCreateGroup");
-			vehicleGroupNode.ContextMenu.Add(modify);
+			categoryNode.ContextMenu.Add(modify);
 
-			res += Page.AddCommand(new CmdAddRootTreeNode(m_treeId, vehicleGroupNode));
+			res += Page.AddCommand(new CmdAddRootTreeNode(m_treeId, categoryNode));
 
 			// The groups are loaded only to learn whether the category is empty. The child nodes
 			// are added later by LoadCategoryNode when the node is expanded.
-			IFilterGroupCollection vehicleGroupColl = (IFilterGroupCollection) NewComponent("Welririx.CDR.Building.FilterGroupCollection", CurrentUser);
+			IFilterGroupCollection groupColl = (IFilterGroupCollection) NewComponent("Welririx.CDR.Building.FilterGroupCollection", CurrentUser);
 
-			if (vehicleGroupColl != null) {
-				DBOperativeCollection vehicleGroupOpCol = new DBOperativeCollection();
+			if (groupColl != null) {
+				DBOperativeCollection groupOpColl = new DBOperativeCollection();
 				// An index other than AW, WO, IR or RR adds no filter, so the load would cover
 				// groups of every type.
 				if (RootNodeTextIndex == "AW") {
-					vehicleGroupOpCol.Add(new IDOperativeByCommonID("CDR.Building", "FilterGroup.GroupType", ComparisonOperator.Equal, CDRFilterCodeGroupType.AppWork));
+					groupOpColl.Add(new IDOperativeByCommonID("CDR.Building", "FilterGroup.GroupType", ComparisonOperator.Equal, CDRFilterCodeGroupType.AppWork));
 				}
 				else if (RootNodeTextIndex == "WO") {
-					vehicleGroupOpCol.Add(new IDOperativeByCommonID("CDR.Building", "FilterGroup.GroupType", ComparisonOperator.Equal, CDRFilterCodeGroupType.WorkOccupancy));
+					groupOpColl.Add(new IDOperativeByCommonID("CDR.Building", "FilterGroup.GroupType", ComparisonOperator.Equal, CDRFilterCodeGroupType.WorkOccupancy));
 				}
 				else if (RootNodeTextIndex == "IR") {
-					vehicleGroupOpCol.Add(new IDOperativeByCommonID("CDR.Building", "FilterGroup.GroupType", ComparisonOperator.Equal, CDRFilterCodeGroupType.InspectionResult));
+					groupOpColl.Add(new IDOperativeByCommonID("CDR.Building", "FilterGroup.GroupType", ComparisonOperator.Equal, CDRFilterCodeGroupType.InspectionResult));
 				}
 				else if (RootNodeTextIndex == "RR") {
-					vehicleGroupOpCol.Add(new IDOperativeByCommonID("CDR.Building", "FilterGroup.GroupType", ComparisonOperator.Equal, CDRFilterCodeGroupType.ReviewResult));
+					groupOpColl.Add(new IDOperativeByCommonID("CDR.Building", "FilterGroup.GroupType", ComparisonOperator.Equal, CDRFilterCodeGroupType.ReviewResult));
 				}
 
 
 				// This assignment replaces res, so the result of adding the root node is not
 				// carried into the return value.
-				res = vehicleGroupColl.Load(vehicleGroupOpCol);
+				res = groupColl.Load(groupOpColl);
 
 				// An empty category is marked as having no children, so the tree shows no expand
 				// marker for it.
 				if (res.IsSuccess && res.IsNoDataFound) {
 					// add no more category
-					Page.AddCommand(new CmdNoMoreTreeNodes(m_treeId, vehicleGroupNode.NodeId));
+					Page.AddCommand(new CmdNoMoreTreeNodes(m_treeId, categoryNode.NodeId));
 				}
 			}
 
@@ -319,11 +319,11 @@ namespace Welririx.CDR.Building {
 			VContext.Session[SessionPopupSource] = VContext.SourceID;
 
 			//current value is stored here
-			string controlId = (string) GetControlValue(VContext.SourceID);
+			string currentCode = (string) GetControlValue(VContext.SourceID);
 
 			// The cell's current text is passed to the popup as the Code of a new ReviewResult.
 			IReviewResult revResItem = (IReviewResult) NewComponent("Welririx.CDR.Building.ReviewResult");
-			revResItem.Code = controlId;
+			revResItem.Code = currentCode;
 			
 
 			res = CallChildApplet("Welririx.CDR.Building.BldgReviewResultCodePopupApplet", new	EventDelegate(OnResultPopupClosed), new object[] { revResItem});
@@ -341,15 +341,15 @@ namespace Welririx.CDR.Building {
 			VContext.Session[SessionPopupSource] = VContext.SourceID;
 
 			//current value is stored here
-			string controlId = (string) GetControlValue(VContext.SourceID);
+			string currentCode = (string) GetControlValue(VContext.SourceID);
 
 			// Same flow as OnReviewResPopup, but for inspection results. It shares
 			// OnResultPopupClosed as its callback.
-			IInspectionResult revResItem = (IInspectionResult) NewComponent("Welririx.CDR.Building.InspectionResult");
-			revResItem.Code = controlId;
+			IInspectionResult inspResItem = (IInspectionResult) NewComponent("Welririx.CDR.Building.InspectionResult");
+			inspResItem.Code = currentCode;
 			
 
-			res = CallChildApplet("Welririx.CDR.Building.BldgInspectionResultCodePopupApplet", new	EventDelegate(OnResultPopupClosed), new object[] { revResItem});
+			res = CallChildApplet("Welririx.CDR.Building.BldgInspectionResultCodePopupApplet", new	EventDelegate(OnResultPopupClosed), new object[] { inspResItem});
 
 			return res;
 		}
@@ -1788,13 +1788,13 @@ namespace Welririx.CDR.Building {
 				}
 
 				int iKey;
-				IInspectionResultGroupLink revResult;
+				IInspectionResultGroupLink inspResult;
 				GridState grid;
 				if (GetStateValue(m_CurrentGroupKey) != null) {
 					iKey = (int) GetStateValue(m_CurrentGroupKey);
-					revResult = (IInspectionResultGroupLink) NewComponent("Welririx.CDR.Building.InspectionResultGroupLink", CurrentUser);
+					inspResult = (IInspectionResultGroupLink) NewComponent("Welririx.CDR.Building.InspectionResultGroupLink", CurrentUser);
 
-					if (revResult != null) {
+					if (inspResult != null) {
 						grid = (GridState) GetControlValueContaining("grInspectionResultGroupLink");
 						if (grid == null || grid.DeletedKeys.Count == 0) {
 							return new Result(100, ResultSeverity.Error, "Could not find grid or grids deleted keys in control list");
@@ -1802,15 +1802,15 @@ namespace Welririx.CDR.Building {
 					
 						foreach (object o in grid.DeletedKeys) {
 							if (res.IsSuccess) {
-								revResult = (IInspectionResultGroupLink) NewComponent("Welririx.CDR.Building.InspectionResultGroupLink", CurrentUser);
-								revResult.FilterGroup.FilterGroupKey = iKey;
-								revResult.InspectionResult.Code = Converter.CastToString(o);
+								inspResult = (IInspectionResultGroupLink) NewComponent("Welririx.CDR.Building.InspectionResultGroupLink", CurrentUser);
+								inspResult.FilterGroup.FilterGroupKey = iKey;
+								inspResult.InspectionResult.Code = Converter.CastToString(o);
 								
-								res = revResult.LoadByKey();
+								res = inspResult.LoadByKey();
 								if (res.IsSuccess && !res.IsNoDataFound) {
-									res = revResult.Delete();
+									res = inspResult.Delete();
 									if (res.IsSuccess) {
-										inspRslt.RemoveByKey(revResult.PrimaryKey);
+										inspRslt.RemoveByKey(inspResult.PrimaryKey);
 									}
 								}
 								else if (res.IsNoDataFound) {
@@ -2110,8 +2110,8 @@ namespace Welririx.CDR.Building {
 			Result res = Result.Success;
 			
 			try {
-				IReviewResultGroupLinkCollection reviewResult = (IReviewResultGroupLinkCollection) CompList.GetByID(m_ReviewResultGroupLinkColl);
-				if (reviewResult == null) {
+				IReviewResultGroupLinkCollection reviewResultColl = (IReviewResultGroupLinkCollection) CompList.GetByID(m_ReviewResultGroupLinkColl);
+				if (reviewResultColl == null) {
 					return new Result(100, ResultSeverity.Error, "Could not load Condition Type Collection from component list.");
 				}
 
@@ -2138,7 +2138,7 @@ namespace Welririx.CDR.Building {
 								if (res.IsSuccess && !res.IsNoDataFound) {
 									res = revResult.Delete();
 									if (res.IsSuccess) {
-										reviewResult.RemoveByKey(revResult.PrimaryKey);
+										reviewResultColl.RemoveByKey(revResult.PrimaryKey);
 									}
 								}
 								else if (res.IsNoDataFound) {
@@ -2146,9 +2146,9 @@ namespace Welririx.CDR.Building {
 								}
 							}
 						}
-						reviewResult.Clear();
-						reviewResult.FilterGroup = iKey;
-						res += reviewResult.Load();
+						reviewResultColl.Clear();
+						reviewResultColl.FilterGroup = iKey;
+						res += reviewResultColl.Load();
 
 						grid.Refresh(true);
 					}
