@@ -716,10 +716,10 @@ namespace Welririx.CDR.Building
                         if (sDesc.Trim() != "")
                             operCollection.Add(new IDOperativeByCommonID("CDR.Building", sCollPrefix + "." + sCollSuffix + ".Description", ComparisonOperator.Contains, sDesc));
 
-                        string sCodeName = base.GetDecoratedName("cbEffectiveOnly");
+                        string sEffectiveOnlyName = base.GetDecoratedName("cbEffectiveOnly");
                         // When the checkbox name cannot be resolved, the effective-only conditions
                         // apply by default.
-                        if ((sCodeName == null) || (bool)base.GetControlValue(sCodeName))
+                        if ((sEffectiveOnlyName == null) || (bool)base.GetControlValue(sEffectiveOnlyName))
                         {
                             DBOperativeCollection innerCollection1 = new DBOperativeCollection();
                             // A code counts as effective when its effective date is empty or on or
@@ -827,8 +827,8 @@ namespace Welririx.CDR.Building
                             operCollection.Add(new IDOperativeByCommonID("CDR.Building", sCollSuffix + ".Code", ComparisonOperator.Contains, sCode));
                         if (sDesc.Trim() != "")
                             operCollection.Add(new IDOperativeByCommonID("CDR.Building", sCollSuffix + ".Description", ComparisonOperator.Contains, sDesc));
-                        string sCodeName = base.GetDecoratedName("cbEffectiveOnly");
-                        if (sCodeName == null || (bool)base.GetControlValue(sCodeName))
+                        string sEffectiveOnlyName = base.GetDecoratedName("cbEffectiveOnly");
+                        if (sEffectiveOnlyName == null || (bool)base.GetControlValue(sEffectiveOnlyName))
                         {
                             // Get active only
                             DBOperativeCollection innerCollection1 = new DBOperativeCollection();
