@@ -75,7 +75,7 @@ namespace Welririx.CDR.Building
 					// primary key.
 					oBldgApplTypeProcessState.ApplicationType.ApplicationTypeKey = nBldgApplTypeKey;
 					//set the primary key values before being able to invoke Load()
-					((IApplicationProcessState)oBldgApplTypeProcessState).LoadByKey();
+					oBldgApplTypeProcessState.LoadByKey();
 				}
 			}
 
