@@ -264,12 +264,12 @@ namespace Welririx.CDR.Building
 							// added.
 							if(!resultReturn.IsSuccess) break;
 							
-							int appTypeNesingKey = ((IApplicationTypeCategoryBase)ApplicationTypeCategory).ApplicationTypeCategoryKey;
+							int appTypeNestingKey = ((IApplicationTypeCategoryBase)ApplicationTypeCategory).ApplicationTypeCategoryKey;
 							string appTypeNestingName = ((IApplicationTypeCategoryBase)ApplicationTypeCategory).CategoryName;
 	
 							// The "@AT" suffix marks the node as a category, which
 							// PopulateChildNodes and OnSelect depend on.
-							string appTypeNestingID = appTypeNesingKey.ToString()+"@AT";
+							string appTypeNestingID = appTypeNestingKey.ToString()+"@AT";
 							TreeNodeWeb tnwtemp =  new TreeNodeWeb(appTypeNestingID, appTypeNestingName);
 							tnwtemp.IconUrl = "folder";
 	
@@ -278,7 +278,7 @@ namespace Welririx.CDR.Building
 							bool hasChildNodes = false;
 							// One extra load for each child decides whether it shows as a leaf, so
 							// expanding n categories costs n+1 loads.
-							resultReturn += CategoryHasChildNodes(appTypeNesingKey,out hasChildNodes);
+							resultReturn += CategoryHasChildNodes(appTypeNestingKey,out hasChildNodes);
 							if(resultReturn.IsSuccess && !hasChildNodes)
 								this.Page.AddCommand(new CmdNoMoreTreeNodes(m_Category_Tree_ID, appTypeNestingID));
 						}
