@@ -60,9 +60,9 @@ namespace Welririx.CDR.Building
 
 			try
 			{
-                IApplicationDetailType appType = (IApplicationDetailType) val;
-                String className = appType.ClassName;
-                String description = appType.Description;
+                IApplicationDetailType detailType = (IApplicationDetailType) val;
+                String className = detailType.ClassName;
+                String description = detailType.Description;
                 
 
                 int radioBtnVal = 1;
@@ -72,7 +72,7 @@ namespace Welririx.CDR.Building
 				SaveStateValue("RadioBtnSetting", radioBtnVal.ToString());
 				SaveStateValue("ClassName", className);
 				SaveStateValue("Description", description );
-                SaveStateValue("DetailTypeKey", appType.ApplicationDetailTypeKey);
+                SaveStateValue("DetailTypeKey", detailType.ApplicationDetailTypeKey);
 
                 res = OpenModalWindow(PagePath + "/BldgDetail1.aspx", 320, 236, "Application Details");
 			}
