@@ -137,8 +137,6 @@ namespace Welririx.CDR.Building
 		{
 			Result res = Result.Success;
 
-			String btlDefaultPath = m_DEFAULTPATH;
-			
 			// The radio control is read by its decorated name; a non-numeric value makes int.Parse
 			// throw.
 			int nbRadioVal = int.Parse((string)GetControlValue(GetDecoratedName("rbaBldgDetail1")));
@@ -152,7 +150,7 @@ namespace Welririx.CDR.Building
                         m_CREATEPAGETITLE, 
                         "Welririx.CDR.Building.ApplicationDetail",
                         "Welririx.CDR.Building.BldgApplicationDetailsPopupApplet",
-                        btlDefaultPath);
+                        m_DEFAULTPATH);
 					break;
 				case 2:
 					if (className.Length > 0)
