@@ -125,7 +125,7 @@ namespace Welririx.CDR.Building
 		protected override Result PerformSearch(DBOperativeCollection oWhere, bool substitute)
 		{
 			Result result = Result.Success;            
-			bool effectiveDate = true; 
+			bool effectiveOnly = true; 
 			UseDistinctSelect = true;
 			SqlBuilder builder = new SqlBuilder(Context.CurrentUser.UsersDefaultProvider);
 
@@ -153,10 +153,10 @@ namespace Welririx.CDR.Building
 					// posted values; otherwise all fees are shown.
 					if(cntrlname.EndsWith("cbEffectiveOnly_Search"))
 					{
-						effectiveDate = (bool) GetControlValueContaining("cbEffectiveOnly_Search");
+						effectiveOnly = (bool) GetControlValueContaining("cbEffectiveOnly_Search");
 						if(oWhere != null)
 						{
-							if(effectiveDate)
+							if(effectiveOnly)
 							{
 								// Each nested group is ORed inside and ANDed to the rest: the fee
 								// must be effective on or before today and must expire after
