@@ -166,7 +166,7 @@ namespace Welririx.CDR.Building
             return this.InitView(key, restrictResults);
         }
         /// <summary>
-        /// The Select button starts disabled and is enabled only once OnOnRowSelected sees a
+        /// The Select button starts disabled and is enabled only once OnRowSelected sees a
         /// selected row.
         /// </summary>
         protected override Result InitialLoad()
