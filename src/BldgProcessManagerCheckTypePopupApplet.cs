@@ -444,10 +444,10 @@ namespace Welririx.CDR.Building
 						sCode = "";
 						sDesc = "";
 						nKey = 0;
-						// DateTime(1,1,1) equals DateTime.MinValue and stands in for a null date.
+						// DateTime.MinValue stands in for a null date.
 						// A missing key becomes 0.
-						dtEffDate = new DateTime(1,1,1);
-						dtExpDate = new DateTime(1,1,1);
+						dtEffDate = DateTime.MinValue;
+						dtExpDate = DateTime.MinValue;
 
 						//Parse the data set then fill the data
 						if (itemData[0] != System.DBNull.Value)
