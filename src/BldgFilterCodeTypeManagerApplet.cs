@@ -265,8 +265,8 @@ namespace Welririx.CDR.Building {
 
 			categoryNode.IsInitiallyExpanded = false;
 
-			MenuCommand modify = new MenuCommand("Create a group", "OnCreateGroup");
-			categoryNode.ContextMenu.Add(modify);
+			MenuCommand create = new MenuCommand("Create a group", "OnCreateGroup");
+			categoryNode.ContextMenu.Add(create);
 
 			res += Page.AddCommand(new CmdAddRootTreeNode(m_treeId, categoryNode));
 
