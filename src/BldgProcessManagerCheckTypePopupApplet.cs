@@ -320,15 +320,15 @@ namespace Welririx.CDR.Building
 			Result res = Result.Success;
 
 			//Get ( dynamic ) control ID
-			string ID = "";
+			string sCheckType = "";
 			IDictionaryEnumerator enumControlIDs = VContext.ControlValues.GetEnumerator();
 			ArrayList editboxCollectors = new ArrayList();
 			while (enumControlIDs.MoveNext())
 			{
-				// Only the first ebCode match is read. ID stays empty if none is present.
+				// Only the first ebCode match is read. sCheckType stays empty if none is present.
 				if (enumControlIDs.Key.ToString().EndsWith("ebCode"))
 				{
-					ID = (string)GetControlValue(enumControlIDs.Key.ToString());
+					sCheckType = (string)GetControlValue(enumControlIDs.Key.ToString());
 					break;
 				}
 			}
@@ -336,13 +336,13 @@ namespace Welririx.CDR.Building
 			//Get the other values stored by the InitView methods
 			string sType = (string)GetStateValue("Type");
 
-			if( ID != null )
+			if( sCheckType != null )
 			{
 				int iProcessStateKey = (int)GetStateValue("ProcessStateKey");
 
 				// #1 need to send the state key
 				// #2 need to send whether this is a condition, inspection or review
-				res = LoadCheckTypeGrid(ID, sType, iProcessStateKey);
+				res = LoadCheckTypeGrid(sCheckType, sType, iProcessStateKey);
 			}
 			return res;
 		}
