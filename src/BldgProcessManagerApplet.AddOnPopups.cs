@@ -545,9 +545,9 @@ namespace Welririx.CDR.Building
 								// milestones. In Add mode any match rejects the save. In Update
 								// mode a match is allowed only when it is the record being edited,
 								// identified by the same ProcessStateKey.
-								foreach (IApplicationProcessState _MyAppTypeLocArea in _tempBldgAppProcState.ApplicationTypeProcessStates)
+								foreach (IApplicationProcessState _existingAppTypeProcState in _tempBldgAppProcState.ApplicationTypeProcessStates)
 								{
-									if (_MyAppTypeLocArea.ApplicationType.ApplicationTypeKey == _tempApplicationTypeProcState.ApplicationType.ApplicationTypeKey)
+									if (_existingAppTypeProcState.ApplicationType.ApplicationTypeKey == _tempApplicationTypeProcState.ApplicationType.ApplicationTypeKey)
 									{
 										if (strMode == "Add")
 										{
@@ -558,7 +558,7 @@ namespace Welririx.CDR.Building
 											break;
 										}
 
-										if (_MyAppTypeLocArea.ProcessStateKey == _tempApplicationTypeProcState.ProcessStateKey)
+										if (_existingAppTypeProcState.ProcessStateKey == _tempApplicationTypeProcState.ProcessStateKey)
 										{
 											break;
 										}

@@ -177,7 +177,7 @@ namespace Welririx.CDR.Building
                 // id without "@AT" makes Substring throw, and the catch below reports it.
                 int nCategoryKey = int.Parse(sNodeId.Substring(0, sNodeId.LastIndexOf("@AT")));
 
-                // The key is saved before the Yes/No round trip, because DeleteCatogary runs later
+                // The key is saved before the Yes/No round trip, because DeleteCategory runs later
                 // from OnConfirmDeleteCategory and reads it back from state.
                 this.SaveStateValue("Key", nCategoryKey);
 
@@ -208,8 +208,8 @@ namespace Welririx.CDR.Building
         #endregion
 
         #region Private Methods for Code reuse
-        /// <summary>Deletes the catogary.</summary>
-        private Result DeleteCatogary()
+        /// <summary>Deletes the category.</summary>
+        private Result DeleteCategory()
         {
             Result result = Result.Success;
 
@@ -285,7 +285,7 @@ namespace Welririx.CDR.Building
 
             if (obj.Length > 0 && Converter.CastToString(obj[0]).Equals("Yes"))
             {
-                result += DeleteCatogary();    
+                result += DeleteCategory();    
             }
 
             return result;

@@ -72,7 +72,7 @@ namespace Welririx.CDR.Building
                         foreach (GridState.GridRow row in gs.UpdatedRows)
                         {
                             // A blank formula name clears the formula of this row only.
-                            bool removAddOnCondFormula = false;
+                            bool removeAddOnCondFormula = false;
                             // After the first failed row the remaining rows are skipped, but the
                             // collection is still reloaded and the grid refreshed below.
                             if (result.IsSuccess)
@@ -121,7 +121,7 @@ namespace Welririx.CDR.Building
                                                 if (cell.Value.ToString().Trim() != "")
                                                     adp.AddOnConditionFormula.HandlerDisplayName = (string)cell.Value;
                                                 else
-                                                    removAddOnCondFormula = true;
+                                                    removeAddOnCondFormula = true;
                                             }
                                             else if (bindingStr.EndsWith("HandlerKey"))
                                             {
@@ -154,7 +154,7 @@ namespace Welririx.CDR.Building
                                             }
                                         }
 
-                                        if (removAddOnCondFormula)
+                                        if (removeAddOnCondFormula)
                                         {
                                             adp.AddOnConditionFormula.Clear();
                                         }

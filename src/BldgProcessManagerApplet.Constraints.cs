@@ -14,7 +14,7 @@ namespace Welririx.CDR.Building
 	/// </summary>
 	public partial class BldgProcessManagerApplet : CDRProcessManagerAppletBase
 	{
-		#region Constriants
+		#region Constraints
 
 		/// <summary>
 		/// Load the constraits grid

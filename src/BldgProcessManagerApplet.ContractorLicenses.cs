@@ -35,12 +35,12 @@ namespace Welririx.CDR.Building
                 // Casting the first deleted key checks that it is an int. A key of another type
                 // throws InvalidCastException, which is caught below.
                 _ = (int)grid.DeletedKeys[0];
-                ILicenseGroup lropObj = (ILicenseGroup)CompList.GetByID(m_LicGroup);
-                if (lropObj != null)
+                ILicenseGroup licenseGroup = (ILicenseGroup)CompList.GetByID(m_LicGroup);
+                if (licenseGroup != null)
                 {
                     // If the group is loaded, the grid's deleted rows are removed. Otherwise the
                     // grid data is saved instead.
-                    if (lropObj.IsLoaded)
+                    if (licenseGroup.IsLoaded)
                         res = DeleteGridRows(grid);
                     else
                         res = SaveGridData();

@@ -255,13 +255,13 @@ namespace Welririx.CDR.Building
 				&& val.Length > 0
 				&& val[0] is string) 
 			{
-				string loopkupValue = val[0] as string;
-				if (loopkupValue != null
-					&& loopkupValue.Length > 0)
+				string lookupValue = val[0] as string;
+				if (lookupValue != null
+					&& lookupValue.Length > 0)
 				{
 					// Choosing the root clears the category name and sets key 1, which stands for
 					// the root.
-					if (loopkupValue.Equals(m_ROOT_ID))//root
+					if (lookupValue.Equals(m_ROOT_ID))//root
 					{
 						IApplicationType oType = (IApplicationType)CompList.GetByID(m_AppTypeCompId);
 						if (oType != null)
@@ -283,7 +283,7 @@ namespace Welririx.CDR.Building
 						{
 							// Any value other than the root ID must be an integer key, or
 							// Int32.Parse throws.
-							oCategory.ApplicationTypeCategoryKey = Int32.Parse(loopkupValue);
+							oCategory.ApplicationTypeCategoryKey = Int32.Parse(lookupValue);
 							res = res + oCategory.LoadByKey();
 							// On NoDataFound the category stays unchanged and that result is
 							// returned.

@@ -105,9 +105,9 @@ namespace Welririx.CDR.Building
 
 
 								// go through existing list, check for overlap
-								foreach (IFeeReviewTypeLink itl in ft.ReviewTypes)
+								foreach (IFeeReviewTypeLink rtl in ft.ReviewTypes)
 								{
-									if (itl.ReviewType.ReviewTypeKey == gsKeyValToAdd )
+									if (rtl.ReviewType.ReviewTypeKey == gsKeyValToAdd )
 									{
 										// overlap, warn and exit
 										exists = true;
@@ -118,11 +118,11 @@ namespace Welririx.CDR.Building
 								// if doesn't exist, add it
 								if (!exists) 
 								{
-									IFeeReviewTypeLink newItl = (IFeeReviewTypeLink)NewComponent("Welririx.CDR.Building.FeeReviewTypeLink");
-									if (newItl != null)
+									IFeeReviewTypeLink newRtl = (IFeeReviewTypeLink)NewComponent("Welririx.CDR.Building.FeeReviewTypeLink");
+									if (newRtl != null)
 									{
-										ft.ReviewTypes.Add(newItl);			
-										newItl.ReviewType.ReviewTypeKey = (int)gsState.SelectedKey;
+										ft.ReviewTypes.Add(newRtl);			
+										newRtl.ReviewType.ReviewTypeKey = (int)gsState.SelectedKey;
 
 										// refresh
 										GridState reviewGrid = (GridState)this.GetControlValueContaining ("gridFeeTypeReview");

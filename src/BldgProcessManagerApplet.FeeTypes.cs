@@ -672,8 +672,8 @@ namespace Welririx.CDR.Building {
 					pcomp.FeeLibraryType.CDRProductFamily = Welririx.CDR.CDRProductFamily.Building;
 					res = pcomp.FeeLibraryType.LoadByID();
 					if (res.IsSuccess && !res.IsNoDataFound) {
-						ApplicationFeeType feeTypClass = GetFeeTypeClass();
-						if (feeTypClass == pcomp.FeeLibraryType.FeeClass) {
+						ApplicationFeeType feeTypeClass = GetFeeTypeClass();
+						if (feeTypeClass == pcomp.FeeLibraryType.FeeClass) {
 							isValidFeeCode = true;
 						}
 					}

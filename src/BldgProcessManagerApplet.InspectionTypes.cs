@@ -717,7 +717,7 @@ namespace Welririx.CDR.Building
         {
             string srcControlID = "";
 
-            IConditionTypeCollection conditionTypecollection = (IConditionTypeCollection)CompList.GetByID(m_ConditionTypeCollCompId);
+            IConditionTypeCollection conditionTypeCollection = (IConditionTypeCollection)CompList.GetByID(m_ConditionTypeCollCompId);
             Result result = Result.Success;
 
             // The source control was stored by OnConditionFormulaRule. It is removed on read so a

@@ -806,7 +806,7 @@ namespace Welririx.CDR.Building
 					// If the Process State node is the Root node (i.e. ProcessStateKey = 1), then the Constraint collection has to be filtered by Category so that it opens up the catgeory page 
 					if (dProcStateKey == 1)
 					{
-						TreeNodeWeb node	= new TreeNodeWeb("CSCAT_" + nodeID.Substring(4), m_ConstriantsCollCompId);
+						TreeNodeWeb node	= new TreeNodeWeb("CSCAT_" + nodeID.Substring(4), m_ConstraintsCollCompId);
 						node.IconUrl		= "none";
 						Page.AddCommand(new CmdAddTreeNode(m_PROCESSMANAGER_TREE_ID, nodeID, node, true));
 						Page.AddCommand(new CmdNoMoreTreeNodes(m_PROCESSMANAGER_TREE_ID,"CSCAT_" + nodeID.Substring(4)));
@@ -816,7 +816,7 @@ namespace Welririx.CDR.Building
 						// Encodes both keys, for example "PSCS_5@12" for application type 5 and
 						// process state 12.
 						string nodeString	= "PSCS_" + dApTypeKey.ToString() + "@" + dProcStateKey.ToString();
-						TreeNodeWeb node	= new TreeNodeWeb(nodeString, m_ConstriantsCollCompId);
+						TreeNodeWeb node	= new TreeNodeWeb(nodeString, m_ConstraintsCollCompId);
 						node.IconUrl		= "none";
 						Page.AddCommand(new CmdAddTreeNode(m_PROCESSMANAGER_TREE_ID, nodeID, node, true));
 						Page.AddCommand(new CmdNoMoreTreeNodes(m_PROCESSMANAGER_TREE_ID, nodeString));

@@ -747,7 +747,7 @@ namespace Welririx.CDR.Building
 			Result result = Result.Success ;
 			string checkfrml = "NextStateFormula";
 			int sCompListItemToBeReloaded = 1907;
-			int sCompListtypeComboBoxItemToBeReloaded = 1910;
+			int sCompListTypeComboBoxItemToBeReloaded = 1910;
 			int sCompListDisplayItemToBeReloaded = 1911;
 
 			// The source control id is stored in the session so NextStateFormulaPopupClosed knows
@@ -759,7 +759,7 @@ namespace Welririx.CDR.Building
 			{
 				checkfrml = "CheckFormula";
 				sCompListItemToBeReloaded = 1899;
-				sCompListtypeComboBoxItemToBeReloaded = 1900;
+				sCompListTypeComboBoxItemToBeReloaded = 1900;
 				sCompListDisplayItemToBeReloaded = 1901;
 			}
 
@@ -770,7 +770,7 @@ namespace Welririx.CDR.Building
 				checkfrml, 
 				"Formula Popup", 
 				sCompListItemToBeReloaded,
-				sCompListtypeComboBoxItemToBeReloaded, 
+				sCompListTypeComboBoxItemToBeReloaded, 
 				sCompListDisplayItemToBeReloaded);
 
 			return result;

@@ -508,19 +508,19 @@ namespace Welririx.CDR.Building
 
                 if (isc.IsLoaded)
                 {
-                    IProcessStateConditionStatusCheck iun = (IProcessStateConditionStatusCheck)Welririx.Core.ServerApplication.NewComponent("Welririx.CDR.Building.ProcessStateConditionStatusCheck", null, this.CurrentUser);
+                    IProcessStateConditionStatusCheck icsc = (IProcessStateConditionStatusCheck)Welririx.Core.ServerApplication.NewComponent("Welririx.CDR.Building.ProcessStateConditionStatusCheck", null, this.CurrentUser);
 
-                    if (iun != null)
+                    if (icsc != null)
                     {
-                        iun.ProcessStateConditionStatusCheckKey = nDeletedKey;
-                        sr = iun.LoadByKey();
+                        icsc.ProcessStateConditionStatusCheckKey = nDeletedKey;
+                        sr = icsc.LoadByKey();
 
                         if (sr.IsSuccess)
                         {
-                            sr = iun.BeginTransaction();
+                            sr = icsc.BeginTransaction();
                             if (sr.IsSuccess)
                             {
-                                sr = iun.Delete();
+                                sr = icsc.Delete();
 
                                 if (sr.IsSuccess)
                                 {
@@ -532,12 +532,12 @@ namespace Welririx.CDR.Building
                             // which keeps the database and the collection consistent.
                             if (sr.IsSuccess)
                             {
-                                sr = iun.CommitTransaction();
+                                sr = icsc.CommitTransaction();
                                 this.OnBldgProcessStateRefreshGrid();
                             }
                             else
                             {
-                                iun.RollBackTransaction();
+                                icsc.RollBackTransaction();
                             }
                         }
                     }
@@ -754,27 +754,27 @@ namespace Welririx.CDR.Building
 
                                 // A fresh component is created for every row. For updates it is
                                 // then replaced by the loaded or in-memory record.
-                                IProcessStateConditionStatusCheck isosc = (IProcessStateConditionStatusCheck)Welririx.Core.ServerApplication.NewComponent("Welririx.CDR.Building.ProcessStateConditionStatusCheck", null, this.CurrentUser);
+                                IProcessStateConditionStatusCheck icsc = (IProcessStateConditionStatusCheck)Welririx.Core.ServerApplication.NewComponent("Welririx.CDR.Building.ProcessStateConditionStatusCheck", null, this.CurrentUser);
 
-                                if (sr.IsSuccess && isosc != null)
+                                if (sr.IsSuccess && icsc != null)
                                 {
                                     if (bAdd == false)
                                     {
-                                        int nOSSCKey = 0;
+                                        int nCSCKey = 0;
                                         GridState.GridCell cell = row.Cells["gcKey"];
 
                                         // gcKey must parse as an int, or a FormatException is
                                         // thrown and is reported by the catch below. Keys below 1
                                         // skip the load, and the row is then treated as a blank
                                         // new component.
-                                        nOSSCKey = int.Parse(cell.Value.ToString());
-                                        if (nOSSCKey >= 1)
+                                        nCSCKey = int.Parse(cell.Value.ToString());
+                                        if (nCSCKey >= 1)
                                         {
                                             // Make sure component is loaded
                                             if (iasc.IsLoaded)
                                             {
-                                                isosc.ProcessStateConditionStatusCheckKey = nOSSCKey;
-                                                sr = isosc.LoadByKey();
+                                                icsc.ProcessStateConditionStatusCheckKey = nCSCKey;
+                                                sr = icsc.LoadByKey();
                                             }
                                             else
                                             {
@@ -783,10 +783,10 @@ namespace Welririx.CDR.Building
                                                 // For an unloaded parent, the row is matched to the
                                                 // instance already in the collection, so its
                                                 // properties are changed in place.
-                                                sr = grid.FindSelectedComponent(nOSSCKey, iasc.ProcessStateConditionStatusChecks, out iFindComp);
+                                                sr = grid.FindSelectedComponent(nCSCKey, iasc.ProcessStateConditionStatusChecks, out iFindComp);
                                                 if (iFindComp != null)
                                                 {
-                                                    isosc = (IProcessStateConditionStatusCheck)iFindComp;
+                                                    icsc = (IProcessStateConditionStatusCheck)iFindComp;
                                                 }
                                             }
                                         }
@@ -796,8 +796,8 @@ namespace Welririx.CDR.Building
                                     // stored values is accepted without writing anything. For a
                                     // new blank component this holds only when the cells match the
                                     // defaults of the component.
-                                    if ((isosc.ConditionType.Code == (string)row.Cells["gcConditionType"].Value) &&
-                                        (isosc.ApprovalCode.Code == (string)row.Cells["gcApproval"].Value))
+                                    if ((icsc.ConditionType.Code == (string)row.Cells["gcConditionType"].Value) &&
+                                        (icsc.ApprovalCode.Code == (string)row.Cells["gcApproval"].Value))
                                     {
                                         grid.AcceptEdits();
                                         // Only this row is skipped. The loop goes on with the next
@@ -812,7 +812,7 @@ namespace Welririx.CDR.Building
                                         // Each cell is copied to the component through the Bind
                                         // path of its column. The first property that cannot be
                                         // set stops the copy and fails the row.
-                                        sr = isosc.SetProperty(((GridState.GridCell)enumCells.Current).Column.Bind, ((GridState.GridCell)enumCells.Current).Value);
+                                        sr = icsc.SetProperty(((GridState.GridCell)enumCells.Current).Column.Bind, ((GridState.GridCell)enumCells.Current).Value);
                                     }
 
                                     if (sr.IsSuccess)
@@ -820,19 +820,19 @@ namespace Welririx.CDR.Building
                                         // An empty code or a single space counts as "no condition
                                         // type". Such a row gets ConditionTypeKey 1 instead of the
                                         // application type of the process state.
-                                        if ((isosc.ConditionType.Code.Length > 0) &&
-                                            (isosc.ConditionType.Code.CompareTo(" ") != 0))
-                                            isosc.ConditionType.ApplicationType = iasc.ProcessState.ApplicationType;
+                                        if ((icsc.ConditionType.Code.Length > 0) &&
+                                            (icsc.ConditionType.Code.CompareTo(" ") != 0))
+                                            icsc.ConditionType.ApplicationType = iasc.ProcessState.ApplicationType;
                                         else
                                         {
-                                            isosc.ConditionType.Clear();
-                                            isosc.ConditionType.ConditionTypeKey = 1;
+                                            icsc.ConditionType.Clear();
+                                            icsc.ConditionType.ConditionTypeKey = 1;
                                         }
 
                                         // Saving goes ahead only when ValidateConditions succeeds
                                         // and reports data. A NoDataFound result skips the save
                                         // silently, without setting sr.
-                                        srNoData = ValidateConditions(isosc, iasc, bAdd);
+                                        srNoData = ValidateConditions(icsc, iasc, bAdd);
 
                                         if (sr.IsSuccess && srNoData.IsSuccess && !srNoData.IsNoDataFound)
                                         {
@@ -843,8 +843,8 @@ namespace Welririx.CDR.Building
                                                     // An unsaved parent has no database keys, so an
                                                     // in-memory key from NextProcessStateStatusCheckKey
                                                     // is given to each new row.
-                                                    isosc.ProcessStateConditionStatusCheckKey = this.NextProcessStateStatusCheckKey;
-                                                    sr = iasc.ProcessStateConditionStatusChecks.Add(isosc);
+                                                    icsc.ProcessStateConditionStatusCheckKey = this.NextProcessStateStatusCheckKey;
+                                                    sr = iasc.ProcessStateConditionStatusChecks.Add(icsc);
                                                 }
 
                                                 // Accept the changes and update the grid
@@ -860,7 +860,7 @@ namespace Welririx.CDR.Building
                                                 // However, this change was done after the saved parent was loaded, so the delete key is set to 0 which
                                                 // makes parent.Save look for an update, which results in no update done since this collection was not
                                                 // loaded from the database.  This change fixes that.
-                                                isosc.ProcessStateStatusCheck.ProcessStateStatusCheckKey = iasc.ProcessStateStatusCheckKey;
+                                                icsc.ProcessStateStatusCheck.ProcessStateStatusCheckKey = iasc.ProcessStateStatusCheckKey;
 
                                                 // For a loaded parent the row is written at once, in
                                                 // its own transaction, and is not deferred to the
@@ -868,17 +868,17 @@ namespace Welririx.CDR.Building
                                                 if (bAdd)
                                                 {
                                                     // Save the condition check to the database
-                                                    sr = isosc.BeginTransaction();
+                                                    sr = icsc.BeginTransaction();
                                                     if (sr.IsSuccess)
                                                     {
-                                                        sr = isosc.Add();
+                                                        sr = icsc.Add();
                                                         if (sr.IsSuccess)
                                                         {
-                                                            sr = isosc.CommitTransaction();
+                                                            sr = icsc.CommitTransaction();
                                                             if (sr.IsSuccess)
                                                             {
                                                                 // Add the condition check to our collection for the applet UI
-                                                                sr = iasc.ProcessStateConditionStatusChecks.Add(isosc);
+                                                                sr = iasc.ProcessStateConditionStatusChecks.Add(icsc);
 
                                                                 // Accept the changes and update the grid
                                                                 grid.AcceptEdits();
@@ -888,20 +888,20 @@ namespace Welririx.CDR.Building
                                                         else
                                                         {
                                                             // sr keeps the Add failure.
-                                                            isosc.RollBackTransaction();
+                                                            icsc.RollBackTransaction();
                                                         }
                                                     }
                                                 }
                                                 else
                                                 {
                                                     // Save the condition check to the database
-                                                    sr = isosc.BeginTransaction();
+                                                    sr = icsc.BeginTransaction();
                                                     if (sr.IsSuccess)
                                                     {
-                                                        sr = isosc.Update();
+                                                        sr = icsc.Update();
                                                         if (sr.IsSuccess)
                                                         {
-                                                            sr = isosc.CommitTransaction();
+                                                            sr = icsc.CommitTransaction();
                                                             if (sr.IsSuccess)
                                                             {
                                                                 // The whole parent is reloaded after the update, so
@@ -915,7 +915,7 @@ namespace Welririx.CDR.Building
                                                         else
                                                         {
                                                             // As for adds, sr keeps the Update failure.
-                                                            isosc.RollBackTransaction();
+                                                            icsc.RollBackTransaction();
                                                         }
                                                     }
                                                 }

@@ -519,13 +519,13 @@ namespace Welririx.CDR.Building
 		}
 
 		/// <summary>
-		/// Returns true when the add or update may go ahead (bOops true means no problem). Steps
+		/// Returns true when the add or update may go ahead. Steps
 		/// run in order, and each later step runs only if the earlier ones passed.
 		/// </summary>
 		private bool CheckBeforeAddOrUpdate(IApplicationProcessState obj, bool bUpdate)
 		{
 			Welririx.Core.Result res = Welririx.Core.Result.Success;
-			bool bOops = true;
+			bool bOk = true;
 
 			string sGridName = GetGridName("gApplicationTypes");
 			string sGridID = sGridName+"!gcType";
@@ -537,20 +537,20 @@ namespace Welririx.CDR.Building
 				if (res.IsNoDataFound)
 				{
 					SetValidationMessage(sGridID, "Invalid value for Application Type");
-					bOops = false;
+					bOk = false;
 				}
 			}
 
-			if (bOops == true)
+			if (bOk == true)
 			{
-				IApplicationProcessState psAg = (IApplicationProcessState) CompList.GetByID(m_BldgProcessState);
+				IApplicationProcessState psProcess = (IApplicationProcessState) CompList.GetByID(m_BldgProcessState);
 			
-				if (psAg != null)
+				if (psProcess != null)
 				{
 					// On update, the first entry with the same application type decides. If it is
 					// this milestone itself, the scan stops with no error. Otherwise, and always
 					// on add, the entry counts as a duplicate.
-					foreach (IApplicationProcessState ps in psAg.ApplicationTypeProcessStates)
+					foreach (IApplicationProcessState ps in psProcess.ApplicationTypeProcessStates)
 					{
 						if (ps.ApplicationType.ApplicationTypeKey == obj.ApplicationType.ApplicationTypeKey)
 						{
@@ -560,13 +560,13 @@ namespace Welririx.CDR.Building
 									break;
 
 								SetValidationMessage(sGridID, "Found existing Application Type");
-								bOops = false;
+								bOk = false;
 								break;
 							} 
 							else
 							{
 								SetValidationMessage(sGridID, "Found existing Application Type");
-								bOops = false;
+								bOk = false;
 								break;
 							}
 						}
@@ -575,13 +575,13 @@ namespace Welririx.CDR.Building
 			}
 
 			// Someone else needs to verify this one...
-			if (bOops == true)
+			if (bOk == true)
 			{
 				// INITIAL Milestone...
-				bOops = !OnBldgApTypeIsInitialCheck();
+				bOk = !OnBldgApTypeIsInitialCheck();
 			}
 			
-			return bOops;
+			return bOk;
 		}
 
 		public Welririx.Core.Result OnProcessDefultMileStone()
@@ -693,7 +693,7 @@ namespace Welririx.CDR.Building
 
 			VContext.Session[SessionPopupSource] = VContext.SourceID;
 			string iTag = (string) GetStateValue("PROCESSSTATE");
-			IApplicationProcessState psAg;
+			IApplicationProcessState psProcess;
 			switch (iTag)
 			{
 				case "Inspections":
@@ -733,14 +733,14 @@ namespace Welririx.CDR.Building
 						param);
 					break;
 				default:
-					psAg = (IApplicationProcessState) CompList.GetByID(m_BldgProcessState);
-					if (psAg != null && apType != null)
+					psProcess = (IApplicationProcessState) CompList.GetByID(m_BldgProcessState);
+					if (psProcess != null && apType != null)
 					{
-						apType.ApplicationTypeKey	= psAg.ApplicationType.ApplicationTypeKey;
+						apType.ApplicationTypeKey	= psProcess.ApplicationType.ApplicationTypeKey;
 						param[1] = apType.ApplicationTypeKey; 
 
 						apType.LoadByKey();
-						apType.ApplicationProcessStates.ApplicationType = psAg.ApplicationType.ApplicationTypeKey;
+						apType.ApplicationProcessStates.ApplicationType = psProcess.ApplicationType.ApplicationTypeKey;
 					}
 
 					res = this.CallChildApplet(

@@ -69,7 +69,7 @@ namespace Welririx.CDR.Building
         private const int m_RootKey = 1;
 
         // Identifiers for Business Components in Component List.
-        private const string m_ConstriantsCollCompId = "Constraints";
+        private const string m_ConstraintsCollCompId = "Constraints";
 
         // Identifiers for security access point.
         private const int m_ApplTypeSourceAccessGroupKey = 1767;
