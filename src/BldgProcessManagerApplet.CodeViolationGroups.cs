@@ -263,12 +263,12 @@ namespace Welririx.CDR.Building
                                         // continue skips the key check for this cell.
                                         if (cell.Column.Bind.CompareTo("ReviewType.Code") == 0 && source.EndsWith("gcReviewType"))
                                         {
-                                            SetControlValue(source, ((object)cell.Value).ToString());
+                                            SetControlValue(source, cell.Value.ToString());
                                             continue;
                                         }
                                         else if (cell.Column.Bind.EndsWith("TypeKey"))
                                         {
-                                            review.ReviewType.ReviewTypeKey = int.Parse(((object)cell.Value).ToString());
+                                            review.ReviewType.ReviewTypeKey = int.Parse(cell.Value.ToString());
                                             CompList.Add(review, m_ReviewTypeCVGroupId);
                                         }
                                     }                                   

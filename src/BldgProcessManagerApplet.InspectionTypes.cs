@@ -335,7 +335,7 @@ namespace Welririx.CDR.Building
                                 iAccessItem.AccessId = sourceAccessId;
                                 iAccessItem.LoadByKey();
                                 iAccessItem.AccessGroup.LoadByKey();
-                                result = AddTypeAccessGroup((int)iAccessItem.AccessGroup.AccessGroupKey, m_InspTypeSourceAccessGroupKey, InspectionType.Code);
+                                result = AddTypeAccessGroup(iAccessItem.AccessGroup.AccessGroupKey, m_InspTypeSourceAccessGroupKey, InspectionType.Code);
                             }
                         }
                     }
@@ -421,7 +421,7 @@ namespace Welririx.CDR.Building
                                     iAccessItem.AccessId = sourceAccessId;
                                     iAccessItem.LoadByKey();
                                     iAccessItem.AccessGroup.LoadByKey();
-                                    result = result + AddTypeAccessGroup((int)iAccessItem.AccessGroup.AccessGroupKey, m_InspTypeSourceAccessGroupKey, InspectionType.Code);
+                                    result = result + AddTypeAccessGroup(iAccessItem.AccessGroup.AccessGroupKey, m_InspTypeSourceAccessGroupKey, InspectionType.Code);
                                 }
                             }
 
@@ -443,7 +443,7 @@ namespace Welririx.CDR.Building
                                         iAccessItem.AccessId = sourceAccessId;
                                         iAccessItem.LoadByKey();
                                         iAccessItem.AccessGroup.LoadByKey();
-                                        result = result + AddTypeAccessGroup((int)iAccessItem.AccessGroup.AccessGroupKey, m_InspTypeSourceAccessGroupKey, InspectionType.Code);
+                                        result = result + AddTypeAccessGroup(iAccessItem.AccessGroup.AccessGroupKey, m_InspTypeSourceAccessGroupKey, InspectionType.Code);
                                     }
                                 }
                             }
@@ -493,7 +493,7 @@ namespace Welririx.CDR.Building
                                 iAccessItem.AccessId = sourceAccessId;
                                 iAccessItem.LoadByKey();
                                 iAccessItem.AccessGroup.LoadByKey();
-                                result = AddTypeAccessGroup((int)iAccessItem.AccessGroup.AccessGroupKey, m_FeeTypeSourceAccessGroupKey, key);
+                                result = AddTypeAccessGroup(iAccessItem.AccessGroup.AccessGroupKey, m_FeeTypeSourceAccessGroupKey, key);
                             }
                         }
                     }
@@ -573,7 +573,7 @@ namespace Welririx.CDR.Building
                                         iAccessItem.AccessId = sourceAccessId;
                                         iAccessItem.LoadByKey();
                                         iAccessItem.AccessGroup.LoadByKey();
-                                        result = result + AddTypeAccessGroup((int)iAccessItem.AccessGroup.AccessGroupKey, m_FeeTypeSourceAccessGroupKey, afterKey);
+                                        result = result + AddTypeAccessGroup(iAccessItem.AccessGroup.AccessGroupKey, m_FeeTypeSourceAccessGroupKey, afterKey);
                                     }
                                 }
                             }

@@ -156,7 +156,7 @@ namespace Welririx.CDR.Building
                             if (G != null)
                             {
                                 //_EDITOR_RECORD_ is the gridState variable name for record editor.
-                                G.SetCellValue("_EDITOR_RECORD_", (GridState.GridColumn)G.Columns[0], grid.SelectedKey);
+                                G.SetCellValue("_EDITOR_RECORD_", G.Columns[0], grid.SelectedKey);
                             }
                         }
                     }

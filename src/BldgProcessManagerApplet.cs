@@ -295,7 +295,7 @@ namespace Welririx.CDR.Building
                 m_AllChecksHashTable = new Hashtable();
                 //Start checks ID from 1 
                 SaveStateValue(m_CheckKey, 1);
-                SaveStateValue(m_FeeTypeKey, (int)1);
+                SaveStateValue(m_FeeTypeKey, 1);
 
                 // The base defaults run first. If they fail, none of the caches below is created
                 // and the failing result is returned unchanged.
