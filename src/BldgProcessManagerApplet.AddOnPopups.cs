@@ -1018,7 +1018,7 @@ namespace Welririx.CDR.Building
 					{
 						bDuplicate = true;
 
-						//#1307: Check for duplicates in the collection.
+						//Check for duplicates in the collection.
 						//Also update the grid because now user can add the record but DB commit will fail thereby giving
 						//Unhandled Exception, because method returns without calling AddContractorLicense.
 						licGrp.LicenseGroupTypes.SetDirty();

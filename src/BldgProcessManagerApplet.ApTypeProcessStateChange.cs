@@ -5,8 +5,8 @@ using CDRCommonApplet;
 namespace Welririx.CDR.Building
 {
 	/// <summary>
-	/// The opener of the application type milestone page, whose rules (OnBldgApTypeProcessStateSave,
-	/// OnBldgApTypeProcessStateCancel, then OnBldgApTypeRefreshGrid) no file reached.
+	/// The opener of the application type milestone page, whose rules are OnBldgApTypeProcessStateSave,
+	/// OnBldgApTypeProcessStateCancel and OnBldgApTypeRefreshGrid.
 	/// </summary>
 	public partial class BldgProcessManagerApplet : CDRProcessManagerAppletBase
 	{

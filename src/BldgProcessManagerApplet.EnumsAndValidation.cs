@@ -43,7 +43,7 @@ namespace Welririx.CDR.Building
 
 		#region private functions
 
-		//#3  Added the following function to validate inspection type
+		//Validates an inspection type
 		private Result ValidateInspectionType(ref IInspectionType oInspectionType, IApplicationType oApType, 
 										 Boolean bDisplayMessage, string sMsgID)
 		{

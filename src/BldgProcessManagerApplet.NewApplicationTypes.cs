@@ -7,7 +7,7 @@ using CDRCommonApplet;
 namespace Welririx.CDR.Building
 {
 	/// <summary>
-	/// The rules and helpers of the process manager that its other parts name but do not define.
+	/// Creating and cloning application types, and showing a stored fee type's kinds on its fee form.
 	/// </summary>
 	public partial class BldgProcessManagerApplet : CDRProcessManagerAppletBase
 	{
