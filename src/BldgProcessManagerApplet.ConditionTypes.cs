@@ -50,11 +50,11 @@ namespace Welririx.CDR.Building
                 // This instance only proves the component can be created; each row gets a fresh
                 // one below. If creation returns null, the method returns Success without touching
                 // the grid.
-                IConditionType adp = ((IConditionType)
+                IConditionType conditionType = ((IConditionType)
                            ServerApplication.NewComponent("Welririx.CDR.Building.ConditionType",
                                                            null, CurrentUser));
 
-                if (adp != null)
+                if (conditionType != null)
                 {
                     GridState gs;
                     gs = (GridState)GetControlValueContaining("gridConditionTypes");
@@ -77,7 +77,7 @@ namespace Welririx.CDR.Building
                             // collection is still reloaded and the grid refreshed below.
                             if (result.IsSuccess)
                             {
-                                adp = ((IConditionType)
+                                conditionType = ((IConditionType)
                                         ServerApplication.NewComponent("Welririx.CDR.Building.ConditionType",
                                                                             null, CurrentUser));
 
@@ -88,26 +88,26 @@ namespace Welririx.CDR.Building
                                     // refresh.
                                     int ConditionTypeKey = int.Parse(row.Cells["gcKey"].Value.ToString());
 
-                                    adp.Code = row.Cells["gcType"].Value.ToString();
+                                    conditionType.Code = row.Cells["gcType"].Value.ToString();
                                     // A grid key of 1 here also blocks the hidden ProcessStateKey
                                     // cell further down.
-                                    adp.AddOnProcessState.ProcessStateKey = int.Parse(row.Cells["gcProcessStateKey"].Value.ToString());
-                                    adp.ApplicationType.ApplicationTypeKey = applTypeKey;
+                                    conditionType.AddOnProcessState.ProcessStateKey = int.Parse(row.Cells["gcProcessStateKey"].Value.ToString());
+                                    conditionType.ApplicationType.ApplicationTypeKey = applTypeKey;
 
-                                    adp.ApplicationType.LoadByKey();
+                                    conditionType.ApplicationType.LoadByKey();
 
                                     // Code and application type are set before LoadByID, but its
                                     // result is overwritten below. Only LoadByKey with the grid's
                                     // key decides whether the row is saved.
-                                    result = adp.LoadByID();
+                                    result = conditionType.LoadByID();
 
-                                    adp.ConditionTypeKey = ConditionTypeKey;
+                                    conditionType.ConditionTypeKey = ConditionTypeKey;
 
-                                    result = adp.LoadByKey();
+                                    result = conditionType.LoadByKey();
 
                                     if (result.IsSuccess)
                                     {
-                                        adp.Description = row.Cells["gcDescription"].Value.ToString();
+                                        conditionType.Description = row.Cells["gcDescription"].Value.ToString();
                                         foreach (GridState.GridCell cell in row.Cells)
                                         {
                                             string bindingStr = cell.Column.Bind;
@@ -119,24 +119,24 @@ namespace Welririx.CDR.Building
                                                 // a HandlerKey cell in the same row cannot restore
                                                 // it.
                                                 if (cell.Value.ToString().Trim() != "")
-                                                    adp.AddOnConditionFormula.HandlerDisplayName = (string)cell.Value;
+                                                    conditionType.AddOnConditionFormula.HandlerDisplayName = (string)cell.Value;
                                                 else
                                                     removeAddOnCondFormula = true;
                                             }
                                             else if (bindingStr.EndsWith("HandlerKey"))
                                             {
                                                 if (cell.Value.ToString().Length > 0)
-                                                    adp.AddOnConditionFormula.HandlerKey = int.Parse(cell.Value.ToString());
+                                                    conditionType.AddOnConditionFormula.HandlerKey = int.Parse(cell.Value.ToString());
                                             }
                                             else if (bindingStr == "AddOnProcessState.Code")
                                             {
                                                 if ((string)cell.Value == "")
                                                 {
-                                                    adp.AddOnProcessState.ProcessStateKey = 1;
+                                                    conditionType.AddOnProcessState.ProcessStateKey = 1;
                                                 }
                                                 else
                                                 {
-                                                    adp.AddOnProcessState.Code = (string)cell.Value;
+                                                    conditionType.AddOnProcessState.Code = (string)cell.Value;
                                                 }
                                             }
                                             else if (bindingStr.EndsWith("AddOnProcessState.ProcessStateKey"))
@@ -145,50 +145,50 @@ namespace Welririx.CDR.Building
                                                 // (set to 1 above) or a grid key of 1 is not
                                                 // overridden by this hidden key cell. For a blank
                                                 // code, either cell order ends with key 1.
-                                                if (adp.AddOnProcessState.ProcessStateKey != 1 && cell.Value.ToString().Length > 0)
-                                                    adp.AddOnProcessState.ProcessStateKey = int.Parse(cell.Value.ToString());
+                                                if (conditionType.AddOnProcessState.ProcessStateKey != 1 && cell.Value.ToString().Length > 0)
+                                                    conditionType.AddOnProcessState.ProcessStateKey = int.Parse(cell.Value.ToString());
                                             }
                                             else
                                             {
-                                                adp.SetProperty(bindingStr, cell.Value);
+                                                conditionType.SetProperty(bindingStr, cell.Value);
                                             }
                                         }
 
                                         if (removeAddOnCondFormula)
                                         {
-                                            adp.AddOnConditionFormula.Clear();
+                                            conditionType.AddOnConditionFormula.Clear();
                                         }
 
-                                        if (adp.AddOnProcessState.Code.Length > 0)
+                                        if (conditionType.AddOnProcessState.Code.Length > 0)
                                         {
-                                            adp.AddOnProcessState.ApplicationType.ApplicationTypeKey = applTypeKey;
-                                            result = adp.AddOnProcessState.ApplicationType.LoadByKey();
-                                            result += adp.AddOnProcessState.Load();
+                                            conditionType.AddOnProcessState.ApplicationType.ApplicationTypeKey = applTypeKey;
+                                            result = conditionType.AddOnProcessState.ApplicationType.LoadByKey();
+                                            result += conditionType.AddOnProcessState.Load();
 
                                             // -1 marks a code that matched no process state. The
                                             // NoDataFound result itself is replaced by
                                             // BeginTransaction below and does not stop the update.
                                             if (result == Result.NoDataFound)
                                             {
-                                                adp.AddOnProcessState.ProcessStateKey = -1;
+                                                conditionType.AddOnProcessState.ProcessStateKey = -1;
                                             }
                                         }
                                         else
                                         {
-                                            adp.AddOnProcessState.Clear();
+                                            conditionType.AddOnProcessState.Clear();
                                         }
 
-                                        result = adp.BeginTransaction();
+                                        result = conditionType.BeginTransaction();
 
                                         if (result.IsSuccess)
                                         {
-                                            result = adp.Update();
+                                            result = conditionType.Update();
                                             if (result.IsSuccess)
                                             {
                                                 // The page is marked clean only after the commit.
                                                 // A failed commit leaves result failed, which
                                                 // stops later rows.
-                                                result = adp.CommitTransaction();
+                                                result = conditionType.CommitTransaction();
                                                 if (result.IsSuccess)
                                                     IsClean = true;
                                             }
@@ -196,7 +196,7 @@ namespace Welririx.CDR.Building
                                             {
                                                 // The rollback result is ignored, so result keeps
                                                 // the Update failure.
-                                                adp.RollBackTransaction();
+                                                conditionType.RollBackTransaction();
                                             }
                                         }
                                     } // load ok
@@ -246,11 +246,11 @@ namespace Welririx.CDR.Building
 
                 int applTypeKey = conditionTypes.ApplicationType;
 
-                IConditionType adp = ((IConditionType)
+                IConditionType conditionType = ((IConditionType)
                            ServerApplication.NewComponent("Welririx.CDR.Building.ConditionType",
                                                            null, CurrentUser));
 
-                if (adp != null)
+                if (conditionType != null)
                 {
                     GridState gs;
                     gs = (GridState)GetControlValueContaining("gridConditionTypes");
@@ -269,7 +269,7 @@ namespace Welririx.CDR.Building
                         {
                             if (result.IsSuccess)
                             {
-                                adp = ((IConditionType)
+                                conditionType = ((IConditionType)
                                         ServerApplication.NewComponent("Welririx.CDR.Building.ConditionType",
                                                                             null, CurrentUser));
 
@@ -281,16 +281,16 @@ namespace Welririx.CDR.Building
                                         string bindingStr = cell.Column.Bind;
 
                                         if (bindingStr.EndsWith("HandlerDisplayName"))
-                                            adp.AddOnConditionFormula.HandlerDisplayName = (string)cell.Value;
+                                            conditionType.AddOnConditionFormula.HandlerDisplayName = (string)cell.Value;
                                         else if (bindingStr.EndsWith("HandlerKey"))
                                         {
                                             if (cell.Value.ToString().Length > 0)
-                                                adp.AddOnConditionFormula.HandlerKey = int.Parse(cell.Value.ToString());
+                                                conditionType.AddOnConditionFormula.HandlerKey = int.Parse(cell.Value.ToString());
                                         }
                                         else if (bindingStr == "AddOnProcessState.Code")
-                                            adp.AddOnProcessState.Code = (string)cell.Value;
+                                            conditionType.AddOnProcessState.Code = (string)cell.Value;
                                         else
-                                            result = adp.SetProperty(bindingStr, cell.Value);
+                                            result = conditionType.SetProperty(bindingStr, cell.Value);
                                     }
 
                                     // A collection-level process state key above 1 overrides
@@ -299,46 +299,46 @@ namespace Welririx.CDR.Building
                                     // OnEditConditionType.
                                     if (conditionTypes.AddOnProcessState > 1)
                                     {
-                                        adp.AddOnProcessState.ProcessStateKey = conditionTypes.AddOnProcessState;
+                                        conditionType.AddOnProcessState.ProcessStateKey = conditionTypes.AddOnProcessState;
                                     }
 
-                                    adp.ApplicationType.ApplicationTypeKey = applTypeKey;
-                                    adp.ApplicationType.LoadByKey();
+                                    conditionType.ApplicationType.ApplicationTypeKey = applTypeKey;
+                                    conditionType.ApplicationType.LoadByKey();
 
                                     // This result is replaced by Add below, so a failed LoadByID
                                     // does not stop the insert.
-                                    result = adp.LoadByID();
+                                    result = conditionType.LoadByID();
 
-                                    if (adp.AddOnProcessState.Code.Length > 0)
+                                    if (conditionType.AddOnProcessState.Code.Length > 0)
                                     {
-                                        adp.AddOnProcessState.ApplicationType.ApplicationTypeKey = applTypeKey;
-                                        adp.AddOnProcessState.ApplicationType.LoadByKey();
-                                        adp.AddOnProcessState.Load();
+                                        conditionType.AddOnProcessState.ApplicationType.ApplicationTypeKey = applTypeKey;
+                                        conditionType.AddOnProcessState.ApplicationType.LoadByKey();
+                                        conditionType.AddOnProcessState.Load();
                                     }
                                     else
                                     {
-                                        adp.AddOnProcessState.Clear();
+                                        conditionType.AddOnProcessState.Clear();
                                     }
 
                                     // The BeginTransaction result is not checked; Add runs
                                     // regardless.
-                                    adp.BeginTransaction();
-                                    result = adp.Add();
+                                    conditionType.BeginTransaction();
+                                    result = conditionType.Add();
                                     if (result.IsSuccess)
                                     {
-                                        result = adp.CommitTransaction();
+                                        result = conditionType.CommitTransaction();
                                         if (result.IsSuccess)
                                         {
                                             IsClean = true;
                                             // Only committed rows enter the in-memory collection,
                                             // so no reload is needed here, unlike
                                             // OnEditConditionType.
-                                            conditionTypes.Add(adp);
+                                            conditionTypes.Add(conditionType);
                                         }
                                     }
                                     else
                                     {
-                                        adp.RollBackTransaction();
+                                        conditionType.RollBackTransaction();
                                     }
                                 }
                             }

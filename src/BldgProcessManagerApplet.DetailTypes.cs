@@ -440,20 +440,20 @@ namespace Welririx.CDR.Building
 						result += new Result(21, ResultSeverity.Error, "Invalid Node Selection");
 						return result;
 					}
-					IReviewDetailTypeCollection inappdettypes = 
+					IReviewDetailTypeCollection inReviewDetailTypes = 
 						(IReviewDetailTypeCollection)CompList.GetByID(m_REVIEWDETAILTYPECOLLECTION_ID);
 					if (CompList.GetByID(m_REVIEWDETAILTYPE_ID) != null)
 						CompList.RemoveByID(m_REVIEWDETAILTYPE_ID);
 
-					IReviewDetailType AppDetType = 
+					IReviewDetailType inReviewDetailType = 
 						(IReviewDetailType)NewComponent(ReviewDetailTypeMoniker);
 
-					if (AppDetType != null)
-						CompList.Add(AppDetType, m_REVIEWDETAILTYPE_ID);
+					if (inReviewDetailType != null)
+						CompList.Add(inReviewDetailType, m_REVIEWDETAILTYPE_ID);
 
 					ArrayList MyArrList = new ArrayList();
-					MyArrList.Add(inappdettypes);
-					MyArrList.Add(AppDetType);
+					MyArrList.Add(inReviewDetailTypes);
+					MyArrList.Add(inReviewDetailType);
 					MyArrList.Add("Add");
 
 					if (strDetailTypeNode.EndsWith(m_ProcessStateNodeSuffix))
@@ -465,9 +465,9 @@ namespace Welririx.CDR.Building
 							m_ReviewDetailsNodePrefix.Length, strDetailTypeNode.Length - 
 							m_ReviewDetailsNodePrefix.Length - m_ProcessStateNodeSuffix.Length));
 
-						AppDetType.ReviewType.AddOnProcessState.ProcessStateKey = psKey;
+						inReviewDetailType.ReviewType.AddOnProcessState.ProcessStateKey = psKey;
 						// Load failures are added to the result, but the editor still opens.
-						result += AppDetType.ReviewType.AddOnProcessState.LoadByKey();
+						result += inReviewDetailType.ReviewType.AddOnProcessState.LoadByKey();
 						CallChildApplet(
 							ReviewDetailAppletMoniker,
 							new EventDelegate(this.UpdateReviewDetailsGrid),
@@ -481,8 +481,8 @@ namespace Welririx.CDR.Building
 							m_ReviewDetailsNodePrefix.Length, strDetailTypeNode.Length - 
 							m_ReviewDetailsNodePrefix.Length - m_ApplicationTypeNodeSuffix.Length));
 
-						AppDetType.ReviewType.ApplicationType.ApplicationTypeKey = atKey;
-						result += AppDetType.ReviewType.ApplicationType.LoadByKey();
+						inReviewDetailType.ReviewType.ApplicationType.ApplicationTypeKey = atKey;
+						result += inReviewDetailType.ReviewType.ApplicationType.LoadByKey();
 						CallChildApplet(
 							ReviewDetailAppletMoniker,
 							new EventDelegate(this.UpdateReviewDetailsGrid),
@@ -520,20 +520,20 @@ namespace Welririx.CDR.Building
 						result += new Result(21, ResultSeverity.Error, "Invalid Node Selection");
 						return result;
 					}
-					IInspectionDetailTypeCollection inappdettypes = 
+					IInspectionDetailTypeCollection inInspectionDetailTypes = 
 						(IInspectionDetailTypeCollection)CompList.GetByID(m_INSPECTIONDETAILTYPECOLLECTION_ID);
 					if (CompList.GetByID(m_INSPECTIONDETAILTYPE_ID) != null)
 						CompList.RemoveByID(m_INSPECTIONDETAILTYPE_ID);
 
-					IInspectionDetailType appdettype = 
+					IInspectionDetailType inInspectionDetailType = 
 						(IInspectionDetailType)NewComponent(InspectionDetailTypeMoniker);
 
-					if (appdettype != null)
-						CompList.Add(appdettype, m_INSPECTIONDETAILTYPE_ID);
+					if (inInspectionDetailType != null)
+						CompList.Add(inInspectionDetailType, m_INSPECTIONDETAILTYPE_ID);
 
 					ArrayList MyArrList = new ArrayList();
-					MyArrList.Add(inappdettypes);
-					MyArrList.Add(appdettype);
+					MyArrList.Add(inInspectionDetailTypes);
+					MyArrList.Add(inInspectionDetailType);
 					MyArrList.Add("Add");
 
 					if (strDetailTypeNode.EndsWith(m_ProcessStateNodeSuffix))
@@ -544,8 +544,8 @@ namespace Welririx.CDR.Building
 							m_InspectionDetailsNodePrefix.Length, strDetailTypeNode.Length - 
 							m_InspectionDetailsNodePrefix.Length - m_ProcessStateNodeSuffix.Length));
 
-						appdettype.InspectionType.AddOnProcessState.ProcessStateKey = psKey;
-						result += appdettype.InspectionType.AddOnProcessState.LoadByKey();
+						inInspectionDetailType.InspectionType.AddOnProcessState.ProcessStateKey = psKey;
+						result += inInspectionDetailType.InspectionType.AddOnProcessState.LoadByKey();
 						CallChildApplet(
 							InspectionDetailAppletMoniker,
 							new EventDelegate(this.UpdateInspectionDetailsGrid),
@@ -557,8 +557,8 @@ namespace Welririx.CDR.Building
 							m_InspectionDetailsNodePrefix.Length, strDetailTypeNode.Length - 
 							m_InspectionDetailsNodePrefix.Length - m_ApplicationTypeNodeSuffix.Length));
 
-						appdettype.InspectionType.ApplicationType.ApplicationTypeKey = atKey;
-						result += appdettype.InspectionType.ApplicationType.LoadByKey();
+						inInspectionDetailType.InspectionType.ApplicationType.ApplicationTypeKey = atKey;
+						result += inInspectionDetailType.InspectionType.ApplicationType.LoadByKey();
 						CallChildApplet(
 							InspectionDetailAppletMoniker,
 							new EventDelegate(this.UpdateInspectionDetailsGrid),
