@@ -69,7 +69,7 @@ namespace Welririx.Core.Business
 		protected abstract string[] KeyFields { get; }
 		/// <summary>The natural ID field(s) that LoadByID looks up.</summary>
 		protected virtual string[] IDFields => KeyFields;
-		internal string[] KeyFieldsPublic => KeyFields;
+		internal string[] KeyFieldNames => KeyFields;
 
 		public bool IsLoaded { get; protected internal set; }
 		public bool AutoLoad { get; set; } = true;
@@ -449,7 +449,7 @@ namespace Welririx.Core.Business
 			foreach (var item in items)
 			{
 				if (ParentField != null && HasValue(parentKey)) item.SetProperty(ParentField, parentKey);
-				bool exists = HasValue(item.PrimaryKey) && item.FindRow(item.KeyFieldsPublic) != null;
+				bool exists = HasValue(item.PrimaryKey) && item.FindRow(item.KeyFieldNames) != null;
 				r += exists ? item.Update() : item.Add();
 			}
 			return r;

@@ -192,7 +192,7 @@ namespace Welririx.Core.Business
 			// A held component is stored as its key.
 			Type held = ClassFor(p.PropertyType);
 			if (held == null || held.GetConstructor(Type.EmptyTypes) == null || typeof(ComponentCollection).IsAssignableFrom(held)) return typeof(int);
-			string[] keys = ((Component)Activator.CreateInstance(held)).KeyFieldsPublic;
+			string[] keys = ((Component)Activator.CreateInstance(held)).KeyFieldNames;
 			return keys.Length == 1 && keys[0] != field ? FieldType(held, keys[0]) : typeof(int);
 		}
 
