@@ -3,6 +3,7 @@ using System.Collections;
 using Welririx.Core;
 using Welririx.Core.AccessControl;
 using Welririx.Core.Business;
+using Welririx.CDR.Common;
 using Welririx.UI.Web;
 using Welririx.UI.Web.Controls;
 using Welririx.UI.Web.Events;
@@ -100,7 +101,7 @@ namespace Welririx.CDR.Building
 		public Result ConditionFormulaPopupClosed(params object[] val)
 		{
 			GridState grid = val.Length > 0 ? val[0] as GridState : null;
-			if (grid == null || Converter.CastToInt(grid.SelectedKey) <= 1)
+			if (grid == null || Converter.CastToInt(grid.SelectedKey) <= (int)CommonKeys.GlobalFormula_NoKey)
 				return Result.Success;
 			Hold(Detail.AddOnConditionFormula, grid.SelectedKey);
 			return SetControlValue("ebConditionFormula", Detail.AddOnConditionFormula.HandlerDisplayName);
@@ -118,7 +119,7 @@ namespace Welririx.CDR.Building
 			if (grid != null)
 				foreach (GridState.GridRow row in grid.SelectedRows)
 					foreach (GridState.GridCell cell in row.Cells)
-						if (cell.Column.Bind == "ApplicationProcessState.ProcessStateKey" && Converter.CastToInt(cell.Value) > 1)
+						if (cell.Column.Bind == "ApplicationProcessState.ProcessStateKey" && Converter.CastToInt(cell.Value) > (int)CommonKeys.ProcessState_NoKey)
 							Hold(Detail.AddOnProcessState, cell.Value);
 			return Result.Success;
 		}
@@ -159,7 +160,7 @@ namespace Welririx.CDR.Building
 
 			IApplicationProcessState addOn = detail.AddOnProcessState;
 			if (addOn.Code.Trim().Length == 0)
-				Hold(addOn, 1);
+				Hold(addOn, (int)CommonKeys.ProcessState_NoKey);
 			else
 			{
 				addOn.ApplicationType.ApplicationTypeKey = applTypeKey;

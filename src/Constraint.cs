@@ -1,6 +1,7 @@
 using System;
 using Welririx.Core;
 using Welririx.Core.Business;
+using Welririx.CDR.Common;
 
 namespace Welririx.CDR.Building
 {
@@ -41,13 +42,13 @@ namespace Welririx.CDR.Building
 		internal static Result CopyTemplates(ConstraintCollection target, bool forMilestone)
 		{
 			Result result = Result.Success;
-			ConstraintCollection templates = new ConstraintCollection { ApplicationTypeKey = 1, Milestone = 1 };
+			ConstraintCollection templates = new ConstraintCollection { ApplicationTypeKey = 1, Milestone = (int)CommonKeys.ProcessState_NoKey };
 			templates.Load();
 			foreach (IConstraint t in templates)
 			{
 				Constraint c = new Constraint { ConstraintName = t.ConstraintName, ConstraintControlType = t.ConstraintControlType, Setting = t.Setting };
 				if (forMilestone) c.ApplicationTypeKey.ApplicationTypeKey = 1;
-				else c.Milestone.ProcessStateKey = 1;
+				else c.Milestone.ProcessStateKey = (int)CommonKeys.ProcessState_NoKey;
 				result += target.Add(c);
 			}
 			return result;

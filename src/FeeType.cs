@@ -4,6 +4,7 @@ using System.Data;
 using Welririx.Core;
 using Welririx.Core.Business;
 using Welririx.Core.Data;
+using Welririx.CDR.Common;
 
 namespace Welririx.CDR.Building
 {
@@ -111,7 +112,7 @@ namespace Welririx.CDR.Building
 		public override Result LoadByID()
 		{
 			IApplicationProcessState state = AddOnProcessState;
-			if (state.ProcessStateKey <= 1 && !string.IsNullOrWhiteSpace(state.Code))
+			if (state.ProcessStateKey <= (int)CommonKeys.ProcessState_NoKey && !string.IsNullOrWhiteSpace(state.Code))
 			{
 				Result result = state.LoadByID();
 				if (result.HasFailed || result.IsNoDataFound)
@@ -120,13 +121,13 @@ namespace Welririx.CDR.Building
 			DBOperativeCollection where = new DBOperativeCollection();
 			where.Add(new IDOperativeByCommonID("CDR.Building", "FeeType.ApplicationType", ComparisonOperator.Equals, ApplicationType.PrimaryKey));
 			where.Add(new IDOperativeByCommonID("CDR.Building", "FeeType.FeeLibraryType", ComparisonOperator.Equals, FeeLibraryType.PrimaryKey));
-			if (state.ProcessStateKey > 1)
+			if (state.ProcessStateKey > (int)CommonKeys.ProcessState_NoKey)
 				where.Add(new IDOperativeByCommonID("CDR.Building", "FeeType.AddOnProcessState", ComparisonOperator.Equals, state.ProcessStateKey));
 			else
 			{
 				DBOperativeCollection none = new DBOperativeCollection();
 				none.Add(new IDOperativeByCommonID("CDR.Building", "FeeType.AddOnProcessState", ComparisonOperator.Is, "null"));
-				none.Add(new IDOperativeByCommonID("CDR.Building", "FeeType.AddOnProcessState", ComparisonOperator.LessThanEquals, 1));
+				none.Add(new IDOperativeByCommonID("CDR.Building", "FeeType.AddOnProcessState", ComparisonOperator.LessThanEquals, (int)CommonKeys.ProcessState_NoKey));
 				where.Add(new IDOpNestCollection(none, Concatinator.Or, Concatinator.And));
 			}
 			return Load(where);

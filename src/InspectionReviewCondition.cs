@@ -4,6 +4,7 @@ using System.Data;
 using Welririx.Core;
 using Welririx.Core.Business;
 using Welririx.Core.Data;
+using Welririx.CDR.Common;
 
 namespace Welririx.CDR.Building
 {
@@ -96,7 +97,7 @@ namespace Welririx.CDR.Building
 		{
 			int ps = AddOnProcessState.ProcessStateKey;
 			if (ps < 0) return new Result(ResultCodes.BusinessRulesFailure, ResultSeverity.Error, "Milestone " + AddOnProcessState.Code + " does not exist.");
-			if (ps <= 1) AddOnProcessState.ProcessStateKey = 1;
+			if (ps <= (int)CommonKeys.ProcessState_NoKey) AddOnProcessState.ProcessStateKey = (int)CommonKeys.ProcessState_NoKey;
 			return Result.Success;
 		}
 
