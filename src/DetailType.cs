@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel.DataAnnotations.Schema;
 using Welririx.Core;
 using Welririx.Core.AccessControl;
 using Welririx.Core.Business;
@@ -64,7 +65,7 @@ namespace Welririx.CDR.Building
 		public DateTime ExpireDate { get => Get<DateTime>("ExpireDate"); set => Set("ExpireDate", value); }
 		public IEventHandler AddOnConditionFormula => Child<WelririxEventHandler>("AddOnConditionFormula");
 		public IApplicationProcessState AddOnProcessState => Child<ApplicationProcessState>("AddOnProcessState");
-		[Welririx.Core.Data.DbColumn("ACCESSID")]
+		[Column("ACCESSID")]
 		public IAccessItem AccessItem => Child<AccessItem>("AccessItem");
 	}
 
@@ -75,7 +76,7 @@ namespace Welririx.CDR.Building
 	{
 		protected override string[] KeyFields => new[] { "ApplicationDetailTypeKey" };
 
-		[Welririx.Core.Data.DbColumn("APBLDGAPPLDTLTYPEKEY")]
+		[Column("APBLDGAPPLDTLTYPEKEY")]
 		public int ApplicationDetailTypeKey { get => Get<int>("ApplicationDetailTypeKey"); set => Set("ApplicationDetailTypeKey", value); }
 		public IApplicationType ApplicationType => Child<ApplicationType>("ApplicationType");
 	}

@@ -4,6 +4,7 @@
 // and the selected columns follow their common-id paths from its rows (SearchPath).
 using System;
 using System.Collections.Generic;
+using System.ComponentModel.DataAnnotations.Schema;
 using System.Data;
 using System.Linq;
 using System.Reflection;
@@ -12,14 +13,6 @@ using Welririx.Core.Data.Paging;
 
 namespace Welririx.Core.Data
 {
-	/// <summary>The database column a property is stored in, for code that reads query results by that name (e.g. "ACCESSID").</summary>
-	[AttributeUsage(AttributeTargets.Property)]
-	public class DbColumnAttribute : Attribute
-	{
-		public DbColumnAttribute(string name) { Name = name; }
-		public string Name { get; }
-	}
-
 	public class SqlBuilder
 	{
 		readonly List<KeyValuePair<string, string>> tables = new List<KeyValuePair<string, string>>();
@@ -44,7 +37,7 @@ namespace Welririx.Core.Data
 		public Result AddOrderBy(string family, string commonId) { orders.Add(commonId); return Result.Success; }
 
 		/// <summary>
-		/// One table with a column per selected common id (in order), named by the property's DbColumn
+		/// One table with a column per selected common id (in order), named by the property's Column
 		/// when it has one, else by the common id; the caption is always the common id.
 		/// </summary>
 		public Result ExecuteSql(out DataSetPager result)
@@ -85,7 +78,7 @@ namespace Welririx.Core.Data
 			return dt.Rows.Count == 0 ? Result.NoDataFound : Result.Success;
 		}
 
-		/// <summary>The DbColumn name of the property a common id ends at, if it declares one.</summary>
+		/// <summary>The Column name of the property a common id ends at, if it declares one.</summary>
 		static string DbName(Type cls, string commonId)
 		{
 			string[] parts = commonId.Split('.');
@@ -96,7 +89,7 @@ namespace Welririx.Core.Data
 				if (p == null) return null;
 				cls = p.PropertyType.IsInterface ? ComponentRegistry.ClassFor(p.PropertyType) : p.PropertyType;
 			}
-			return p?.GetCustomAttribute<DbColumnAttribute>(true)?.Name;
+			return p?.GetCustomAttribute<ColumnAttribute>(true)?.Name;
 		}
 
 		/// <summary>Orders stored values: missing first, then by type (numbers as numbers, dates as dates), else by text.</summary>
