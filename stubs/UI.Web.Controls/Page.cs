@@ -146,9 +146,9 @@ namespace Welririx.UI.Web.Controls
 			}
 		}
 
-		/// <summary>Reads the controls' values into the window (posted values win over remembered ones).</summary>
 		readonly HashSet<Control> collected = new HashSet<Control>();
 
+		/// <summary>Reads the controls' values into the window (posted values win over remembered ones).</summary>
 		void CollectValues(bool posted)
 		{
 			foreach (var c in All(this).Where(c => c is IValueControl && c.ID != null))
